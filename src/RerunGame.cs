@@ -1,0 +1,7 @@
+public class RerunGame
+{
+    public void Rerun()
+    {
+
+    }
+}

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Collections.Concurrent;
 using UnityEngine;
 using System.Net.Sockets;
+using Debug = UnityEngine.Debug;
 
 public class TyrantMatchMakingServer : TyrantServer<LobbyMessage, LobbyMessage>
 {

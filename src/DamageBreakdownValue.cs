@@ -1,0 +1,5 @@
+// The damage summed under one breakdown key.
+public class DamageBreakdownValue
+{
+    public float damage;
+}

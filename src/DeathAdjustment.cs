@@ -1,0 +1,4 @@
+// The unit dies.
+public class DeathAdjustment : TierThreeAdjustment
+{
+}

@@ -1,0 +1,4 @@
+// An ability object leaves the board.
+public class DissipateAdjustment : TierOneAdjustment
+{
+}

@@ -1,0 +1,10 @@
+public static class EffectUtility
+{
+    public enum EffectEnum
+    {
+        Bleed,
+        Burn,
+        Stun,
+        Regen,
+    }
+}

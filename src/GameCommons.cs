@@ -1,0 +1,2 @@
+// GameRunnerManager and MoveTile import this namespace; nothing in it is used.
+namespace GameCommons {}

@@ -1,0 +1,9 @@
+public static class GenderUtility
+{
+    public enum GenderEnum
+    {
+        Random,
+        Male,
+        Female,
+    }
+}

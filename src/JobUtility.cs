@@ -1,0 +1,27 @@
+public static class JobUtility
+{
+    public enum ArchetypeEnum
+    {
+        Random,
+        Fighter,
+        Rogue,
+        Ranger,
+        Mage,
+        Forbidden,
+        MBTeam,
+    }
+
+    public enum JobEnum
+    {
+        Random,
+        Knight,
+        Berserker,
+        Thief,
+        Assassin,
+        Archer,
+        Hunter,
+        Wizard,
+        Cleric,
+        Necromancer,
+    }
+}

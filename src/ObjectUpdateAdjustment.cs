@@ -1,0 +1,4 @@
+// An ability object acts or moves on its own.
+public class ObjectUpdateAdjustment : TierOneAdjustment
+{
+}

@@ -1,0 +1,2 @@
+// GameSpeedSlider imports this namespace; nothing in it is used.
+namespace Salt {}

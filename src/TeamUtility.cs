@@ -1,0 +1,10 @@
+public static class TeamUtility
+{
+    public enum TeamType
+    {
+        Red,
+        Blue,
+        Green,
+        Yellow,
+    }
+}

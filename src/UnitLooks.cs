@@ -1,0 +1,23 @@
+using UnityEngine;
+
+/// <summary>Looks applied to a unit's model: a ghost, a plan, and the shaders they use.</summary>
+public static class UnitLooks
+{
+    /// <summary>Loads a shader from Resources/Shaders, with a fallback when it is missing.</summary>
+    public static Shader LoadShader(string name)
+    {
+        throw new System.NotImplementedException(); // issue 12: Battle: hits, heals, notices and deaths show
+    }
+
+    /// <summary>The look of a dead unit's ghost; phase puts ghosts out of step with each other.</summary>
+    public static void Ghost(UnitAnimationManager unit, Color color, float phase)
+    {
+        throw new System.NotImplementedException(); // issue 12: Battle: hits, heals, notices and deaths show
+    }
+
+    /// <summary>The look of a planned (premove) unit, at strength.</summary>
+    public static void Plan(UnitAnimationManager unit, Color color, float strength)
+    {
+        throw new System.NotImplementedException(); // issue 12: Battle: hits, heals, notices and deaths show
+    }
+}

@@ -1,0 +1,326 @@
+// Stand-in for the battle rules authority, which the first commit does not hold. It plays a
+// recorded battle: each turn's adjustments are applied to the battle data and the turn is then
+// played out on the simulation's clock, raising the events BattleManager presents.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Xml.Serialization;
+
+public class BattleSimulation
+{
+    // Where a rolled-back timeline resumes: the steps (milliseconds) it replays.
+    public class RollbackResume
+    {
+        public BattleSimulation sim;
+        public List<float> steps = new List<float>();
+        public float animationElapsed;
+
+        // Replays each step on the clock, between the caller's note of what exists before it and
+        // its view's advance by the step.
+        public void Seek(Action beforeStep, Action<float> afterStep)
+        {
+            foreach (float step in steps)
+            {
+                beforeStep();
+                sim.Tick(step);
+                animationElapsed += step;
+                afterStep(step);
+            }
+        }
+    }
+
+    // A recorded battle: the battle at its start and its turns in order.
+    public class Recording
+    {
+        public BattleSerializable battle = new BattleSerializable();
+        public List<RecordedTurn> turns = new List<RecordedTurn>();
+    }
+
+    // One turn: the acting unit, the life it lost to the clock, its mini events and notices.
+    public class RecordedTurn
+    {
+        public int unitId;
+        public float timeDamage;
+        public List<MiniEvent> miniEvents = new List<MiniEvent>();
+        public List<BattleNotice> notices = new List<BattleNotice>();
+    }
+
+    public event Action<float> ClockAdvanced;
+    public event Action TurnTimeUp;
+    public event Action StateLoaded;
+    public event Action BattleRestarting;
+    public event Action ScoresChanged;
+    public event Action CountdownStarting;
+    public event Action<BattleUnitSerializable, float> TimeDamageDealt;
+    public event Action<int> ActionExecuted;
+    public event Action<int> TurnEnded;
+    public event Action BattleWon;
+    public event Action BattleEnding;
+    public event Action<int, HexCoordinates, DirectionUtility.sideHexagonDirections> UnitDeployed;
+    public event Action<int> PremoveChanged;
+    public event Action<int> GhostMoved;
+    public event Action<bool> RolledBack;
+    public event Action<RollbackResume> CaughtUp;
+
+    public BattleSerializable battleData;
+    // The battle as it stood at each turn counter: before a turn under its counter, after it under
+    // the next one.
+    public Dictionary<int, BattleSerializable> gameStates = new Dictionary<int, BattleSerializable>();
+    // Per player id.
+    public Dictionary<int, ScoreEntry> scores = new Dictionary<int, ScoreEntry>();
+    // Per unit, the mini events of its latest turn.
+    public Dictionary<int, List<MiniEvent>> latestMiniEventsPerUnit = new Dictionary<int, List<MiniEvent>>();
+    public List<Tuple<int, BattleConstants.BATTLE_EVENTS, object>> pastEvents = new List<Tuple<int, BattleConstants.BATTLE_EVENTS, object>>();
+    public BattleLogs log;
+    public IBattleNetPeer netPeer;
+    public bool isNetworkedClient;
+    // A recording is never fast-forwarded.
+    public bool fastForwarding;
+    // The counter the last turn with an action ended on.
+    public int lastActingTurn = -1;
+    // A turn's clock, in milliseconds: moveTimer counts up to minimumMoveTimerMax while
+    // minimumMoveTimer counts down to 0.
+    public float minimumMoveTimerMax;
+    public float minimumMoveTimer;
+    public float moveTimer;
+    // The life the acting unit lost to the clock this turn.
+    public float timeDamageTaken;
+
+    readonly List<RecordedTurn> turns;
+    int nextTurn;
+    int actingUnit = -1;
+    List<BattleNotice> lastTurnNotices = new List<BattleNotice>();
+    bool turnRunning;
+    bool over;
+
+    // Plays the given battle, which has no recorded turns, or else the recording InternalSettings
+    // names. The map is not needed: the recording's moves are already solved.
+    public BattleSimulation(BattleSerializable battle, GameSettings gameSettings, HexCellDataList map, SimulationSettings settings, BattleLogs log)
+    {
+        this.log = log;
+        minimumMoveTimerMax = settings.minimumTurnLength * 5f / gameSettings.gameSpeed;
+        Recording recording = battle != null ? new Recording { battle = battle } : Load(RecordingPath());
+        battleData = recording.battle;
+        turns = recording.turns;
+        foreach (BattleTeamSerializable team in battleData.battleTeams)
+            foreach (BattlePlayerSerializable player in team.battlePlayers) scores[player.playerId] = new ScoreEntry();
+    }
+
+    // The recording: gameEventLoaderDir (under the settings folder unless absolute) / trGameName.xml.
+    public static string RecordingPath()
+    {
+        InternalSettings settings = MasterSettings.instance.internalSettings;
+        return Path.Combine(DirectoryConstants.PUBLIC_SETTINGS_FULL_PATH, settings.gameEventLoaderDir, settings.trGameName + ".xml");
+    }
+
+    public static Recording Load(string path)
+    {
+        Recording recording;
+        using (var stream = new FileStream(path, FileMode.Open, FileAccess.Read))
+            recording = (Recording)new XmlSerializer(typeof(Recording)).Deserialize(stream);
+        recording.battle.RefreshMaps();
+        foreach (RecordedTurn turn in recording.turns)
+            foreach (MiniEvent miniEvent in turn.miniEvents) miniEvent.RefreshMaps();
+        return recording;
+    }
+
+    public void StartBattle()
+    {
+        battleData.levelPhase = BattleSerializable.LevelPhaseType.WAITING_ON_PLAYER;
+        gameStates[battleData.turnCounter] = Copy(battleData);
+        StateLoaded?.Invoke();
+    }
+
+    // Advances the clock; a turn starts on the first tick after the last one ended.
+    public void Tick(float milliseconds)
+    {
+        if (over) return;
+        if (!turnRunning)
+        {
+            if (nextTurn >= turns.Count) return;
+            BeginTurn(turns[nextTurn++]);
+        }
+        float previousMinimumMoveTimer = minimumMoveTimer;
+        moveTimer = Math.Min(minimumMoveTimerMax, moveTimer + milliseconds);
+        minimumMoveTimer = Math.Max(0f, minimumMoveTimer - milliseconds);
+        ClockAdvanced?.Invoke(previousMinimumMoveTimer);
+        if (minimumMoveTimer <= 0) EndTurn();
+    }
+
+    public List<MiniEvent> GetLastTurnMiniEvents()
+    {
+        return latestMiniEventsPerUnit.TryGetValue(actingUnit, out List<MiniEvent> miniEvents) ? miniEvents : new List<MiniEvent>();
+    }
+
+    public List<BattleNotice> GetLastTurnNotices()
+    {
+        return lastTurnNotices;
+    }
+
+    // A recording hides nothing, so a unit is shown as it is.
+    public BattleUnitSerializable ShownUnit(int unitId)
+    {
+        battleData.battleUnits.TryGetValue(unitId, out BattleUnitSerializable unit);
+        return unit;
+    }
+
+    public void AddToPastEvents(int unitId, BattleConstants.BATTLE_EVENTS battleEvent, object detail)
+    {
+        pastEvents.Add(Tuple.Create(unitId, battleEvent, detail));
+        log?.eventLog?.Log("turn " + battleData.turnCounter + ": " + battleEvent + " of unit " + unitId);
+    }
+
+    // The turn is solved at once, its states before and after kept; its clock then plays it out.
+    void BeginTurn(RecordedTurn turn)
+    {
+        actingUnit = turn.unitId;
+        log?.eventLog?.Log("turn " + battleData.turnCounter + ": unit " + turn.unitId + " acts");
+        gameStates[battleData.turnCounter] = Copy(battleData);
+        BattleUnitSerializable unit = battleData.battleUnits[turn.unitId];
+        timeDamageTaken = turn.timeDamage;
+        if (timeDamageTaken > 0)
+        {
+            unit.health -= timeDamageTaken;
+            TimeDamageDealt?.Invoke(unit, timeDamageTaken);
+        }
+        foreach (MiniEvent miniEvent in turn.miniEvents) Apply(miniEvent);
+        latestMiniEventsPerUnit[turn.unitId] = turn.miniEvents;
+        lastTurnNotices = turn.notices;
+        battleData.turnCounter++;
+        lastActingTurn = battleData.turnCounter;
+        gameStates[lastActingTurn] = Copy(battleData);
+        moveTimer = 0;
+        minimumMoveTimer = minimumMoveTimerMax;
+        turnRunning = true;
+    }
+
+    // The clock ran out: the battle ends when at most one team has a unit alive; otherwise the
+    // acting unit goes to the back of the turn order, the dead leave it, and the next unit is up.
+    void EndTurn()
+    {
+        turnRunning = false;
+        var teamsAlive = new HashSet<BattleTeamSerializable>();
+        foreach (BattleUnitSerializable unit in battleData.battleUnits.Values)
+            if (unit.health > 0) teamsAlive.Add(battleData.GetTeamFromUnit(unit));
+        if (teamsAlive.Count <= 1)
+        {
+            over = true;
+            BattleEnding?.Invoke();
+            ScoresChanged?.Invoke();
+            BattleWon?.Invoke();
+            return;
+        }
+        TurnTimeUp?.Invoke();
+        ScoresChanged?.Invoke();
+        ActionExecuted?.Invoke(actingUnit);
+        List<int> order = battleData.unitTurnOrder;
+        order.Remove(actingUnit);
+        order.Add(actingUnit);
+        order.RemoveAll(id => battleData.battleUnits[id].health <= 0);
+        TurnEnded?.Invoke(order[0]);
+    }
+
+    // Applies a mini event's own effects to the battle data.
+    void Apply(MiniEvent miniEvent)
+    {
+        foreach (KeyValuePair<int, TierOneAdjustment> entry in miniEvent.tierOneAdjustments)
+        {
+            EntitySerializable entity = Entity(entry.Key);
+            TierOneAdjustment adjustment = entry.Value;
+            Move(entity, adjustment);
+            BattleUnitSerializable user = entity as BattleUnitSerializable;
+            if (adjustment is AbilityAdjustment used && user != null)
+            {
+                AbilityInstance ability = user.Ability(used.abilityType);
+                if (ability != null)
+                {
+                    user.lastAnimation = ability.animationType;
+                    ability.animateMe = true;
+                }
+            }
+            foreach (Tuple<HexCoordinates, AbilityObjectSerializable> made in adjustment.newObjects)
+            {
+                AbilityObjectSerializable obj = made.Item2;
+                obj.parent = user;
+                if (user != null) user.mapObjects.Add(obj.entityId);
+                battleData.battleObjects[obj.entityId] = obj;
+            }
+            if (adjustment is DissipateAdjustment && entity is AbilityObjectSerializable gone)
+            {
+                battleData.battleObjects.Remove(gone.entityId);
+                battleData.removedObjects[gone.entityId] = gone;
+                if (gone.parent != null) gone.parent.mapObjects.Remove(gone.entityId);
+            }
+        }
+        foreach (KeyValuePair<int, List<TierTwoAdjustment>> entry in miniEvent.tierTwoAdjustments)
+            foreach (TierTwoAdjustment adjustment in entry.Value)
+            {
+                BattleUnitSerializable unit = Entity(entry.Key) as BattleUnitSerializable;
+                if (adjustment is DamageAdjustment hit)
+                {
+                    unit.health -= hit.damage;
+                    Score(hit, entry.Key);
+                }
+                if (adjustment is EffectAdjustment landed)
+                {
+                    landed.parent = Entity(entry.Key);
+                    if (unit != null) unit.effects.Add(landed.effect);
+                }
+            }
+        foreach (KeyValuePair<int, TierThreeAdjustment> entry in miniEvent.tierThreeAdjustments)
+            if (entry.Value is DeathAdjustment)
+            {
+                BattleUnitSerializable dead = battleData.battleUnits[entry.Key];
+                dead.health = Math.Min(dead.health, 0f);
+            }
+    }
+
+    EntitySerializable Entity(int entityId)
+    {
+        if (battleData.battleUnits.TryGetValue(entityId, out BattleUnitSerializable unit)) return unit;
+        battleData.battleObjects.TryGetValue(entityId, out AbilityObjectSerializable obj);
+        return obj;
+    }
+
+    static void Move(EntitySerializable entity, TierOneAdjustment adjustment)
+    {
+        TileAdjustment tile = adjustment.tileAdjustment;
+        HexCoordinates from = new HexCoordinates(entity.gridX, entity.gridZ);
+        HexCoordinates to = tile.moveType == MoveType.NONE ? from
+            : (tile.moveType == MoveType.FORCE_MOVE ? tile.force : tile.actualMovement).newHexCoordinates(from);
+        entity.gridX = to.X;
+        entity.gridZ = to.Z;
+        if (adjustment.tileFacing != null && entity is BattleUnitSerializable unit) unit.hexDirection = adjustment.tileFacing.Value;
+    }
+
+    // A hit counts as dealt for the attacker's player and taken for the defender's; heals and hits
+    // without an attacker do not count.
+    void Score(DamageAdjustment hit, int defenderId)
+    {
+        if (hit.IsHealing() || hit.attackerId < 0) return;
+        var key = new DamageBreakdownKey { attackerId = hit.attackerId, defenderId = defenderId, damageOrigin = hit.origin };
+        ScoreEntry.Add(scores[PlayerOf(hit.attackerId)].damageHistory, key, hit.damage);
+        ScoreEntry.Add(scores[PlayerOf(defenderId)].damageTakenHistory, key, hit.damage);
+    }
+
+    int PlayerOf(int unitId)
+    {
+        foreach (BattleTeamSerializable team in battleData.battleTeams)
+            foreach (BattlePlayerSerializable player in team.battlePlayers)
+                if (player.units.Exists(u => u.unitId == unitId)) return player.playerId;
+        return -1;
+    }
+
+    // A deep copy, through the serialized form.
+    static BattleSerializable Copy(BattleSerializable battle)
+    {
+        battle.battleObjectList = new List<AbilityObjectSerializable>(battle.battleObjects.Values);
+        battle.removedObjectList = new List<AbilityObjectSerializable>(battle.removedObjects.Values);
+        var serializer = new XmlSerializer(typeof(BattleSerializable));
+        var writer = new StringWriter();
+        serializer.Serialize(writer, battle);
+        var copy = (BattleSerializable)serializer.Deserialize(new StringReader(writer.ToString()));
+        copy.RefreshMaps();
+        return copy;
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for the Unity engine: a pointer handler interface. The host or a test calls it, as
+// Unity's EventSystem would.
+namespace UnityEngine.EventSystems
+{
+    public interface IEndDragHandler
+    {
+        void OnEndDrag(PointerEventData eventData);
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for the Unity engine: how particles are drawn.
+namespace UnityEngine
+{
+    public enum ParticleSystemRenderMode
+    {
+        Billboard = 0
+    }
+}

@@ -1,0 +1,56 @@
+// Stand-in for the Unity engine: per-renderer property values laid over the shared material.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class MaterialPropertyBlock
+    {
+        private readonly Dictionary<string, object> values = new Dictionary<string, object>();
+
+        public void SetColor(string name, Color value)
+        {
+            values[name] = value;
+        }
+
+        public void SetFloat(string name, float value)
+        {
+            values[name] = value;
+        }
+
+        public void SetTexture(string name, Texture value)
+        {
+            values[name] = value;
+        }
+
+        public Color GetColor(string name)
+        {
+            object value;
+            return values.TryGetValue(name, out value) ? (Color)value : new Color(0f, 0f, 0f, 0f);
+        }
+
+        public float GetFloat(string name)
+        {
+            object value;
+            return values.TryGetValue(name, out value) ? (float)value : 0f;
+        }
+
+        public Texture GetTexture(string name)
+        {
+            object value;
+            return values.TryGetValue(name, out value) ? (Texture)value : null;
+        }
+
+        public void Clear()
+        {
+            values.Clear();
+        }
+
+        internal void CopyFrom(MaterialPropertyBlock other)
+        {
+            foreach (KeyValuePair<string, object> value in other.values)
+            {
+                values[value.Key] = value.Value;
+            }
+        }
+    }
+}

@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// A fresh world for a test: the stand-in's scene emptied and Application.dataPath pointed at a
+/// temporary copy of the shipped Settings (Resources are shared), so a test writes no repo file.
+/// </summary>
+public static class TestWorld
+{
+    public static readonly string Repo = FindRepo();
+    private static bool hooked;
+
+    public static string Fresh()
+    {
+        EngineLoop.Reset();
+        string root = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(Path.Combine(root, "Assets"));
+        Directory.CreateSymbolicLink(Path.Combine(root, "Assets", "Resources"), Path.Combine(Repo, "Assets", "Resources"));
+        Directory.CreateSymbolicLink(Path.Combine(root, "stubs"), Path.Combine(Repo, "stubs"));
+        Copy(Path.Combine(Repo, "Settings"), Path.Combine(root, "Settings"));
+        File.Delete(Path.Combine(root, "Settings", "UserSettings.xml"));
+        Application.dataPath = Path.Combine(root, "Assets");
+        return root;
+    }
+
+    /// <summary>Loads a scene through the host's builders, as the client would, and runs a frame.</summary>
+    public static void Load(string scene)
+    {
+        if (!hooked)
+        {
+            SceneManager.sceneLoaded += (loaded, mode) => Scenes.Build(loaded.name);
+            hooked = true;
+        }
+        SceneManager.LoadScene(scene);
+        EngineLoop.Frame();
+    }
+
+    public static void Frames(int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            EngineLoop.Frame();
+        }
+    }
+
+    private static void Copy(string from, string to)
+    {
+        Directory.CreateDirectory(to);
+        if (!Directory.Exists(from))
+        {
+            return;
+        }
+        foreach (string file in Directory.GetFiles(from))
+        {
+            File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+        }
+        foreach (string dir in Directory.GetDirectories(from))
+        {
+            Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
+        }
+    }
+
+    private static string FindRepo()
+    {
+        DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
+        while (!File.Exists(Path.Combine(dir.FullName, "Game.slnx")))
+        {
+            dir = dir.Parent;
+        }
+        return dir.FullName;
+    }
+}

@@ -1,14 +1,47 @@
 using UnityEngine;
+using UnityEngine.UI;
 
+// The battle scene: "ExampleBattle" (the demo) and "Battle" (a game) are the same scene. Built in
+// the order the scripts find each other: BattleManager's Awake finds the containers and the UI,
+// and the initializer starts the battle on the first frame.
 public static class BattleScene
 {
+    const string Canvas = "UIManager/UICanvas/";
+
+    // The demo's Settings are its own: SceneMaster.GoToDemo destroys the ones before.
     public static void BuildExample()
     {
-        throw new System.NotImplementedException(); // issue 11: Battle: the example battle plays
+        Build();
     }
 
     public static void Build()
     {
-        throw new System.NotImplementedException(); // issue 11: Battle: the example battle plays
+        Scenes.Settings();
+
+        // Tilted down onto the middle of the board.
+        GameObject camera = Scenes.Make("Main Camera", typeof(Camera));
+        camera.transform.position = new Vector3(0f, 12f, -12f);
+        camera.transform.rotation = Quaternion.Euler(45f, 0f, 0f);
+
+        // The battle's map: a hexagon of the game's map size.
+        HexGrid grid = Scenes.Make("Hex Grid", typeof(HexGrid)).GetComponent<HexGrid>();
+        grid.CreateDefaultHexagonGrid();
+        grid.Refresh();
+
+        foreach (string container in new[] { "Units", "Effects", "MapObjects", "LingeringParticles", "TileVisuals/CastTiles" })
+        {
+            Scenes.Make(container);
+        }
+        Scenes.Make(Canvas + "Scoreboard", typeof(ScoreboardManager));
+        Scenes.Make(Canvas + "Tooltip Panel/Tooltip", typeof(PanelUIThing), typeof(Tooltip));
+        Scenes.Make(Canvas + "CombatNumbers/Ability");
+        Scenes.Make(Canvas + "CombatNumbers/TimeDamage");
+        Scenes.Make(Canvas + "TurnListPanel");
+        Scenes.Make(Canvas + "AboveUnitPanels");
+        Scenes.Make(Canvas + "Leave", typeof(Button)).GetComponent<Button>().onClick.AddListener(SceneMaster.GoToMasterRoom);
+
+        Scenes.Make("PlayerController", typeof(PlayerController));
+        Scenes.Make("LevelManager", typeof(BattleManager));
+        Scenes.Make("BattleComponentInitializer", typeof(Salt.Battle.BattleComponentInitializer));
     }
 }

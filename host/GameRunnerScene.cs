@@ -1,9 +1,9 @@
-using UnityEngine;
-
+/// <summary>GameRunner: its manager (an empty script) and the Settings.</summary>
 public static class GameRunnerScene
 {
     public static void Build()
     {
-        throw new System.NotImplementedException(); // issue 6: Client start and moving between scenes
+        Scenes.Settings();
+        Scenes.Make("GameRunnerManager", typeof(GameRunnerManager));
     }
 }

@@ -2,8 +2,12 @@ using UnityEngine;
 
 public static class MatchMakingServerScene
 {
+    /// <summary>
+    /// The server program's scene: the server's Start finds its settings on "Settings".
+    /// </summary>
     public static void Build()
     {
-        throw new System.NotImplementedException(); // issue 4: Matchmaking server
+        Scenes.Make("Settings", typeof(MasterServerSettings));
+        Scenes.Make("MatchMakingServer", typeof(TyrantMatchMakingServer));
     }
 }

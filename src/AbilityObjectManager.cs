@@ -15,4 +15,24 @@ public class AbilityObjectManager : EntityManager
     {
         get { return (AbilityObjectSerializable)battleEntity; }
     }
+
+    // Loads the object's model and particle from its ability once; BattleManager calls Start
+    // itself and the engine again later.
+    public override void Start()
+    {
+        base.Start();
+        if (am != null) return;
+        am = MasterSettings.instance.gameSettings.abilitiesMeta.abilityMap[battleObject.abilityType];
+        visible = lastFrameVisible = true;
+        gridPosition = new HexCoordinates(battleObject.gridX, battleObject.gridZ);
+        GameObject model = am.Model();
+        if (model != null) Instantiate(model, transform).name = "Model";
+        GameObject particle = am.Particle();
+        if (particle != null)
+        {
+            GameObject made = Instantiate(particle, transform);
+            made.name = "Particle";
+            updateParticleSystem = made.GetComponent<ParticleSystem>();
+        }
+    }
 }

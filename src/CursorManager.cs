@@ -38,26 +38,30 @@ public class CursorManager : MonoBehaviour
             return null;
         }
         Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
-        // First onto height 0, then onto the height of the cell found there, so a raised cell is
-        // picked where its top is seen rather than where the ray would meet height 0.
-        HexCoordinates found = null;
-        float y = 0f;
-        for (int pass = 0; pass < 2; pass++)
+        if (ray.direction.y >= 0f)
         {
-            float enter;
-            if (!new Plane(Vector3.up, new Vector3(0f, y, 0f)).Raycast(ray, out enter))
-            {
-                break;
-            }
-            HexCoordinates place = HexCoordinates.FromPosition(ray.GetPoint(enter));
-            int? height = terrain.TileHeight(place.X, place.Z);
-            if (height == null)
-            {
-                break;
-            }
-            found = new HexCoordinates(place.X, place.Z, height.Value);
-            y = height.Value * 0.5f;
+            return null;
         }
-        return found;
+        // Walks down the ray from above the tallest cell the editor can make (MAX_MAP_HEIGHT + 1)
+        // to height 0, so the cell found is the first whose ground the ray passes below: the one
+        // seen there, even behind a raised cell or on top of a tall one.
+        float top = (SettingsConstants.MAX_MAP_HEIGHT + 1) * 0.5f;
+        float end = ray.origin.y / -ray.direction.y;
+        for (float distance = Mathf.Max(0f, (ray.origin.y - top) / -ray.direction.y); ; distance += 0.05f)
+        {
+            bool last = distance >= end;
+            Vector3 point = ray.GetPoint(Mathf.Min(distance, end));
+            HexCoordinates place = HexCoordinates.FromPosition(point);
+            int? height = terrain.TileHeight(place.X, place.Z);
+            // At height 0 the cell there is taken whatever its ground, so a lowered cell is found too.
+            if (height != null && (last || terrain.GroundY(point, 0f) >= point.y))
+            {
+                return new HexCoordinates(place.X, place.Z, height.Value);
+            }
+            if (last)
+            {
+                return null;
+            }
+        }
     }
 }

@@ -6,6 +6,8 @@ public class DamageAdjustment : TierTwoAdjustment
     public float damage;
     // What the damage came from, for the scores.
     public DamageOriginTypeKey origin = new DamageOriginTypeKey();
+    // The defender parried it: it flourishes instead of flashing.
+    public bool parried;
 
     public bool IsHealing()
     {

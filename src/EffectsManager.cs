@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>The icons of the effects on one unit (an object per unit under "Effects").</summary>
@@ -8,6 +9,28 @@ public class EffectsManager : MonoBehaviour
     /// <summary>Shows an icon per effect on the unit.</summary>
     public void Refresh()
     {
-        throw new System.NotImplementedException(); // issue 11: Battle: the example battle plays from its start to its end
+        var old = new List<GameObject>();
+        foreach (Transform icon in transform) old.Add(icon.gameObject);
+        foreach (GameObject icon in old) DestroyImmediate(icon);
+        InternalSettings settings = MasterSettings.instance.internalSettings;
+        List<Effect> effects = bum.battleUnit.effects;
+        int shown = Mathf.Min(effects.Count, settings.numberOfVisibleEffects);
+        for (int i = 0; i < shown; i++)
+        {
+            EffectMeta meta = MasterSettings.instance.gameSettings.effectsMeta.effectMap[effects[i].effectType];
+            GameObject icon = new GameObject(effects[i].effectType.ToString());
+            icon.transform.SetParent(transform, false);
+            // Spread evenly over visibleEffectsArc degrees, centred above the unit.
+            float angle = shown > 1 ? (i / (shown - 1f) - 0.5f) * settings.visibleEffectsArc : 0f;
+            icon.transform.localPosition = Quaternion.Euler(0f, 0f, angle) * Vector3.up * settings.visibleEffectsDistanceFromCenter;
+            icon.transform.localScale = Vector3.one * settings.visibleEffectScale;
+            icon.AddComponent<SpriteRenderer>().sprite = meta.EffectIcon();
+        }
+    }
+
+    // The icons live under "Effects", not under the unit, so they follow it here.
+    public void LateUpdate()
+    {
+        transform.position = bum.transform.position;
     }
 }

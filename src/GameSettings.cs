@@ -32,6 +32,8 @@ public class GameSettings : TyrantSerializable
     public JobsMeta jobsMeta;
     public AbilitiesMeta abilitiesMeta;
     public EffectsMeta effectsMeta;
+    /// <summary>Read by the passives' tooltips.</summary>
+    public PassivesMeta passivesMeta;
 
     /// <summary>
     /// A new object holding the default game settings; this one is left as it was.
@@ -75,6 +77,7 @@ public class GameSettings : TyrantSerializable
         jobsMeta.RefreshMaps();
         abilitiesMeta.RefreshMap();
         effectsMeta.RefreshMap();
+        passivesMeta.RefreshMap();
     }
 
     /// <summary>

@@ -1,22 +1,47 @@
+using System.Collections.Generic;
+using UnityEngine;
+
 /// <summary>
 /// Raises a ghost over each unit whose death has been shown, once per death.
 /// </summary>
 public class GhostPresenter
 {
+    // Each shown death and its ghost, null until Refresh raises it.
+    private readonly Dictionary<int, GameObject> ghosts = new Dictionary<int, GameObject>();
+
     /// <summary>Records that unitId's death has been shown, so it gets its ghost.</summary>
     public void DeathShown(int unitId)
     {
-        throw new System.NotImplementedException(); // issue 12: Battle: hits, heals, notices and deaths show
+        if (!ghosts.ContainsKey(unitId)) ghosts.Add(unitId, null);
     }
 
     /// <summary>Forgets every shown death, so the next restore raises them again.</summary>
     public void ForgetDeaths()
     {
-        throw new System.NotImplementedException(); // issue 12: Battle: hits, heals, notices and deaths show
+        foreach (GameObject ghost in ghosts.Values)
+        {
+            if (ghost != null) Object.DestroyImmediate(ghost);
+        }
+        ghosts.Clear();
     }
 
+    // A ghost with the body's model stands on the body's tile, tethered to it by its aura.
     public void Refresh(BattleManager bm)
     {
-        throw new System.NotImplementedException(); // issue 12: Battle: hits, heals, notices and deaths show
+        foreach (int unitId in new List<int>(ghosts.Keys))
+        {
+            if (ghosts[unitId] != null || !bm.battleUnits.TryGetValue(unitId, out GameObject body) || body == null) continue;
+            BattleUnitSerializable unit = body.GetComponent<BattleUnitManager>().battleUnit;
+            GameObject ghost = Object.Instantiate(bm.ghostPrefab, bm.battleUnitContainer.transform);
+            ghost.name = "ghost " + unitId;
+            Object.Instantiate(body.transform.Find("Model").gameObject, ghost.transform).name = "Model";
+            GhostManager manager = ghost.GetComponent<GhostManager>();
+            manager.look = GhostManager.Look.Dead;
+            manager.battleEntity = unit;
+            manager.gridPosition = unit.BodyTile();
+            manager.hexDirection = unit.hexDirection;
+            GhostAura.Add(ghost, manager.color).body = body.transform;
+            ghosts[unitId] = ghost;
+        }
     }
 }

@@ -11,6 +11,10 @@ public class UnitAnimationManager : MonoBehaviour
     public DirectionUtility.sideHexagonDirections hexDirection;
     public EntityDisplay entityDisplay;
     public AnimationType currentAnimation;
+    /// <summary>The animator state playing, how far through its clip (0 to 1), and how many clips a second it plays.</summary>
+    public string animationState;
+    public float animationTime;
+    public float animationSpeed;
 
     // BattleManager calls Start itself right after filling in a new unit, and the engine calls
     // it again before the first Update, so it must be safe to run twice.
@@ -19,22 +23,34 @@ public class UnitAnimationManager : MonoBehaviour
         entityDisplay = GetComponent<EntityDisplay>();
     }
 
-    // Every unit, object and ghost runs this each frame, so it must not throw while the
-    // animation playback it will hold is still missing.
+    // Plays the clip on (a clip lasts a second at speed 1) and keeps the display facing the
+    // entity's side of its hex.
     public virtual void Update()
     {
-        // issue 11: Battle: the example battle plays from its start to its end (animation playback)
+        animationTime = Mathf.Min(1f, animationTime + Time.deltaTime * animationSpeed);
+        if (entityDisplay != null)
+        {
+            entityDisplay.hexDirection = hexDirection;
+            entityDisplay.faceHexDirection();
+        }
     }
 
     /// <summary>Plays the animator state named stateName at the given speed.</summary>
     public void StartAnimation(string stateName, int layer, int normalizedTime, float speed)
     {
-        throw new System.NotImplementedException(); // issue 11: Battle: the example battle plays from its start to its end
+        // One layer: the stand-in's units have no layered animator.
+        animationState = stateName;
+        animationTime = normalizedTime;
+        animationSpeed = speed;
     }
 
     /// <summary>Tints the entity's model.</summary>
     public void ChangeColor(Color color)
     {
-        throw new System.NotImplementedException(); // issue 12: Battle: hits, heals, notices and deaths show
+        // renderer.materials gives this renderer's own copies, so other entities keep their look.
+        foreach (Renderer renderer in GetComponentsInChildren<Renderer>(true))
+        {
+            foreach (Material material in renderer.materials) material.color = color;
+        }
     }
 }

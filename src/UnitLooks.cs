@@ -6,13 +6,16 @@ public static class UnitLooks
     /// <summary>Loads a shader from Resources/Shaders, with a fallback when it is missing.</summary>
     public static Shader LoadShader(string name)
     {
-        throw new System.NotImplementedException(); // issue 12: Battle: hits, heals, notices and deaths show
+        Shader shader = Resources.Load<Shader>("Shaders/" + name);
+        return shader != null ? shader : Shader.Find("Standard");
     }
 
     /// <summary>The look of a dead unit's ghost; phase puts ghosts out of step with each other.</summary>
     public static void Ghost(UnitAnimationManager unit, Color color, float phase)
     {
-        throw new System.NotImplementedException(); // issue 12: Battle: hits, heals, notices and deaths show
+        unit.ChangeColor(color);
+        // issue 12: Battle: hits, heals, notices and deaths show (the ghost shader through
+        // ModelShell copies of the model's renderers, out of step by phase)
     }
 
     /// <summary>The look of a planned (premove) unit, at strength.</summary>

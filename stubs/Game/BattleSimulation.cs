@@ -177,6 +177,12 @@ public class BattleSimulation
         log?.eventLog?.Log("turn " + battleData.turnCounter + ": unit " + turn.unitId + " acts");
         gameStates[battleData.turnCounter] = Copy(battleData);
         BattleUnitSerializable unit = battleData.battleUnits[turn.unitId];
+        // The turn plays the action planned for it, which is then used up.
+        if (unit.premove != null)
+        {
+            unit.premove = null;
+            PremoveChanged?.Invoke(turn.unitId);
+        }
         timeDamageTaken = turn.timeDamage;
         if (timeDamageTaken > 0)
         {

@@ -28,12 +28,24 @@ public static class BattleScene
         grid.CreateDefaultHexagonGrid();
         grid.Refresh();
 
+        // The tile under the pointer: a sprite laid flat, which its GroundDecal lays on the ground.
+        // The TileCursor first, as CursorManager looks for it in Awake.
+        GameObject cursor = Scenes.Make("CursorManager/TileCursor", typeof(TileCursor));
+        cursor.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+        cursor.GetComponent<SpriteRenderer>().sprite = new Sprite();
+        cursor.transform.parent.gameObject.AddComponent<CursorManager>();
+
         foreach (string container in new[] { "Units", "Effects", "MapObjects", "LingeringParticles", "TileVisuals/CastTiles" })
         {
             Scenes.Make(container);
         }
         Scenes.Make(Canvas + "Scoreboard", typeof(ScoreboardManager));
+        Scenes.Make(Canvas + "Scoreboard/DamageBreakdownPopup", typeof(OverridableUIThing));
+        Scenes.Make(Canvas + "Scoreboard/DamageBreakdownPopup/damage entries");
         Scenes.Make(Canvas + "Tooltip Panel/Tooltip", typeof(PanelUIThing), typeof(Tooltip));
+        Scenes.Make(Canvas + "Tooltip Panel/Tooltip/Name", typeof(Text));
+        Scenes.Make(Canvas + "Tooltip Panel/Tooltip/Description", typeof(Text));
+        Scenes.Make(Canvas + "Tooltip Panel/Tooltip/Icon", typeof(Image));
         Scenes.Make(Canvas + "CombatNumbers/Ability");
         Scenes.Make(Canvas + "CombatNumbers/TimeDamage");
         Scenes.Make(Canvas + "TurnListPanel");

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 /// <summary>The icons of the effects on one unit (an object per unit under "Effects").</summary>
 public class EffectsManager : MonoBehaviour
@@ -25,6 +26,7 @@ public class EffectsManager : MonoBehaviour
             icon.transform.localPosition = Quaternion.Euler(0f, 0f, angle) * Vector3.up * settings.visibleEffectsDistanceFromCenter;
             icon.transform.localScale = Vector3.one * settings.visibleEffectScale;
             icon.AddComponent<SpriteRenderer>().sprite = meta.EffectIcon();
+            icon.AddComponent<Icon>().effectType = effects[i].effectType;
         }
     }
 
@@ -32,5 +34,21 @@ public class EffectsManager : MonoBehaviour
     public void LateUpdate()
     {
         transform.position = bum.transform.position;
+    }
+
+    /// <summary>One effect's icon: hovering it shows that effect's tooltip.</summary>
+    public class Icon : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
+    {
+        public EffectUtility.EffectEnum effectType;
+
+        public void OnPointerEnter(PointerEventData eventData)
+        {
+            BattleManager._instance.ShowTooltipPanel(effectType, "");
+        }
+
+        public void OnPointerExit(PointerEventData eventData)
+        {
+            BattleManager._instance.HideTooltipPanel();
+        }
     }
 }

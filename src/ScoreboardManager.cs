@@ -2,32 +2,58 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>The battle's scoreboard: each player's damage dealt and taken.</summary>
+/// <summary>The battle's scoreboard: each player's damage dealt, dealt to allies, and taken.</summary>
 public class ScoreboardManager : MonoBehaviour
 {
-    // A row per player, named by player id: the player's name, damage dealt and damage taken.
+    // The damage cells of a row, in HoverScoreDamage.showDamageType order.
+    static readonly string[] cells = { "dealt", "friendly fire", "taken" };
+
+    // A row per player, named by player id: the player's name, then the damage cells, each of
+    // which shows its breakdown on hover.
     public void RefreshScoreboard()
     {
         BattleManager bm = BattleManager._instance;
+        BattleSerializable battle = bm.battleData;
         foreach (KeyValuePair<int, ScoreEntry> score in bm.sim.scores)
         {
-            Transform row = transform.Find(score.Key.ToString());
-            if (row == null)
+            Transform row = transform.Find(score.Key.ToString()) ?? Row(score.Key.ToString());
+            row.Find("name").GetComponent<Text>().text = bm.battlePlayers[score.Key].playerName;
+            float[] totals = new float[cells.Length];
+            // The breakdown's team rule: enemies dealt, other allies friendly fire, oneself neither.
+            foreach (KeyValuePair<DamageBreakdownKey, DamageBreakdownValue> hit in score.Value.damageHistory)
             {
-                row = new GameObject(score.Key.ToString()).transform;
-                row.SetParent(transform, false);
-                row.gameObject.AddComponent<Text>();
+                BattleUnitSerializable attacker = battle.battleUnits[hit.Key.attackerId];
+                BattleUnitSerializable defender = battle.battleUnits[hit.Key.defenderId];
+                if (battle.GetTeamFromUnit(attacker) != battle.GetTeamFromUnit(defender)) totals[0] += hit.Value.damage;
+                else if (attacker.entityId != defender.entityId) totals[1] += hit.Value.damage;
             }
-            row.GetComponent<Text>().text = bm.battlePlayers[score.Key].playerName + ": " + Sum(score.Value.damageHistory) + " dealt, " + Sum(score.Value.damageTakenHistory) + " taken";
+            foreach (DamageBreakdownValue taken in score.Value.damageTakenHistory.Values) totals[2] += taken.damage;
+            for (int i = 0; i < cells.Length; i++)
+            {
+                Transform cell = row.Find(cells[i]);
+                cell.GetComponent<Text>().text = totals[i].ToString("F1");
+                cell.GetComponent<HoverScoreDamage>().scoreEntryPair = score;
+            }
         }
-        // issue 14: Battle: scoreboard damage breakdown and tooltips (dealt, friendly-fire and
-        // taken cells, each with its HoverScoreDamage breakdown)
     }
 
-    static float Sum(Dictionary<DamageBreakdownKey, DamageBreakdownValue> history)
+    Transform Row(string playerId)
     {
-        float sum = 0f;
-        foreach (DamageBreakdownValue value in history.Values) sum += value.damage;
-        return sum;
+        Transform row = new GameObject(playerId).transform;
+        row.SetParent(transform, false);
+        Cell(row, "name");
+        for (int i = 0; i < cells.Length; i++)
+        {
+            Cell(row, cells[i]).AddComponent<HoverScoreDamage>().hoverType = (HoverScoreDamage.showDamageType)i;
+        }
+        return row;
+    }
+
+    static GameObject Cell(Transform row, string name)
+    {
+        GameObject cell = new GameObject(name);
+        cell.transform.SetParent(row, false);
+        cell.AddComponent<Text>();
+        return cell;
     }
 }

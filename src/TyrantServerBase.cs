@@ -345,7 +345,8 @@ public abstract class TyrantServer<I, O> : MonoBehaviour
 				break;
 			}
 
-			if (!IsConnected(tyrantServerClient.tcp))
+			// IsConnected's blocking peek would wait forever if a pending read took the bytes it saw
+			if (!tyrantServerClient.streamBeingReadFrom && !IsConnected(tyrantServerClient.tcp))
 			{
 				disconnectList.Add(tyrantServerClient);
 				continue;

@@ -1,0 +1,283 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+using static NetworkingConstants;
+
+/// <summary>
+/// The matchmaking server scene, run by the stand-in's loop on a free loopback port, talked to
+/// as a client would (4-byte length, then the message bytes). Games are created through the
+/// lobby server stand-in, which the server starts.
+/// </summary>
+public class MatchMakingServerTests : IDisposable
+{
+    private readonly int port;
+    private readonly List<TcpClient> sockets = new List<TcpClient>();
+
+    public MatchMakingServerTests()
+    {
+        string root = TestWorld.Fresh();
+        port = FreePorts();
+        // One game at a time, so the second one finds no free port.
+        string path = Path.Combine(root, "Settings", "ServerSettings.xml");
+        string xml = Regex.Replace(File.ReadAllText(path), "<port>\\d+</port>", "<port>" + port + "</port>");
+        File.WriteAllText(path, Regex.Replace(xml, "<gameLimit>\\d+</gameLimit>", "<gameLimit>1</gameLimit>"));
+        TestWorld.Load("MatchMakingServer");
+    }
+
+    public void Dispose()
+    {
+        foreach (TcpClient socket in sockets)
+        {
+            socket.Close();
+        }
+        foreach (Process lobby in LobbyServers())
+        {
+            lobby.Kill();
+            lobby.WaitForExit(5000);
+        }
+    }
+
+    [Fact]
+    public void CreatedGameIsListedForOthers()
+    {
+        TcpClient alice = Connect("alice");
+        LobbyMessage info = Create(alice, Settings("g1", "pw"));
+
+        Assert.Equal(NETWORK_FUNCTIONS.SEND_CONNECTION_INFO, info.networkingFunction);
+        Assert.Equal((port + 1).ToString(), info.name);
+        Assert.True(int.TryParse(info.secret, out _));
+        Assert.Equal("g1", ((GameSettings)info.contents).gameName);
+        // The lobby server holds the players' connections on its port.
+        sockets.Add(new TcpClient("127.0.0.1", port + 1));
+
+        TcpClient bob = Connect("bob");
+        Send(bob, Message(NETWORK_FUNCTIONS.SEND_LOBBY_GAMES));
+        LobbyGame game = Assert.Single(((LobbyGamesContainer)Reply(bob).contents).lobbyGameList);
+        Assert.Equal(port + 1, game.port);
+        Assert.Equal("alice", game.hostName);
+        Assert.Equal("true", game.gs.gamePassword);
+        Assert.Null(game.gridData);
+    }
+
+    [Fact]
+    public void CreateErrorsAnswerWithTheirMessage()
+    {
+        TcpClient alice = Connect("alice");
+        Assert.Equal(NETWORK_FUNCTIONS.SEND_CONNECTION_INFO, Create(alice, Settings("g1")).networkingFunction);
+        GameSettings tooBig = Settings("g2");
+        tooBig.mapSize = SettingsConstants.MAX_MAP_SIZE + 1;
+
+        Assert.Equal("Game name already exists.", Create(alice, Settings("g1")).message);
+        Assert.Equal("Problem creating game. Server validation problem.", Create(alice, tooBig).message);
+        Assert.Equal("Problem creating game. Server validation problem.", Create(alice, Settings("")).message);
+        LobbyMessage noPort = Create(alice, Settings("g2"));
+        Assert.Equal(NETWORK_FUNCTIONS.ERROR, noPort.networkingFunction);
+        Assert.Equal("Problem creating game. No game server available, try again later.", noPort.message);
+    }
+
+    [Fact]
+    public void JoinNeedsAnOpenGameAndItsPassword()
+    {
+        Create(Connect("alice"), Settings("g1", "pw"));
+        TcpClient bob = Connect("bob");
+
+        Send(bob, Message(NETWORK_FUNCTIONS.JOIN_GAME, message: "nope", secret: "pw"));
+        Assert.Equal("Game does not exist anymore.", Reply(bob).message);
+        Send(bob, Message(NETWORK_FUNCTIONS.JOIN_GAME, message: "g1", secret: "wrong"));
+        Assert.Equal("Wrong password.", Reply(bob).message);
+        Send(bob, Message(NETWORK_FUNCTIONS.JOIN_GAME, message: "g1", secret: "pw"));
+        LobbyMessage info = Reply(bob);
+        Assert.Equal(NETWORK_FUNCTIONS.SEND_CONNECTION_INFO, info.networkingFunction);
+        Assert.Equal((port + 1).ToString(), info.name);
+    }
+
+    [Fact]
+    public void OnlyTheLobbyServersSecretChangesItsGame()
+    {
+        Create(Connect("alice"), Settings("g1"));
+        string secret = Arg(Assert.Single(LobbyServers()), "--secret");
+        TcpClient lobby = Connect("lobby");
+        GameSettings bigger = Settings("g1");
+        bigger.players = 4;
+
+        foreach (string tried in new[] { "wrong", secret })
+        {
+            string name = (port + 1).ToString();
+            Send(lobby, Message(NETWORK_FUNCTIONS.SEND_PLAYER_COUNT, name, "3", tried));
+            Send(lobby, Message(NETWORK_FUNCTIONS.UPDATE_GAME_SETTINGS, name, null, tried, bigger, new HexCellDataList()));
+            Send(lobby, Message(NETWORK_FUNCTIONS.SEND_LOBBY_GAMES));
+            LobbyGame game = Assert.Single(((LobbyGamesContainer)Reply(lobby).contents).lobbyGameList);
+            Assert.Equal(tried == secret ? 3 : 0, game.numPlayers);
+            Assert.Equal(tried == secret ? 4 : 2, game.gs.players);
+
+            Send(lobby, Message(NETWORK_FUNCTIONS.START_GAME, name, null, tried));
+            Send(lobby, Message(NETWORK_FUNCTIONS.SEND_LOBBY_GAMES));
+            Assert.Equal(tried == secret ? 0 : 1, ((LobbyGamesContainer)Reply(lobby).contents).lobbyGameList.Count);
+        }
+    }
+
+    [Fact]
+    public void GoneLobbyServerFreesItsPortAndGame()
+    {
+        TcpClient alice = Connect("alice");
+        Create(alice, Settings("g1"));
+        Process lobby = Assert.Single(LobbyServers());
+        lobby.Kill();
+        lobby.WaitForExit(5000);
+        // Its connection closed with it; the server notices in its next fixed step.
+        TestWorld.Frames(3);
+
+        Send(alice, Message(NETWORK_FUNCTIONS.SEND_LOBBY_GAMES));
+        Assert.Empty(((LobbyGamesContainer)Reply(alice).contents).lobbyGameList);
+        Assert.Equal((port + 1).ToString(), Create(alice, Settings("g2")).name);
+    }
+
+    [Fact]
+    public void UnreadableFrameDropsOnlyThatClient()
+    {
+        TcpClient tooLong = Connect("tooLong");
+        tooLong.GetStream().Write(BitConverter.GetBytes(TyrantServer<LobbyMessage, LobbyMessage>.MaxMessageBytes + 1));
+        TcpClient notXml = Connect("notXml");
+        notXml.GetStream().Write(BitConverter.GetBytes(5));
+        notXml.GetStream().Write(Encoding.UTF8.GetBytes("hello"));
+
+        foreach (TcpClient dropped in new[] { tooLong, notXml })
+        {
+            FramesUntil(() => dropped.Client.Poll(0, SelectMode.SelectRead) && dropped.Available == 0);
+        }
+        TcpClient bob = Connect("bob");
+        Send(bob, Message(NETWORK_FUNCTIONS.SEND_LOBBY_GAMES));
+        Assert.Equal(NETWORK_FUNCTIONS.SEND_LOBBY_GAMES, Reply(bob).networkingFunction);
+    }
+
+    private TcpClient Connect(string name)
+    {
+        TcpClient client = new TcpClient("127.0.0.1", port);
+        client.ReceiveTimeout = 10000;
+        sockets.Add(client);
+        Send(client, Message(NETWORK_FUNCTIONS.SEND_NAME_CODE, message: name));
+        return client;
+    }
+
+    /// <summary>Asks for a new game and waits out the lobby server's handshake.</summary>
+    private static LobbyMessage Create(TcpClient client, GameSettings settings)
+    {
+        Send(client, Message(NETWORK_FUNCTIONS.SEND_GAME_CODE, contents: settings, contents2: new HexCellDataList()));
+        return Reply(client);
+    }
+
+    private static GameSettings Settings(string name, string password = null)
+    {
+        GameSettings settings = new GameSettings();
+        settings.gameName = name;
+        settings.gamePassword = password;
+        settings.players = 2;
+        settings.mapSize = 5;
+        settings.gameSpeed = 5;
+        settings.jobsMeta = new JobsMeta();
+        settings.abilitiesMeta = new AbilitiesMeta();
+        settings.effectsMeta = new EffectsMeta();
+        settings.passivesMeta = new PassivesMeta();
+        return settings;
+    }
+
+    private static LobbyMessage Message(NETWORK_FUNCTIONS function, string name = null, string message = null,
+        string secret = null, TyrantSerializable contents = null, TyrantSerializable contents2 = null)
+    {
+        LobbyMessage lobbyMessage = new LobbyMessage();
+        lobbyMessage.networkingFunction = function;
+        lobbyMessage.name = name;
+        lobbyMessage.message = message;
+        lobbyMessage.secret = secret;
+        lobbyMessage.contents = contents;
+        lobbyMessage.contents2 = contents2;
+        return lobbyMessage;
+    }
+
+    private static void Send(TcpClient client, LobbyMessage message)
+    {
+        byte[] data = message.ToByteArray();
+        client.GetStream().Write(BitConverter.GetBytes(data.Length));
+        client.GetStream().Write(data);
+    }
+
+    private static LobbyMessage Reply(TcpClient client)
+    {
+        FramesUntil(() => client.Available >= 4);
+        byte[] length = new byte[4];
+        client.GetStream().ReadExactly(length);
+        byte[] data = new byte[BitConverter.ToInt32(length)];
+        client.GetStream().ReadExactly(data);
+        return (LobbyMessage)new LobbyMessage().LoadFromByteArray(data);
+    }
+
+    /// <summary>Runs frames until the condition holds, for at most 20 s (a lobby server may be starting).</summary>
+    private static void FramesUntil(Func<bool> condition)
+    {
+        Stopwatch clock = Stopwatch.StartNew();
+        while (!condition())
+        {
+            Assert.True(clock.Elapsed.TotalSeconds < 20, "no answer from the server");
+            EngineLoop.Frame();
+            Thread.Sleep(1);
+        }
+    }
+
+    /// <summary>A loopback port whose next one is free too, for the one lobby server.</summary>
+    private static int FreePorts()
+    {
+        for (int tries = 0; ; tries++)
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int found = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            TcpListener next = new TcpListener(IPAddress.Loopback, found + 1);
+            try
+            {
+                next.Start();
+                next.Stop();
+                return found;
+            }
+            catch (SocketException) when (tries < 10)
+            {
+            }
+        }
+    }
+
+    /// <summary>The lobby servers this test process started (their parent is this process).</summary>
+    private static List<Process> LobbyServers()
+    {
+        List<Process> started = new List<Process>();
+        foreach (Process process in Process.GetProcessesByName("LobbyServer"))
+        {
+            try
+            {
+                // /proc/<pid>/stat: pid (comm) state ppid ...
+                if (File.ReadAllText("/proc/" + process.Id + "/stat").Split(' ')[3] == Environment.ProcessId.ToString())
+                {
+                    started.Add(process);
+                }
+            }
+            catch (IOException)
+            {
+                // gone meanwhile
+            }
+        }
+        return started;
+    }
+
+    private static string Arg(Process process, string name)
+    {
+        string[] args = File.ReadAllText("/proc/" + process.Id + "/cmdline").Split('\0');
+        return args[Array.IndexOf(args, name) + 1];
+    }
+}

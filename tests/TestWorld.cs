@@ -58,6 +58,10 @@ public static class TestWorld
         }
         foreach (string dir in Directory.GetDirectories(from))
         {
+            if (Path.GetFileName(dir) == "Maps" || Path.GetFileName(dir) == "game_logs")
+            {
+                continue; // written by earlier runs, not shipped
+            }
             Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
         }
     }

@@ -401,8 +401,9 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
         bool fogHidden = PlayerController._instance != null && ms.gameSettings.fogOfWar && relevance != CombatNumber.Relevance.MINE && !PlayerController._instance.visibleTiles.Contains(new HexCoordinates(bus.gridX, bus.gridZ));
         if (!seeking && !sim.fastForwarding && !fogHidden) {
             BattleSounds.Hit(da, relevance, ms.gameSettings);
-            // Only a positive, non-healing hit flashes the unit.
-            if (!da.IsHealing() && da.damage > 0) HitFlash.Strike(unitObj.GetComponent<BattleUnitManager>());
+            // A parried hit flourishes instead; only a positive, non-healing hit flashes the unit.
+            if (da.parried) ParryFlourish.Play(unitObj.GetComponent<BattleUnitManager>());
+            else if (!da.IsHealing() && da.damage > 0) HitFlash.Strike(unitObj.GetComponent<BattleUnitManager>());
         }
     }
 

@@ -25,7 +25,8 @@ public class GhostPresenter
         ghosts.Clear();
     }
 
-    // A ghost with the body's model stands on the body's tile, tethered to it by its aura.
+    // A ghost with the body's model stands on the body's tile, tethered to it by its aura, and
+    // the body greys.
     public void Refresh(BattleManager bm)
     {
         foreach (int unitId in new List<int>(ghosts.Keys))
@@ -40,7 +41,11 @@ public class GhostPresenter
             manager.battleEntity = unit;
             manager.gridPosition = unit.BodyTile();
             manager.hexDirection = unit.hexDirection;
+            // The look is applied now: until then the copy shares the body's materials, which
+            // the body's greying changes.
+            manager.Start();
             GhostAura.Add(ghost, manager.color).body = body.transform;
+            if (body.GetComponent<CorpseLook>() == null) body.AddComponent<CorpseLook>();
             ghosts[unitId] = ghost;
         }
     }

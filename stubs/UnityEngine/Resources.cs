@@ -99,7 +99,12 @@ namespace UnityEngine
                 {
                     foreach (string typeName in parts[1].Split(' ', StringSplitOptions.RemoveEmptyEntries))
                     {
-                        gameObject.AddComponent(ComponentType(typeName, file));
+                        Component component = gameObject.AddComponent(ComponentType(typeName, file));
+                        // A model's renderers carry the default material an imported model comes with.
+                        if (component is MeshRenderer || component is SkinnedMeshRenderer)
+                        {
+                            ((Renderer)component).sharedMaterial = new Material(Shader.Find("Standard"));
+                        }
                     }
                 }
                 gameObject.active = !inactive;

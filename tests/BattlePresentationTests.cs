@@ -1,0 +1,172 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Hits, heals, notices and deaths as the battle shows them (issue 12).</summary>
+public class BattlePresentationTests
+{
+    static BattleManager Load()
+    {
+        TestWorld.Fresh();
+        TestWorld.Load("ExampleBattle");
+        return BattleManager._instance;
+    }
+
+    // A total as the numbers show it, with the user's decimals.
+    static string Shown(float value)
+    {
+        return value.ToString("n" + MasterSettings.instance.userSettings.combatNumberRoundingPlace);
+    }
+
+    static CombatNumber Number(GameObject container, string name)
+    {
+        Transform number = container.transform.Find(name);
+        return number != null ? number.GetComponentInChildren<CombatNumber>() : null;
+    }
+
+    [Fact]
+    public void TheExampleBattleShowsItsHitsHealParryAndDeaths()
+    {
+        // The engine logs a script's exception and goes on, so the errors are watched here.
+        var errors = new StringWriter();
+        TextWriter console = Console.Error;
+        Console.SetError(errors);
+        try
+        {
+            PlaysTheExampleBattle();
+        }
+        finally
+        {
+            Console.SetError(console);
+        }
+        Assert.Equal("", errors.ToString());
+    }
+
+    static void PlaysTheExampleBattle()
+    {
+        BattleManager bm = Load();
+        GameObject knight = bm.battleUnits[1], thief = bm.battleUnits[3];
+        // What stands over the units as each turn ends (turn 2: the thief's two stabs, 3: the heal).
+        var standing = new Dictionary<int, List<(string name, string text, Color color, GameObject over)>>();
+        bm.sim.TurnEnded += next =>
+        {
+            var numbers = new List<(string, string, Color, GameObject)>();
+            foreach (CombatNumber cn in bm.abilityCombatNumberContainer.GetComponentsInChildren<CombatNumber>())
+                numbers.Add((cn.transform.parent.name, cn.damageText.text, cn.damageText.color, cn.battleUnit));
+            standing[bm.battleData.turnCounter] = numbers;
+        };
+        bool won = false, flourished = false;
+        bm.sim.BattleWon += () => won = true;
+        for (int frame = 0; !won; frame++)
+        {
+            Assert.True(frame < 1000, "the battle did not end");
+            EngineLoop.Frame();
+            // The parried hit flourishes and does not flash, nor does the hit landing with it.
+            flourished |= thief.GetComponent<ParryFlourish>() != null;
+            Assert.Null(thief.GetComponent<HitFlash>());
+        }
+        Assert.True(flourished);
+        Assert.Equal(new[] { ("1 2 leader", Shown(12), Color.white, knight), ("1 2 text Bleeding", "Bleeding", new Color(1, 0.6f, 0.2f), knight) }, standing[2]);
+        Assert.Equal(new[] { ("1 3 healing", Shown(6), Color.green, knight) }, standing[3]);
+
+        // The knight's bleeding announces itself over it; the acting unit's name oscillates.
+        Transform panels = bm.aboveUnitPanelsContainer.transform;
+        Assert.Equal("Bleed", panels.Find("1/OverheadText").GetComponent<UnityEngine.UI.Text>().text);
+        foreach (Transform panel in panels)
+            Assert.Equal(panel.name == bm.battleData.unitTurnOrder[0].ToString(), panel.Find("PlayerName").GetComponent<TextColorOscillator>().oscillate);
+
+        // The corpse has greyed and its ghost stands on its tile, tethered to it.
+        TestWorld.Frames(90);
+        Assert.False(bm.aboveUnitPanelsContainer.transform.Find("3").gameObject.activeSelf);
+        Assert.False(thief.transform.Find("TeamIndicator").gameObject.activeSelf);
+        Renderer[] body = thief.transform.Find("Model").GetComponentsInChildren<Renderer>(true);
+        Assert.NotEmpty(body);
+        foreach (Renderer renderer in body)
+        {
+            Assert.NotEmpty(renderer.sharedMaterials);
+            foreach (Material material in renderer.sharedMaterials)
+            {
+                Assert.Equal("Corpse", material.shader.name);
+                Assert.Equal(1f, material.GetFloat("_Desaturate"));
+            }
+        }
+        GhostManager ghost = bm.battleUnitContainer.transform.Find("ghost 3").GetComponent<GhostManager>();
+        Assert.Equal(GhostManager.Look.Dead, ghost.look);
+        Assert.Equal(HexCoordinates.ToWorldPosition(new HexCoordinates(1, 0)), ghost.transform.position);
+        Assert.Same(thief.transform, ghost.GetComponent<GhostAura>().body);
+        ModelShell shell = ghost.GetComponentInChildren<ModelShell>();
+        Assert.Equal("Ghost", shell.owned[0].shader.name);
+        Assert.NotNull(bm.battleUnitContainer.transform.Find("ghost 4"));
+    }
+
+    [Fact]
+    public void NumbersSumPerDefenderTurnAndKindAndShowHowRelevantTheyAre()
+    {
+        BattleManager bm = Load();
+        GameObject numbers = bm.abilityCombatNumberContainer;
+        BattleUnitSerializable thief = bm.battleData.battleUnits[3], archer = bm.battleData.battleUnits[4];
+        string turn = " " + bm.battleData.turnCounter + " ";
+
+        // The rival's own hit is the others'; the local player's knight joining in makes it mine.
+        bm.InstantiateCombatNumber(5, thief, 4, numbers, Color.white, 5000, -20, true);
+        Assert.Equal(CombatNumber.Relevance.OTHERS, Number(numbers, "3" + turn + "leader").relevance);
+        bm.InstantiateCombatNumber(7, thief, 1, numbers, Color.white, 5000, -20, true);
+        bm.InstantiateCombatNumber(4, thief, 4, numbers, Color.green, 5000, 20, true, "healing");
+        CombatNumber hits = Number(numbers, "3" + turn + "leader");
+        Assert.Equal((Shown(12), CombatNumber.Relevance.MINE), (hits.damageText.text, hits.relevance));
+        Assert.Equal(Shown(4), Number(numbers, "3" + turn + "healing").damageText.text);
+
+        // Others' numbers are smaller and dimmed.
+        bm.InstantiateCombatNumber(2, archer, 3, numbers, Color.white, 5000, -20, true);
+        CombatNumber others = Number(numbers, "4" + turn + "leader");
+        Assert.Equal(CombatNumber.OTHERS_ALPHA, others.GetComponent<CanvasRenderer>().GetAlpha());
+
+        // A notice is shown once per unit, turn and text.
+        bm.InstantiateCombatText("Bleeding", thief, numbers, Color.red, 5000, 50, true);
+        bm.InstantiateCombatText("Bleeding", thief, numbers, Color.red, 5000, 50, true);
+        Assert.Single(Array.FindAll(numbers.GetComponentsInChildren<CombatNumber>(), cn => cn.transform.parent.name == "3" + turn + "text Bleeding"));
+
+        TestWorld.Frames(60);
+        Assert.Equal(hits.maxScale * CombatNumber.MINE_SIZE, hits.transform.localScale);
+        Assert.Equal(others.maxScale * CombatNumber.OTHERS_SIZE, others.transform.localScale);
+
+        // With onlyMyUnitsSounds, the others' hits are not heard.
+        AudioSource sound = GameObject.Find("SoundPlayer").GetComponent<AudioSource>();
+        int played = sound.playCount;
+        BattleSounds.Hit(new DamageAdjustment { damage = 5 }, CombatNumber.Relevance.OTHERS, bm.ms.gameSettings);
+        Assert.Equal(played, sound.playCount);
+        BattleSounds.Hit(new DamageAdjustment { damage = 5 }, CombatNumber.Relevance.MINE, bm.ms.gameSettings);
+        Assert.Equal(played + 1, sound.playCount);
+
+        // Under fog a hidden number is made, unseen.
+        turn = " " + bm.battleData.turnCounter + " ";
+        MasterSettings.instance.gameSettings.fogOfWar = true;
+        bm.InstantiateCombatNumber(3, archer, -1, bm.timeDamageCombatNumberContainer, Color.red, 5000, 20, false);
+        Assert.Equal(0f, Number(bm.timeDamageCombatNumberContainer, "4" + turn + "leader").GetComponent<CanvasRenderer>().GetAlpha());
+    }
+
+    [Fact]
+    public void HitsLandWithTheStrikersContactButNotBeforeTheirEvent()
+    {
+        Assert.Equal(0.5f, HitTiming.LandsAt(0, 4, 0.5f));
+        Assert.Equal(0.75f, HitTiming.LandsAt(3, 4, 0.5f));
+        Assert.Equal(0.5f, HitTiming.LandsAt(1, 4, null));
+
+        // The striker's first hit arrives when its event has landed, and not before the contact;
+        // one in the last event is left to the end of the turn.
+        MiniEvent Event(int attackerId)
+        {
+            var miniEvent = new MiniEvent();
+            miniEvent.tierTwoAdjustments[5] = new List<TierTwoAdjustment> { new DamageAdjustment { attackerId = attackerId, damage = 5 } };
+            return miniEvent;
+        }
+        var run = new List<MiniEvent> { new MiniEvent(), Event(2), Event(1), Event(1) };
+        Assert.Equal(0.75f, HitTiming.ArrivesAt(run, 1, null, 0.5f, out int landingAt));
+        Assert.Equal(2, landingAt);
+        Assert.Equal(0.9f, HitTiming.ArrivesAt(run, 2, null, 0.9f, out landingAt));
+        Assert.Null(HitTiming.ArrivesAt(run.GetRange(0, 3), 1, null, 0.5f, out landingAt));
+        Assert.Null(HitTiming.ArrivesAt(run, 3, null, 0.5f, out landingAt));
+    }
+}

@@ -32,14 +32,15 @@ public static class BattleScene
         // The TileCursor first, as CursorManager looks for it in Awake.
         GameObject cursor = Scenes.Make("CursorManager/TileCursor", typeof(TileCursor));
         cursor.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
-        cursor.GetComponent<SpriteRenderer>().sprite = new Sprite();
+        cursor.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Sprites/TileCursor");
         cursor.transform.parent.gameObject.AddComponent<CursorManager>();
 
         foreach (string container in new[] { "Units", "Effects", "MapObjects", "LingeringParticles", "TileVisuals/CastTiles" })
         {
             Scenes.Make(container);
         }
-        Scenes.Make(Canvas + "Scoreboard", typeof(ScoreboardManager));
+        // The panels the pointer may rest on keep its clicks from the board.
+        Scenes.Make(Canvas + "Scoreboard", typeof(ScoreboardManager), typeof(BlockPlayerControllerInput));
         Scenes.Make(Canvas + "Scoreboard/DamageBreakdownPopup", typeof(OverridableUIThing));
         Scenes.Make(Canvas + "Scoreboard/DamageBreakdownPopup/damage entries");
         Scenes.Make(Canvas + "Tooltip Panel/Tooltip", typeof(PanelUIThing), typeof(Tooltip));
@@ -48,7 +49,9 @@ public static class BattleScene
         Scenes.Make(Canvas + "Tooltip Panel/Tooltip/Icon", typeof(Image));
         Scenes.Make(Canvas + "CombatNumbers/Ability");
         Scenes.Make(Canvas + "CombatNumbers/TimeDamage");
-        Scenes.Make(Canvas + "TurnListPanel");
+        Scenes.Make(Canvas + "TurnListPanel", typeof(BlockPlayerControllerInput));
+        // The player's unit's health, shown on hover.
+        Scenes.Make(Canvas + "HealthBar/Text", typeof(Text)).transform.parent.gameObject.AddComponent<HealthBar>();
         Scenes.Make(Canvas + "AboveUnitPanels");
         Scenes.Make(Canvas + "Leave", typeof(Button)).GetComponent<Button>().onClick.AddListener(SceneMaster.GoToMasterRoom);
 

@@ -1,3 +1,5 @@
+using UnityEngine;
+
 /// <summary>How an ability object shows its updates.</summary>
 public static class AbilityObjectPresenter
 {
@@ -7,7 +9,9 @@ public static class AbilityObjectPresenter
         // A clip lasts a second at speed 1, so this speed spreads it over the duration.
         view.currentAnimation = abilityObject.lastAnimation;
         view.StartAnimation(abilityObject.lastAnimation.ToString(), 0, 0, 1000f / duration);
-        // issue 13: Battle: fog of war, cast tiles, premove previews and ability objects (what
-        // each ability's object adds to its update)
+        // An object whose ability names a cloud particle (preloaded by BattleManager) puffs it
+        // over its tile with each update the player sees; the puff outlives the object.
+        GameObject cloud = MetaVisuals.Prefab(view.am.Get("cloudParticlePath") as string);
+        if (cloud != null && view.visible) Object.Instantiate(cloud, GameObject.Find("LingeringParticles").transform).transform.position = view.transform.position;
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -14,8 +15,9 @@ public class BattleUnitManager : EntityManager
     public bool visible;
     public bool lastFrameVisible;
 
-    // What ShowPremove drew: the dots to the chosen tile.
+    // What ShowPremove drew: the dots to the chosen tile and the arrow of the move.
     private PathDots targetDots;
+    private PathArrow moveArrow;
 
     /// <summary>The unit this view shows: the same object as battleEntity.</summary>
     public BattleUnitSerializable battleUnit
@@ -70,14 +72,19 @@ public class BattleUnitManager : EntityManager
         BattleUnitSerializable.UnitAction premove = battleUnit.premove;
         if (premove == null) return;
         Color color = TeamsMeta.instance.teamMap[battleTeam.teamType].color;
-        targetDots = AbilityPresenter.Track(PathDots.Create(GameObject.Find("TileVisuals").transform, "premove " + battleUnit.unitId,
-            gridPosition, new HexCoordinates(premove.targetX, premove.targetZ), color));
-        // issue 13: Battle: fog of war, cast tiles, premove previews and ability objects (the
-        // PathArrow along PathArrow.MovePath of the plan's own mini events)
+        Transform tileVisuals = GameObject.Find("TileVisuals").transform;
+        HexCoordinates target = new HexCoordinates(premove.targetX, premove.targetZ);
+        targetDots = AbilityPresenter.Track(PathDots.Create(tileVisuals, "premove " + battleUnit.unitId, gridPosition, target, color));
+        // A plan holds no solved mini events of its own, so its path is the straight way to the
+        // chosen tile; none when the unit stays where it is.
+        List<HexCoordinates> path = PathArrow.MovePath(battleUnit.unitId, gridPosition, target, new List<MiniEvent>());
+        if (path != null) moveArrow = AbilityPresenter.Track(PathArrow.Create(tileVisuals, "premove path " + battleUnit.unitId, path, color, 1f));
     }
 
+    /// <summary>Removes the arrow of the unit's planned move, and the dots to its chosen tile.</summary>
     public void WipePremovePreviews()
     {
+        if (moveArrow != null) DestroyImmediate(moveArrow.gameObject);
         WipeAttackPreviews();
     }
 

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -23,6 +24,7 @@ public class PlayerController : MonoBehaviour, IBattleComponent
 
     private BattleManager bm;
     private bool seated;
+    private FogVeil veil;
 
     public void Awake()
     {
@@ -68,26 +70,70 @@ public class PlayerController : MonoBehaviour, IBattleComponent
         return first;
     }
 
+    /// <summary>
+    /// Works out the tiles the player sees, veils the rest of the board and hides what stands
+    /// there. Without fog of war every tile is seen.
+    /// </summary>
     public void RefreshVisibleTiles()
     {
         visibleTiles.Clear();
+        List<HexCoordinates> board = new List<HexCoordinates>();
+        foreach (HexCellData cell in bm.grid.map.cells) board.Add(new HexCoordinates(cell.coordinates.X, cell.coordinates.Z));
         if (!MasterSettings.instance.gameSettings.fogOfWar)
         {
-            foreach (HexCellData cell in bm.grid.map.cells) visibleTiles.Add(new HexCoordinates(cell.coordinates.X, cell.coordinates.Z));
-            return;
+            visibleTiles.UnionWith(board);
+            Veil().Hide();
         }
-        // issue 13: Battle: fog of war, cast tiles, premove previews and ability objects (vision
-        // around the player's units and the FogVeil); until then each living unit sees its own tile
-        foreach (BattleUnitSerializable unit in bm.battlePlayers[playerId].units)
+        // A refresh before the player is seated sees nothing: the seat refreshes again.
+        else if (seated)
         {
-            if (unit.health > 0) visibleTiles.Add(new HexCoordinates(unit.gridX, unit.gridZ));
+            foreach (BattleUnitSerializable unit in bm.battlePlayers[playerId].units)
+            {
+                if (unit.health > 0) AddVision(unit, board);
+            }
+            Veil().Show(bm.grid.terrain, board, visibleTiles);
         }
+        foreach (GameObject view in bm.battleUnits.Values)
+        {
+            BattleUnitManager unit = view.GetComponent<BattleUnitManager>();
+            bool seen = visibleTiles.Contains(new HexCoordinates(unit.battleUnit.gridX, unit.battleUnit.gridZ));
+            if (seen && !unit.visible) bm.ShowUnit(unit.battleUnit.unitId);
+            if (!seen && unit.visible) bm.HideUnit(unit.battleUnit.unitId);
+        }
+        foreach (GameObject view in bm.battleObjects.Values)
+        {
+            AbilityObjectManager abilityObject = view.GetComponent<AbilityObjectManager>();
+            bool seen = SeesObject(abilityObject.battleObject, new HexCoordinates(abilityObject.battleObject.gridX, abilityObject.battleObject.gridZ));
+            if (seen != abilityObject.visible) bm.SetMapObjectVisible(abilityObject.battleObject.entityId, seen);
+        }
+    }
+
+    // A unit sees every tile within fullVisionRadius; farther out, up to visionRadius, only tiles
+    // no higher than its eye (its own tile's height plus visionOffset): high ground hides what
+    // stands on it from below.
+    private void AddVision(BattleUnitSerializable unit, List<HexCoordinates> board)
+    {
+        InternalSettings settings = MasterSettings.instance.internalSettings;
+        HexTerrain terrain = bm.grid.terrain;
+        int eye = terrain.TileHeight(unit.gridX, unit.gridZ).GetValueOrDefault() + settings.visionOffset;
+        foreach (HexCoordinates tile in board)
+        {
+            int dx = tile.X - unit.gridX, dz = tile.Z - unit.gridZ;
+            int distance = (Math.Abs(dx) + Math.Abs(dz) + Math.Abs(dx + dz)) / 2;
+            if (distance <= settings.fullVisionRadius || (distance <= settings.visionRadius && terrain.TileHeight(tile.X, tile.Z) <= eye)) visibleTiles.Add(tile);
+        }
+    }
+
+    private FogVeil Veil()
+    {
+        if (veil == null) veil = FogVeil.Create(GameObject.Find("TileVisuals").transform);
+        return veil;
     }
 
     /// <summary>Whether the player sees an object standing on tile: their own always.</summary>
     public bool SeesObject(AbilityObjectSerializable abilityObject, HexCoordinates tile)
     {
-        return bm.battlePlayers[playerId].units.Contains(abilityObject.parent) || visibleTiles.Contains(new HexCoordinates(tile.X, tile.Z));
+        return (seated && bm.battlePlayers[playerId].units.Contains(abilityObject.parent)) || visibleTiles.Contains(new HexCoordinates(tile.X, tile.Z));
     }
 
     // The views were rebuilt, so the controlled unit's view is a new object; the first refresh of

@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Fog of war, cast tiles, premove previews and the tile cursor in the example battle (issue 13).</summary>
+public class BattleFogAndPreviewTests
+{
+    static BattleManager Load(bool fog)
+    {
+        string root = TestWorld.Fresh();
+        string settings = Path.Combine(root, "Settings", "GameConfig", "GameSettings.xml");
+        File.WriteAllText(settings, File.ReadAllText(settings).Replace("<fogOfWar>false</fogOfWar>", "<fogOfWar>" + (fog ? "true" : "false") + "</fogOfWar>"));
+        TestWorld.Load("ExampleBattle");
+        return BattleManager._instance;
+    }
+
+    static void FramesUntil(Func<bool> done)
+    {
+        for (int frame = 0; !done(); frame++)
+        {
+            Assert.True(frame < 1000, "the battle did not get there");
+            EngineLoop.Frame();
+        }
+    }
+
+    static HexCoordinates Tile(int x, int z)
+    {
+        return new HexCoordinates(x, z);
+    }
+
+    static FogVeil Veil()
+    {
+        return GameObject.Find("TileVisuals/fog veil").GetComponent<FogVeil>();
+    }
+
+    [Fact]
+    public void FogHidesTheUnitNoneOfThePlayersUnitsSeesUntilOneDoes()
+    {
+        BattleManager bm = Load(fog: true);
+        PlayerController pc = PlayerController._instance;
+        BattleUnitManager archer = bm.getBattleUnitManager(4);
+        // The archer stands 5 tiles from either of the player's units, the thief 3 from the knight.
+        Assert.False(archer.visible);
+        Assert.False(archer.GetComponentInChildren<SkinnedMeshRenderer>().enabled);
+        Assert.True(bm.getBattleUnitManager(3).visible);
+        Assert.Equal(bm.grid.map.cells.Count - pc.visibleTiles.Count, Veil().FoggedCount);
+        Assert.True(Veil().FoggedCount > 0);
+
+        // The knight dashes to (0, 0), 3 tiles from the archer.
+        int turns = 0;
+        bm.sim.TurnEnded += next => turns++;
+        FramesUntil(() => turns == 1);
+        Assert.True(archer.visible);
+        Assert.True(archer.GetComponentInChildren<SkinnedMeshRenderer>().enabled);
+
+        // The archer's trap appears on its tile, seen.
+        FramesUntil(() => GameObject.Find("MapObjects/10") != null);
+        GameObject trap = GameObject.Find("MapObjects/10");
+        Assert.Equal(HexCoordinates.ToWorldPosition(Tile(2, -1)), trap.transform.position);
+        Assert.True(trap.GetComponent<AbilityObjectManager>().visible);
+    }
+
+    [Fact]
+    public void VisionReachesHighGroundOnlyCloseByOrFromAsHigh()
+    {
+        BattleManager bm = Load(fog: true);
+        PlayerController pc = PlayerController._instance;
+        InternalSettings vision = MasterSettings.instance.internalSettings;
+        // The knight stands on (-2, 0) and the wizard on (-2, 1): (0, 0) is 2 tiles away, (-1, 0)
+        // 1 (within fullVisionRadius), (1, 0) 3 (visionRadius) and (2, 0) 4.
+        Assert.Subset(pc.visibleTiles, new HashSet<HexCoordinates> { Tile(0, 0), Tile(-1, 0), Tile(1, 0) });
+        Assert.DoesNotContain(Tile(2, 0), pc.visibleTiles);
+
+        bm.grid.CreateCellFromHexCoordAndAddToCellList(new HexCoordinates(0, 0, 2), Color.white);
+        bm.grid.CreateCellFromHexCoordAndAddToCellList(new HexCoordinates(-1, 0, 2), Color.white);
+        bm.grid.Refresh();
+        pc.RefreshVisibleTiles();
+        Assert.DoesNotContain(Tile(0, 0), pc.visibleTiles);
+        Assert.Contains(Tile(-1, 0), pc.visibleTiles);
+        Assert.Equal(bm.grid.map.cells.Count - pc.visibleTiles.Count, Veil().FoggedCount);
+
+        vision.visionOffset = 2;
+        pc.RefreshVisibleTiles();
+        Assert.Contains(Tile(0, 0), pc.visibleTiles);
+
+        // Without fog every tile is seen, every unit shown, and the veil is gone.
+        MasterSettings.instance.gameSettings.fogOfWar = false;
+        pc.RefreshVisibleTiles();
+        Assert.Equal(bm.grid.map.cells.Count, pc.visibleTiles.Count);
+        Assert.True(bm.getBattleUnitManager(4).visible);
+        Assert.Equal(0, Veil().FoggedCount);
+    }
+
+    [Fact]
+    public void ACastsTilesAreHighlightedUntilTheTurnEnds()
+    {
+        BattleManager bm = Load(fog: false);
+        Color move = new Color(1f, 1f, 1f, 0.5f);
+        // The knight's dash passes (-1, 0), then (0, 0).
+        FramesUntil(() => bm.castTiles != null && bm.castTiles.Highlights(Tile(0, 0), move));
+        Assert.True(bm.castTiles.Highlights(Tile(-1, 0), move));
+        int turns = 0;
+        bm.sim.TurnEnded += next => turns++;
+        FramesUntil(() => turns == 1);
+        Assert.Equal(0, bm.castTiles.Count);
+
+        // Painted at half intensity, a tile is half as opaque.
+        TierOneAdjustment dash = bm.sim.latestMiniEventsPerUnit[1][0].tierOneAdjustments[1];
+        AdjustmentPresenter.AddTileHighlights(dash, bm.castTiles, todaysTilesOnly: false, intensity: 0.5f);
+        Assert.True(bm.castTiles.Highlights(Tile(-1, 0), new Color(1f, 1f, 1f, 0.25f)));
+    }
+
+    [Fact]
+    public void APremoveShowsItsArrowAndDotsUntilItIsPlayed()
+    {
+        BattleManager bm = Load(fog: false);
+        // The recorded dash, through the mini events that carry it.
+        List<MiniEvent> dash = BattleSimulation.Load(BattleSimulation.RecordingPath()).turns[0].miniEvents;
+        Assert.Equal(new[] { Tile(-2, 0), Tile(-1, 0), Tile(0, 0) }, PathArrow.MovePath(1, Tile(-2, 0), Tile(0, 0), dash));
+        Assert.Equal(new[] { Tile(-2, 0), Tile(-1, 0) }, PathArrow.MovePath(1, Tile(-2, 0), Tile(-1, 0), dash));
+        Assert.Null(PathArrow.MovePath(1, Tile(0, 0), new HexCoordinates(0, 0, 1), dash));
+
+        // The wizard's heal on (0, 0) is shown once the wizard is next, until its turn plays it.
+        // The handler only takes notes: an exception there would be the engine's to log.
+        GameObject arrow = null, dots = null;
+        bm.sim.TurnEnded += next =>
+        {
+            if (next != 2) return;
+            arrow = GameObject.Find("TileVisuals/premove path 2");
+            dots = GameObject.Find("TileVisuals/premove 2");
+        };
+        FramesUntil(() => arrow != null);
+        Assert.Equal(new[] { Tile(-2, 1), Tile(0, 0) }, arrow.GetComponent<PathArrow>().path);
+        Assert.Equal(Tile(0, 0), dots.GetComponent<PathDots>().to);
+        FramesUntil(() => bm.battleData.turnCounter == 3);
+        Assert.True(arrow == null && dots == null);
+    }
+
+    [Fact]
+    public void TheCursorLiesOnTheTileUnderThePointer()
+    {
+        Load(fog: false);
+        HexCoordinates tile = new HexCoordinates(1, -1);
+        Input.mousePosition = Camera.main.WorldToScreenPoint(HexCoordinates.ToWorldPosition(tile));
+        EngineLoop.Frame();
+        Assert.Equal(HexCoordinates.ToWorldPosition(tile), GameObject.Find("CursorManager/TileCursor").transform.position);
+        MeshFilter onGround = GameObject.Find("TileCursor (on ground)").GetComponent<MeshFilter>();
+        Assert.True(onGround.GetComponent<MeshRenderer>().enabled);
+        Assert.NotEmpty(onGround.sharedMesh.vertices);
+    }
+}

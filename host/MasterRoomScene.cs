@@ -15,6 +15,48 @@ public static class MasterRoomScene
         Button("main canvas/main panel/demo button", SceneMaster.GoToDemo);
         Button("main canvas/main panel/exit button", SceneMaster.Exit);
         BuildOptions();
+        BuildLobby();
+    }
+
+    /// <summary>
+    /// Issue 9: the join panel (the open games list, the join fields and button, the error line and
+    /// the game info panel a hovered row fills) and the create panel's create controls, wired to the
+    /// matchmaking client. The create panel's name, fog of war and map size are issue 7's objects.
+    /// </summary>
+    private static void BuildLobby()
+    {
+        const string join = "main canvas/main panel/right panel/game lobby panel/JoinCustomGameCanvas/JoinCustomGamePanel";
+        const string create = "main canvas/main panel/right panel/game lobby panel/CreateCustomGameCanvas/CreateCustomGamePanel";
+        TyrantMatchMakingClient client = GameObject.Find("Clients").GetComponent<TyrantMatchMakingClient>();
+        GameSettings settings = MasterSettings.instance.gameSettings;
+
+        client.gamesList = Scenes.Make(join + "/GamesPanel/GamesList").transform;
+        Scenes.Make(join + "/GamesPanel/Game Info Panel", typeof(PanelUIThing));
+        Scenes.Make(join + "/GamesPanel/Game Info Panel/Text", typeof(Text));
+        client.joinGameName = Scenes.Make(join + "/JoinGameName", typeof(InputField)).GetComponent<InputField>();
+        client.joinPassword = Scenes.Make(join + "/JoinPassword", typeof(InputField)).GetComponent<InputField>();
+        client.errorText = Scenes.Make(join + "/ErrorText", typeof(Text)).GetComponent<Text>();
+        Button(join + "/JoinButton", client.Join);
+
+        client.gameName = GameObject.Find(create + "/Changeable/GameNameInputField").GetComponent<InputField>();
+        client.gamePassword = Scenes.Make(create + "/Changeable/GamePasswordInputField", typeof(InputField)).GetComponent<InputField>();
+        client.fogOfWar = GameObject.Find(create + "/FogOfWar").GetComponent<Toggle>();
+        client.fogOfWar.isOn = settings.fogOfWar;
+        client.mapSize = Range(GameObject.Find(create + "/MapSize/Slider"), SettingsConstants.MIN_MAP_SIZE, SettingsConstants.MAX_MAP_SIZE, settings.mapSize);
+        Scenes.Make(create + "/GameSpeed", typeof(GameSpeedSlider));
+        Scenes.Make(create + "/GameSpeed/SliderText", typeof(Text));
+        client.gameSpeed = Range(Scenes.Make(create + "/GameSpeed/Slider", typeof(Slider)), SettingsConstants.MIN_GAME_SPEED, SettingsConstants.MAX_GAME_SPEED, settings.gameSpeed);
+        Button(create + "/CreateButton", client.Create);
+    }
+
+    private static Slider Range(GameObject sliderObject, int min, int max, int value)
+    {
+        Slider slider = sliderObject.GetComponent<Slider>();
+        slider.wholeNumbers = true;
+        slider.minValue = min;
+        slider.maxValue = max;
+        slider.value = value;
+        return slider;
     }
 
     /// <summary>

@@ -1,3 +1,4 @@
+using System.Net.Sockets;
 using UnityEngine;
 
 /// <summary>
@@ -16,10 +17,33 @@ public class TyrantGameAndLobbyClient : MonoBehaviour
     /// <summary>The unassigned-player row being dragged, if any.</summary>
     public GameObject draggablePlayer;
     public bool isDraggingPlayer;
+    /// <summary>The game's host id as the matchmaking server told it; only the creator is told (0 for the others).</summary>
+    public int hostId;
+    /// <summary>The connection to the lobby server of the game created or joined; null before.</summary>
+    public TcpClient lobbyServer;
 
     public void Awake()
     {
         instance = this;
+    }
+
+    /// <summary>
+    /// Connects to the game's lobby server on port, at the matchmaking server's address (the lobby
+    /// servers run beside it), and keeps the connection.
+    /// </summary>
+    public void Connect(int port, GameSettings settings, int hostId)
+    {
+        gameSettings = settings;
+        this.hostId = hostId;
+        lobbyServer = new TcpClient(MasterSettings.instance.clientSettings.matchMakingClient.ip, port);
+    }
+
+    void OnDestroy()
+    {
+        if (lobbyServer != null)
+        {
+            lobbyServer.Close();
+        }
     }
 
     /// <summary>Asks the lobby server to put playerId on team (host only).</summary>

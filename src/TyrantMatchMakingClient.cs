@@ -1,10 +1,14 @@
+using System;
+using System.Collections.Generic;
+using System.Net.Sockets;
 using UnityEngine;
 using UnityEngine.UI;
+using static NetworkingConstants;
 
 /// <summary>
 /// The client's link to the matchmaking server (on "Clients"): lists the open games, and
-/// creates and joins them. The talking itself comes with issue 9 (Lobby: browse, create and join
-/// games from the client).
+/// creates and joins them. Messages are framed as the server frames them: a 4-byte length, then
+/// the LobbyMessage bytes.
 /// </summary>
 public class TyrantMatchMakingClient : MonoBehaviour
 {
@@ -15,8 +19,135 @@ public class TyrantMatchMakingClient : MonoBehaviour
     /// <summary>The join panel's game name field; clicking a row fills it.</summary>
     public InputField joinGameName;
 
+    // Set in the scene: the join panel's
+    public Transform gamesList;
+    public InputField joinPassword;
+    public Text errorText;
+    // and the create panel's controls.
+    public InputField gameName;
+    public InputField gamePassword;
+    public Toggle fogOfWar;
+    public Slider mapSize;
+    public Slider gameSpeed;
+
+    private TcpClient tcp;
+    // Bytes arrived but not yet a whole message.
+    private readonly List<byte> received = new List<byte>();
+
     public void Awake()
     {
         instance = this;
+    }
+
+    void Start()
+    {
+        ClientSettings.MatchMakingClient server = MasterSettings.instance.clientSettings.matchMakingClient;
+        try
+        {
+            tcp = new TcpClient(server.ip, server.port);
+        }
+        catch (SocketException)
+        {
+            errorText.text = "Could not reach the matchmaking server.";
+            enabled = false;
+            return;
+        }
+        Send(new LobbyMessage { networkingFunction = NETWORK_FUNCTIONS.SEND_NAME_CODE, message = MasterSettings.instance.userSettings.playerName });
+        Send(new LobbyMessage { networkingFunction = NETWORK_FUNCTIONS.SEND_LOBBY_GAMES });
+    }
+
+    void Update()
+    {
+        // Takes only what has arrived, so the frame never waits on the network.
+        int available = tcp.Available;
+        if (available > 0)
+        {
+            byte[] chunk = new byte[available];
+            int read = tcp.GetStream().Read(chunk, 0, available);
+            received.AddRange(new ArraySegment<byte>(chunk, 0, read));
+        }
+        while (received.Count >= 4)
+        {
+            int length = BitConverter.ToInt32(received.GetRange(0, 4).ToArray(), 0);
+            if (received.Count < 4 + length)
+            {
+                break;
+            }
+            byte[] data = received.GetRange(4, length).ToArray();
+            received.RemoveRange(0, 4 + length);
+            Receive((LobbyMessage)new LobbyMessage().LoadFromByteArray(data));
+        }
+    }
+
+    void OnDestroy()
+    {
+        if (tcp != null)
+        {
+            tcp.Close();
+        }
+    }
+
+    /// <summary>The join button: asks to join the game named in the join name field.</summary>
+    public void Join()
+    {
+        Send(new LobbyMessage { networkingFunction = NETWORK_FUNCTIONS.JOIN_GAME, message = joinGameName.text, secret = joinPassword.text });
+    }
+
+    /// <summary>The create button: the current game settings, as the create panel sets them, make a new game.</summary>
+    public void Create()
+    {
+        GameSettings settings = MasterSettings.instance.gameSettings;
+        settings.gameName = gameName.text;
+        settings.gamePassword = gamePassword.text;
+        settings.fogOfWar = fogOfWar.isOn;
+        settings.mapSize = (int)mapSize.value;
+        settings.gameSpeed = (int)gameSpeed.value;
+        // The lobby has no map of its own to offer: an empty map is the plain hexagon of mapSize.
+        Send(new LobbyMessage { networkingFunction = NETWORK_FUNCTIONS.SEND_GAME_CODE, contents = settings, contents2 = new HexCellDataList() });
+    }
+
+    private void Send(LobbyMessage message)
+    {
+        byte[] data = message.ToByteArray();
+        tcp.GetStream().Write(BitConverter.GetBytes(data.Length));
+        tcp.GetStream().Write(data);
+    }
+
+    private void Receive(LobbyMessage input)
+    {
+        switch (input.networkingFunction)
+        {
+            case NETWORK_FUNCTIONS.SEND_LOBBY_GAMES:
+                ShowGames(((LobbyGamesContainer)input.contents).lobbyGameList);
+                break;
+            case NETWORK_FUNCTIONS.ERROR:
+                errorText.text = input.message;
+                break;
+            case NETWORK_FUNCTIONS.SEND_CONNECTION_INFO:
+                errorText.text = "";
+                // Only the game's creator is told the host id (in secret); a joiner gets 0.
+                int hostId;
+                int.TryParse(input.secret, out hostId);
+                TyrantGameAndLobbyClient.instance.Connect(int.Parse(input.name), (GameSettings)input.contents, hostId);
+                break;
+        }
+    }
+
+    private void ShowGames(List<LobbyGame> games)
+    {
+        foreach (Transform row in gamesList)
+        {
+            Destroy(row.gameObject);
+        }
+        GameObject prefab = Resources.Load("Prefab/LobbyGameDisplay") as GameObject;
+        foreach (LobbyGame game in games)
+        {
+            LobbyGameDisplay row = Instantiate(prefab, gamesList).GetComponent<LobbyGameDisplay>();
+            row.lobbyGame = game;
+            // The prefab's values in the editor; the text prefab form holds none. Unselected is the
+            // row image's own colour.
+            row.selectedColor = new Color(1f, 0.85f, 0.4f);
+            row.unselectedColor = Color.white;
+        }
     }
 }

@@ -16,11 +16,16 @@ public static class Program
     // Kept for the lobby's players (issue 10: Lobby: teams and unit picks).
     private static GameSettings settings;
     private static HexCellDataList gridData;
+    private static string port;
+    private static string secret;
+    // Written from the main loop and from the players' accepting, so each message is sent whole
+    // under a lock.
+    private static Stream matchMaking;
 
     public static int Main(string[] args)
     {
-        string port = Arg(args, "--port");
-        string secret = Arg(args, "--secret");
+        port = Arg(args, "--port");
+        secret = Arg(args, "--secret");
         string logFile = Arg(args, "-logFile");
         log = logFile == null ? null : new EventLog(logFile);
         ServerSettings serverSettings = ServerSettings.Load(Path.Combine(Arg(args, "-settingsDir"), "ServerSettings.xml"));
@@ -28,23 +33,23 @@ public static class Program
         // Listening before the handshake: the creator connects as soon as it hears of the game.
         TcpListener listener = new TcpListener(IPAddress.Loopback, int.Parse(port));
         listener.Start();
-        AcceptPlayers(listener);
         Log("lobby server on port " + port);
 
-        using (TcpClient matchMaking = new TcpClient("127.0.0.1", serverSettings.matchMakingServer.port))
+        using (TcpClient matchMakingClient = new TcpClient("127.0.0.1", serverSettings.matchMakingServer.port))
         {
-            NetworkStream stream = matchMaking.GetStream();
-            Send(stream, NetworkingConstants.NETWORK_FUNCTIONS.LOBBY_CREATED, port, secret);
+            matchMaking = matchMakingClient.GetStream();
+            AcceptPlayers(listener);
+            Send(NetworkingConstants.NETWORK_FUNCTIONS.LOBBY_CREATED, null);
             try
             {
-                for (LobbyMessage input = Receive(stream); input != null; input = Receive(stream))
+                for (LobbyMessage input = Receive(matchMaking); input != null; input = Receive(matchMaking))
                 {
                     if (input.networkingFunction == NetworkingConstants.NETWORK_FUNCTIONS.SEND_GAME_SETTINGS)
                     {
                         settings = (GameSettings)input.contents;
                         gridData = (HexCellDataList)input.contents2;
                         Log("settings of " + settings.gameName + " kept, map of " + gridData.cells.Count + " cells");
-                        Send(stream, NetworkingConstants.NETWORK_FUNCTIONS.RECEIVE_GAME_SETTINGS, port, secret);
+                        Send(NetworkingConstants.NETWORK_FUNCTIONS.RECEIVE_GAME_SETTINGS, null);
                     }
                 }
             }
@@ -69,18 +74,25 @@ public static class Program
         {
             players.Add(await listener.AcceptTcpClientAsync());
             Log("player connected");
+            // The open games list shows the count.
+            Send(NetworkingConstants.NETWORK_FUNCTIONS.SEND_PLAYER_COUNT, players.Count + "");
         }
     }
 
-    private static void Send(Stream stream, NetworkingConstants.NETWORK_FUNCTIONS function, string name, string secret)
+    /// <summary>A message to the matchmaking server, naming this game by its port and proving it with the secret.</summary>
+    private static void Send(NetworkingConstants.NETWORK_FUNCTIONS function, string text)
     {
         LobbyMessage message = new LobbyMessage();
         message.networkingFunction = function;
-        message.name = name;
+        message.name = port;
         message.secret = secret;
+        message.message = text;
         byte[] data = message.ToByteArray();
-        stream.Write(BitConverter.GetBytes(data.Length));
-        stream.Write(data);
+        lock (matchMaking)
+        {
+            matchMaking.Write(BitConverter.GetBytes(data.Length));
+            matchMaking.Write(data);
+        }
     }
 
     /// <summary>The next message, or null once the server has closed the connection.</summary>

@@ -1,0 +1,190 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.RegularExpressions;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The lobby's games list, create and join (issue 9), against the matchmaking server run in the
+/// same loop on a free loopback port and the lobby server stand-in it starts.
+/// </summary>
+public class LobbyClientTests : IDisposable
+{
+    const string Join = "main canvas/main panel/right panel/game lobby panel/JoinCustomGameCanvas/JoinCustomGamePanel/";
+    const string Create = "main canvas/main panel/right panel/game lobby panel/CreateCustomGameCanvas/CreateCustomGamePanel/";
+
+    public void Dispose()
+    {
+        EngineLoop.Reset();
+        foreach (Process lobby in Process.GetProcessesByName("LobbyServer"))
+        {
+            // Only those this test process started: /proc/<pid>/stat is "pid (comm) state ppid ...".
+            if (File.ReadAllText("/proc/" + lobby.Id + "/stat").Split(' ')[3] == Environment.ProcessId.ToString())
+            {
+                lobby.Kill();
+                lobby.WaitForExit(5000);
+            }
+        }
+    }
+
+    static void Set(string path, string text) => GameObject.Find(path).GetComponent<InputField>().text = text;
+
+    static void Click(string path) => GameObject.Find(path).GetComponent<Button>().onClick.Invoke();
+
+    static Text Error() => GameObject.Find(Join + "ErrorText").GetComponent<Text>();
+
+    [Fact]
+    public void OneCreatesAGameAndAnotherFindsAndJoinsIt()
+    {
+        string root = TestWorld.Fresh();
+        int port = FreePorts();
+        foreach (string file in new[] { "ServerSettings.xml", "ClientSettings.xml" })
+        {
+            string path = Path.Combine(root, "Settings", file);
+            File.WriteAllText(path, Regex.Replace(File.ReadAllText(path), "<port>\\d+</port>", "<port>" + port + "</port>"));
+        }
+        // The server keeps running through the clients' scenes; its settings object is renamed so
+        // the client's own "Settings" is made.
+        TestWorld.Load("MatchMakingServer");
+        GameObject serverSettings = GameObject.Find("Settings");
+        serverSettings.name = "Server Settings";
+        UnityEngine.Object.DontDestroyOnLoad(serverSettings);
+        UnityEngine.Object.DontDestroyOnLoad(GameObject.Find("MatchMakingServer"));
+
+        // Client A creates Alpha and gets into its lobby.
+        TestWorld.Load("SALTMasterRoom");
+        string hostName = MasterSettings.instance.userSettings.playerName;
+        Set(Create + "Changeable/GameNameInputField", "Alpha");
+        Set(Create + "Changeable/GamePasswordInputField", "pw");
+        Assert.Equal("405 ms", GameObject.Find(Create + "GameSpeed/SliderText").GetComponent<Text>().text);
+        GameObject.Find(Create + "GameSpeed/Slider").GetComponent<Slider>().value = 10;
+        Click(Create + "CreateButton");
+        FramesUntil(() => TyrantGameAndLobbyClient.instance.lobbyServer != null);
+        Assert.True(TyrantGameAndLobbyClient.instance.lobbyServer.Connected);
+        Assert.Equal("Alpha", TyrantGameAndLobbyClient.instance.gameSettings.gameName);
+        Assert.NotEqual(0, TyrantGameAndLobbyClient.instance.hostId);
+        // The stand-in reports A to the server before B looks.
+        FramesUntil(() => Listed(port).numPlayers == 1);
+
+        // Client B, a new user in a new lobby scene.
+        MasterSettings.instance.userSettings.playerName = "Bob";
+        SceneMaster.GoToMasterRoom();
+        EngineLoop.Frame();
+        Transform list = GameObject.Find(Join + "GamesPanel/GamesList").transform;
+        FramesUntil(() => list.childCount == 1 && list.GetChild(0).GetComponent<LobbyGameDisplay>().gameNameText != null);
+        LobbyGameDisplay row = list.GetChild(0).GetComponent<LobbyGameDisplay>();
+        Assert.Equal("Alpha", row.gameNameText.text);
+        Assert.Equal("1 / 2", row.numPlayersText.text);
+        Assert.Equal("True", row.passwordProtectedText.text);
+
+        GameObject info = GameObject.Find(Join + "GamesPanel/Game Info Panel");
+        Assert.Equal(Vector3.zero, info.transform.localScale);
+        row.OnPointerEnter(null);
+        EngineLoop.Frame();
+        Assert.Equal(Vector3.one, info.transform.localScale);
+        Assert.Equal("Host Name: " + hostName + "\nPlayers: 2\nMap Size: 5\nGame Speed: 10\nFog of War: Off\nUnique Archetypes: No\nUnique Classes: No",
+            info.GetComponentInChildren<Text>().text);
+        row.OnPointerExit(null);
+        EngineLoop.Frame();
+        Assert.Equal(Vector3.zero, info.transform.localScale);
+
+        row.GetComponent<Button>().onClick.Invoke();
+        Assert.Equal(row.selectedColor, row.GetComponent<Image>().color);
+        Assert.NotEqual(row.unselectedColor, row.selectedColor);
+        Assert.Equal("Alpha", GameObject.Find(Join + "JoinGameName").GetComponent<InputField>().text);
+
+        Set(Join + "JoinPassword", "nope");
+        Click(Join + "JoinButton");
+        FramesUntil(() => Error().text == "Wrong password.");
+        Set(Join + "JoinPassword", "pw");
+        Click(Join + "JoinButton");
+        FramesUntil(() => TyrantGameAndLobbyClient.instance.lobbyServer != null);
+        Assert.True(TyrantGameAndLobbyClient.instance.lobbyServer.Connected);
+        Assert.Equal(0, TyrantGameAndLobbyClient.instance.hostId);
+        FramesUntil(() => Listed(port).numPlayers == 2);
+
+        Set(Create + "Changeable/GameNameInputField", "Alpha");
+        Click(Create + "CreateButton");
+        FramesUntil(() => Error().text == "Game name already exists.");
+    }
+
+    [Fact]
+    public void ARowNamesTheTypeOnlyWithATypeHashAndFlagsAPassword()
+    {
+        TestWorld.Fresh();
+        TestWorld.Load("SALTMasterRoom");
+        Transform list = GameObject.Find(Join + "GamesPanel/GamesList").transform;
+        LobbyGameDisplay typed = Row(list, "Duel", "abc", "true");
+        LobbyGameDisplay plain = Row(list, "Duel", null, null);
+        EngineLoop.Frame();
+
+        Assert.Equal("Alpha  [Duel]", typed.gameNameText.text);
+        Assert.Equal("True", typed.passwordProtectedText.text);
+        Assert.Equal("Alpha", plain.gameNameText.text);
+        Assert.Equal("False", plain.passwordProtectedText.text);
+    }
+
+    static LobbyGameDisplay Row(Transform list, string typeName, string typeHash, string password)
+    {
+        LobbyGameDisplay row = UnityEngine.Object.Instantiate((GameObject)Resources.Load("Prefab/LobbyGameDisplay"), list).GetComponent<LobbyGameDisplay>();
+        row.lobbyGame = new LobbyGame();
+        row.lobbyGame.gs = new GameSettings { gameName = "Alpha", gameTypeName = typeName, gameTypeHash = typeHash, gamePassword = password, players = 2 };
+        return row;
+    }
+
+    /// <summary>The one open game, as a raw client asking the server would see it.</summary>
+    static LobbyGame Listed(int port)
+    {
+        using (TcpClient asker = new TcpClient("127.0.0.1", port))
+        {
+            byte[] data = new LobbyMessage { networkingFunction = NetworkingConstants.NETWORK_FUNCTIONS.SEND_LOBBY_GAMES }.ToByteArray();
+            asker.GetStream().Write(BitConverter.GetBytes(data.Length));
+            asker.GetStream().Write(data);
+            FramesUntil(() => asker.Available >= 4);
+            byte[] length = new byte[4];
+            asker.GetStream().ReadExactly(length);
+            byte[] reply = new byte[BitConverter.ToInt32(length)];
+            asker.GetStream().ReadExactly(reply);
+            return ((LobbyGamesContainer)((LobbyMessage)new LobbyMessage().LoadFromByteArray(reply)).contents).lobbyGameList[0];
+        }
+    }
+
+    /// <summary>Runs frames until the condition holds, for at most 20 s (a lobby server may be starting).</summary>
+    static void FramesUntil(Func<bool> condition)
+    {
+        Stopwatch clock = Stopwatch.StartNew();
+        while (!condition())
+        {
+            Assert.True(clock.Elapsed.TotalSeconds < 20, "no answer in time");
+            EngineLoop.Frame();
+            Thread.Sleep(1);
+        }
+    }
+
+    /// <summary>A loopback port whose next one is free too, for the one lobby server.</summary>
+    static int FreePorts()
+    {
+        for (int tries = 0; ; tries++)
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int found = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            TcpListener next = new TcpListener(IPAddress.Loopback, found + 1);
+            try
+            {
+                next.Start();
+                next.Stop();
+                return found;
+            }
+            catch (SocketException) when (tries < 10)
+            {
+            }
+        }
+    }
+}

@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -16,6 +17,51 @@ public static class MasterRoomScene
         Button("main canvas/main panel/exit button", SceneMaster.Exit);
         BuildOptions();
         BuildLobby();
+        BuildTeams();
+    }
+
+    /// <summary>
+    /// Issue 10: the pick screen, shown once the player is in a game: the chooser with its
+    /// archetype panels (each after its "Image" in a grid) and random button, the class info panel,
+    /// the unassigned players and the team containers; and the tooltip panel its buttons fill.
+    /// </summary>
+    private static void BuildTeams()
+    {
+        const string canvas = "main canvas/main panel/right panel/game lobby panel/PlayerChooseCanvas";
+        const string chooser = canvas + "/PlayerChoosePanel";
+        TyrantGameAndLobbyClient client = GameObject.Find("Clients").GetComponent<TyrantGameAndLobbyClient>();
+        client.playerChooseManager = Scenes.Make(chooser, typeof(PlayerChooseManager)).GetComponent<PlayerChooseManager>();
+        Scenes.Make(chooser + "/random button", typeof(Button));
+        Scenes.Make(chooser + "/Archetypes", typeof(GridLayoutGroup));
+        string[] archetypes = { "Fighter", "Rogue", "Ranger", "Mage" };
+        for (int i = 0; i < archetypes.Length; i++)
+        {
+            Scenes.Make(chooser + "/Archetypes/Image" + (i == 0 ? "" : " (" + i + ")"), typeof(Image));
+            Scenes.Make(chooser + "/Archetypes/" + archetypes[i] + "Panel");
+        }
+        Scenes.Make(chooser + "/UnitInformation", typeof(PanelUIThing));
+        Scenes.Make(chooser + "/UnitInformation/class name", typeof(Text));
+        Scenes.Make(chooser + "/UnitInformation/class description", typeof(Text));
+        client.unassignedPlayers = Scenes.Make(canvas + "/Unassigned").transform;
+        client.teamContainers = new LobbyPlayerContainer[Enum.GetValues<TeamUtility.TeamType>().Length];
+        foreach (TeamUtility.TeamType team in Enum.GetValues<TeamUtility.TeamType>())
+        {
+            client.teamContainers[(int)team] = Scenes.Make(canvas + "/Teams/" + team, typeof(LobbyPlayerContainer)).GetComponent<LobbyPlayerContainer>();
+            client.teamContainers[(int)team].team = team;
+        }
+        client.playerChooseCanvas = GameObject.Find(canvas);
+        client.playerChooseCanvas.SetActive(false);
+
+        const string tooltips = "main canvas/crossover panel/tooltip canvas/TooltipPanel";
+        Scenes.Make(tooltips, typeof(PanelUIThing), typeof(TooltipPanelManager));
+        foreach (string slot in new[] { "abilityOne", "abilityTwo", "abilityThree", "abilityFour", "classPassive", "genderPassive" })
+        {
+            Scenes.Make(tooltips + "/" + slot, typeof(Tooltip)).GetComponent<Tooltip>().tooltipType =
+                slot.EndsWith("Passive") ? Tooltip.typeOfTooltip.PASSIVE : Tooltip.typeOfTooltip.ABILITY;
+            Scenes.Make(tooltips + "/" + slot + "/Name", typeof(Text));
+            Scenes.Make(tooltips + "/" + slot + "/Description", typeof(Text));
+            Scenes.Make(tooltips + "/" + slot + "/Icon", typeof(Image));
+        }
     }
 
     /// <summary>

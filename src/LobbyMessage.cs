@@ -9,6 +9,7 @@ using System.Xml.Serialization;
 [XmlInclude(typeof(GameSettings))]
 [XmlInclude(typeof(LobbyGamesContainer))]
 [XmlInclude(typeof(HexCellDataList))]
+[XmlInclude(typeof(LobbyState))]
 public class LobbyMessage : TyrantMessage
 {
     public NetworkingConstants.NETWORK_FUNCTIONS networkingFunction;

@@ -14,5 +14,8 @@ public static class NetworkingConstants
         SEND_PLAYER_COUNT,
         UPDATE_GAME_SETTINGS,
         START_GAME,
+        MOVE_PLAYER,
+        PICK_UNIT,
+        LOBBY_STATE,
     }
 }

@@ -1,9 +1,14 @@
+using System;
+using System.Collections.Generic;
 using System.Net.Sockets;
 using UnityEngine;
+using UnityEngine.UI;
+using static NetworkingConstants;
 
 /// <summary>
 /// The client's link to the lobby server of the game it joined (on "Clients"): keeps the lobby
-/// state the server sends and sends the player's moves and picks.
+/// state the server sends and sends the player's moves and picks. Framed as the matchmaking
+/// client's messages are.
 /// </summary>
 public class TyrantGameAndLobbyClient : MonoBehaviour
 {
@@ -12,6 +17,8 @@ public class TyrantGameAndLobbyClient : MonoBehaviour
     public GameSettings gameSettings;
     /// <summary>Whether this player hosts the game (only the host moves players between teams).</summary>
     public bool isHost;
+    /// <summary>Everyone in the lobby, with their teams and picked units.</summary>
+    public List<LobbyState.Player> players;
     /// <summary>This player's own team, with its picked units.</summary>
     public LobbyTeam lobbyTeam;
     /// <summary>The unassigned-player row being dragged, if any.</summary>
@@ -21,6 +28,19 @@ public class TyrantGameAndLobbyClient : MonoBehaviour
     public int hostId;
     /// <summary>The connection to the lobby server of the game created or joined; null before.</summary>
     public TcpClient lobbyServer;
+
+    // Set in the scene: the pick screen, shown once in a game, with its chooser, the list of
+    // players on no team and the team containers (in TeamType order).
+    public GameObject playerChooseCanvas;
+    public PlayerChooseManager playerChooseManager;
+    public Transform unassignedPlayers;
+    public LobbyPlayerContainer[] teamContainers;
+
+    private bool joined;
+    // Bytes arrived but not yet a whole message.
+    private readonly List<byte> received = new List<byte>();
+    // The rows and unit displays of the last lobby state shown.
+    private readonly List<GameObject> shown = new List<GameObject>();
 
     public void Awake()
     {
@@ -36,6 +56,46 @@ public class TyrantGameAndLobbyClient : MonoBehaviour
         gameSettings = settings;
         this.hostId = hostId;
         lobbyServer = new TcpClient(MasterSettings.instance.clientSettings.matchMakingClient.ip, port);
+        playerChooseCanvas.SetActive(true);
+    }
+
+    void Update()
+    {
+        if (lobbyServer == null)
+        {
+            return;
+        }
+        if (!joined)
+        {
+            // Joining here rather than in Connect: the first lobby state is then read a frame
+            // later at the earliest, after the pick screen's scripts have started.
+            joined = true;
+            Send(new LobbyMessage { networkingFunction = NETWORK_FUNCTIONS.SEND_NAME_CODE, message = MasterSettings.instance.userSettings.playerName });
+            return;
+        }
+        // Takes only what has arrived, so the frame never waits on the network.
+        int available = lobbyServer.Available;
+        if (available > 0)
+        {
+            byte[] chunk = new byte[available];
+            int read = lobbyServer.GetStream().Read(chunk, 0, available);
+            received.AddRange(new ArraySegment<byte>(chunk, 0, read));
+        }
+        while (received.Count >= 4)
+        {
+            int length = BitConverter.ToInt32(received.GetRange(0, 4).ToArray(), 0);
+            if (received.Count < 4 + length)
+            {
+                break;
+            }
+            byte[] data = received.GetRange(4, length).ToArray();
+            received.RemoveRange(0, 4 + length);
+            LobbyMessage input = (LobbyMessage)new LobbyMessage().LoadFromByteArray(data);
+            if (input.networkingFunction == NETWORK_FUNCTIONS.LOBBY_STATE)
+            {
+                ShowLobby(input);
+            }
+        }
     }
 
     void OnDestroy()
@@ -49,12 +109,68 @@ public class TyrantGameAndLobbyClient : MonoBehaviour
     /// <summary>Asks the lobby server to put playerId on team (host only).</summary>
     public void MovePlayerToTeam(int playerId, TeamUtility.TeamType team)
     {
-        throw new System.NotImplementedException(); // issue 10: Lobby: the host assigns teams; every player picks units
+        Send(new LobbyMessage { networkingFunction = NETWORK_FUNCTIONS.MOVE_PLAYER, name = playerId + "", message = team.ToString() });
     }
 
     /// <summary>Asks the lobby server to pick a unit of job and gender for this player.</summary>
     public void ClickPickUnit(JobUtility.JobEnum job, GenderUtility.GenderEnum gender)
     {
-        throw new System.NotImplementedException(); // issue 10: Lobby: the host assigns teams; every player picks units
+        Send(new LobbyMessage { networkingFunction = NETWORK_FUNCTIONS.PICK_UNIT, name = job.ToString(), message = gender.ToString() });
+    }
+
+    private void Send(LobbyMessage message)
+    {
+        byte[] data = message.ToByteArray();
+        lobbyServer.GetStream().Write(BitConverter.GetBytes(data.Length));
+        lobbyServer.GetStream().Write(data);
+    }
+
+    /// <summary>Keeps the lobby state (the message's name is this player's id) and shows it.</summary>
+    private void ShowLobby(LobbyMessage input)
+    {
+        gameSettings = (GameSettings)input.contents;
+        players = ((LobbyState)input.contents2).players;
+        int playerId = int.Parse(input.name);
+        isHost = playerId == hostId;
+        LobbyState.Player me = players.Find(p => p.id == playerId);
+        // A player on no team picks for a team of their own.
+        lobbyTeam = new LobbyTeam();
+        foreach (LobbyState.Player player in players)
+        {
+            if (player == me || (me.team != null && player.team == me.team))
+            {
+                lobbyTeam.units.AddRange(player.units);
+            }
+        }
+
+        foreach (GameObject old in shown)
+        {
+            Destroy(old);
+        }
+        shown.Clear();
+        GameObject rowPrefab = Resources.Load("Prefab/UnassignedPlayer") as GameObject;
+        GameObject unitPrefab = Resources.Load("Prefab/LobbyUnitDisplay") as GameObject;
+        foreach (LobbyState.Player player in players)
+        {
+            // Rows of players on a team sit in its container, where the host can drag them on.
+            Transform list = player.team == null ? unassignedPlayers : teamContainers[(int)player.team].transform;
+            GameObject row = Instantiate(rowPrefab, list);
+            row.GetComponent<UnassignedLobbyPlayer>().playerId = player.id;
+            row.GetComponentInChildren<Text>().text = player.name;
+            shown.Add(row);
+            foreach (LobbyUnit unit in player.units)
+            {
+                LobbyUnitDisplay display = Instantiate(unitPrefab, list).GetComponent<LobbyUnitDisplay>();
+                display.lobbyUnit = unit;
+                display.Refresh();
+                shown.Add(display.gameObject);
+            }
+        }
+
+        playerChooseManager.GreyOutDisabledChamps("FighterPanel", JobUtility.ArchetypeEnum.Fighter);
+        playerChooseManager.GreyOutDisabledChamps("RoguePanel", JobUtility.ArchetypeEnum.Rogue);
+        playerChooseManager.GreyOutDisabledChamps("RangerPanel", JobUtility.ArchetypeEnum.Ranger);
+        playerChooseManager.GreyOutDisabledChamps("MagePanel", JobUtility.ArchetypeEnum.Mage);
+        playerChooseManager.GreyOutDisabledChamps("ForbiddenPanel", JobUtility.ArchetypeEnum.Forbidden);
     }
 }

@@ -2,18 +2,22 @@
 // matchmaking server starts one per new game (ServerSettings linuxExec) as
 // `--port P --secret S --hostId H -settingsDir D [-logFile F]`; this one does the handshake with
 // it, in the project's own LobbyMessage and framing (4-byte length, then the message bytes), and
-// holds the players' connections on P open.
+// runs the lobby on P: players join, the host moves them between teams, everyone picks units, and
+// each change sends the lobby state to every player.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 
 public static class Program
 {
     private static EventLog log;
-    private static readonly List<TcpClient> players = new List<TcpClient>();
-    // Kept for the lobby's players (issue 10: Lobby: teams and unit picks).
+    // The lobby, and each player's connection by player id; both under lock (lobby).
+    private static readonly LobbyState lobby = new LobbyState();
+    private static readonly Dictionary<int, Stream> players = new Dictionary<int, Stream>();
+    private static int hostId;
     private static GameSettings settings;
     private static HexCellDataList gridData;
     private static string port;
@@ -26,6 +30,7 @@ public static class Program
     {
         port = Arg(args, "--port");
         secret = Arg(args, "--secret");
+        hostId = int.Parse(Arg(args, "--hostId"));
         string logFile = Arg(args, "-logFile");
         log = logFile == null ? null : new EventLog(logFile);
         ServerSettings serverSettings = ServerSettings.Load(Path.Combine(Arg(args, "-settingsDir"), "ServerSettings.xml"));
@@ -47,6 +52,7 @@ public static class Program
                     if (input.networkingFunction == NetworkingConstants.NETWORK_FUNCTIONS.SEND_GAME_SETTINGS)
                     {
                         settings = (GameSettings)input.contents;
+                        settings.Refreshmaps();
                         gridData = (HexCellDataList)input.contents2;
                         Log("settings of " + settings.gameName + " kept, map of " + gridData.cells.Count + " cells");
                         Send(NetworkingConstants.NETWORK_FUNCTIONS.RECEIVE_GAME_SETTINGS, null);
@@ -72,10 +78,100 @@ public static class Program
     {
         while (true)
         {
-            players.Add(await listener.AcceptTcpClientAsync());
+            NetworkStream stream = (await listener.AcceptTcpClientAsync()).GetStream();
             Log("player connected");
-            // The open games list shows the count.
-            Send(NetworkingConstants.NETWORK_FUNCTIONS.SEND_PLAYER_COUNT, players.Count + "");
+            new Thread(() => Serve(stream)) { IsBackground = true }.Start();
+        }
+    }
+
+    /// <summary>One player's requests, in order, until the player leaves.</summary>
+    private static void Serve(Stream stream)
+    {
+        LobbyState.Player player = null;
+        try
+        {
+            for (LobbyMessage input = Receive(stream); input != null; input = Receive(stream))
+            {
+                lock (lobby)
+                {
+                    if (input.networkingFunction == NetworkingConstants.NETWORK_FUNCTIONS.SEND_NAME_CODE)
+                    {
+                        // The creator hears of the game first, so the first to join is the host.
+                        player = new LobbyState.Player { id = hostId + lobby.players.Count, name = input.message };
+                        lobby.players.Add(player);
+                        players.Add(player.id, stream);
+                        // The open games list shows the count.
+                        Send(NetworkingConstants.NETWORK_FUNCTIONS.SEND_PLAYER_COUNT, lobby.players.Count + "");
+                    }
+                    else if (input.networkingFunction == NetworkingConstants.NETWORK_FUNCTIONS.MOVE_PLAYER && player.id == hostId)
+                    {
+                        lobby.players.Find(p => p.id == int.Parse(input.name)).team = Enum.Parse<TeamUtility.TeamType>(input.message);
+                    }
+                    else if (input.networkingFunction == NetworkingConstants.NETWORK_FUNCTIONS.PICK_UNIT)
+                    {
+                        player.units.Add(Pick(Enum.Parse<JobUtility.JobEnum>(input.name), Enum.Parse<GenderUtility.GenderEnum>(input.message), input.secret));
+                    }
+                    else
+                    {
+                        Log("refused " + input.networkingFunction + " from player " + player.id);
+                        continue;
+                    }
+                    SendState();
+                }
+            }
+        }
+        catch (IOException)
+        {
+        }
+        // A player who left keeps their place and picks; they are only no longer sent to.
+        lock (lobby)
+        {
+            if (player != null)
+            {
+                players.Remove(player.id);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The unit picked; a Random job is one of the archetype's jobs when one is named, else of all
+    /// jobs, and a Random gender either.
+    /// </summary>
+    private static LobbyUnit Pick(JobUtility.JobEnum job, GenderUtility.GenderEnum gender, string archetypeName)
+    {
+        if (job == JobUtility.JobEnum.Random)
+        {
+            JobUtility.ArchetypeEnum archetype;
+            List<UnitMeta> jobs = Enum.TryParse(archetypeName, out archetype) && archetype != JobUtility.ArchetypeEnum.Random
+                ? settings.jobsMeta.archetypeMap[archetype]
+                : settings.jobsMeta.jobs;
+            job = jobs[Random.Shared.Next(jobs.Count)].job;
+        }
+        if (gender == GenderUtility.GenderEnum.Random)
+        {
+            gender = Random.Shared.Next(2) == 0 ? GenderUtility.GenderEnum.Male : GenderUtility.GenderEnum.Female;
+        }
+        return new LobbyUnit { job = job, gender = gender };
+    }
+
+    /// <summary>The lobby and the game settings to every player, each told its own id.</summary>
+    private static void SendState()
+    {
+        foreach (KeyValuePair<int, Stream> player in players)
+        {
+            LobbyMessage message = new LobbyMessage();
+            message.networkingFunction = NetworkingConstants.NETWORK_FUNCTIONS.LOBBY_STATE;
+            message.name = player.Key + "";
+            message.contents = settings;
+            message.contents2 = lobby;
+            try
+            {
+                Write(player.Value, message);
+            }
+            catch (IOException)
+            {
+                // Gone; its own reader drops it.
+            }
         }
     }
 
@@ -87,12 +183,17 @@ public static class Program
         message.name = port;
         message.secret = secret;
         message.message = text;
-        byte[] data = message.ToByteArray();
         lock (matchMaking)
         {
-            matchMaking.Write(BitConverter.GetBytes(data.Length));
-            matchMaking.Write(data);
+            Write(matchMaking, message);
         }
+    }
+
+    private static void Write(Stream stream, LobbyMessage message)
+    {
+        byte[] data = message.ToByteArray();
+        stream.Write(BitConverter.GetBytes(data.Length));
+        stream.Write(data);
     }
 
     /// <summary>The next message, or null once the server has closed the connection.</summary>

@@ -27,7 +27,7 @@ public class TyrantGameAndLobbyClient : MonoBehaviour
     /// <summary>The game's host id as the matchmaking server told it; only the creator is told (0 for the others).</summary>
     public int hostId;
     /// <summary>The connection to the lobby server of the game created or joined; null before.</summary>
-    public TcpClient lobbyServer;
+    public LobbyConnection lobbyServer;
 
     // Set in the scene: the pick screen, shown once in a game, with its chooser, the list of
     // players on no team and the team containers (in TeamType order).
@@ -37,8 +37,6 @@ public class TyrantGameAndLobbyClient : MonoBehaviour
     public LobbyPlayerContainer[] teamContainers;
 
     private bool joined;
-    // Bytes arrived but not yet a whole message.
-    private readonly List<byte> received = new List<byte>();
     // The rows and unit displays of the last lobby state shown.
     private readonly List<GameObject> shown = new List<GameObject>();
 
@@ -55,7 +53,7 @@ public class TyrantGameAndLobbyClient : MonoBehaviour
     {
         gameSettings = settings;
         this.hostId = hostId;
-        lobbyServer = new TcpClient(MasterSettings.instance.clientSettings.matchMakingClient.ip, port);
+        lobbyServer = new LobbyConnection(MasterSettings.instance.clientSettings.matchMakingClient.ip, port);
         playerChooseCanvas.SetActive(true);
     }
 
@@ -70,27 +68,11 @@ public class TyrantGameAndLobbyClient : MonoBehaviour
             // Joining here rather than in Connect: the first lobby state is then read a frame
             // later at the earliest, after the pick screen's scripts have started.
             joined = true;
-            Send(new LobbyMessage { networkingFunction = NETWORK_FUNCTIONS.SEND_NAME_CODE, message = MasterSettings.instance.userSettings.playerName });
+            lobbyServer.Send(new LobbyMessage { networkingFunction = NETWORK_FUNCTIONS.SEND_NAME_CODE, message = MasterSettings.instance.userSettings.playerName });
             return;
         }
-        // Takes only what has arrived, so the frame never waits on the network.
-        int available = lobbyServer.Available;
-        if (available > 0)
+        foreach (LobbyMessage input in lobbyServer.Receive())
         {
-            byte[] chunk = new byte[available];
-            int read = lobbyServer.GetStream().Read(chunk, 0, available);
-            received.AddRange(new ArraySegment<byte>(chunk, 0, read));
-        }
-        while (received.Count >= 4)
-        {
-            int length = BitConverter.ToInt32(received.GetRange(0, 4).ToArray(), 0);
-            if (received.Count < 4 + length)
-            {
-                break;
-            }
-            byte[] data = received.GetRange(4, length).ToArray();
-            received.RemoveRange(0, 4 + length);
-            LobbyMessage input = (LobbyMessage)new LobbyMessage().LoadFromByteArray(data);
             if (input.networkingFunction == NETWORK_FUNCTIONS.LOBBY_STATE)
             {
                 ShowLobby(input);
@@ -109,20 +91,13 @@ public class TyrantGameAndLobbyClient : MonoBehaviour
     /// <summary>Asks the lobby server to put playerId on team (host only).</summary>
     public void MovePlayerToTeam(int playerId, TeamUtility.TeamType team)
     {
-        Send(new LobbyMessage { networkingFunction = NETWORK_FUNCTIONS.MOVE_PLAYER, name = playerId + "", message = team.ToString() });
+        lobbyServer.Send(new LobbyMessage { networkingFunction = NETWORK_FUNCTIONS.MOVE_PLAYER, name = playerId + "", message = team.ToString() });
     }
 
     /// <summary>Asks the lobby server to pick a unit of job and gender for this player.</summary>
     public void ClickPickUnit(JobUtility.JobEnum job, GenderUtility.GenderEnum gender)
     {
-        Send(new LobbyMessage { networkingFunction = NETWORK_FUNCTIONS.PICK_UNIT, name = job.ToString(), message = gender.ToString() });
-    }
-
-    private void Send(LobbyMessage message)
-    {
-        byte[] data = message.ToByteArray();
-        lobbyServer.GetStream().Write(BitConverter.GetBytes(data.Length));
-        lobbyServer.GetStream().Write(data);
+        lobbyServer.Send(new LobbyMessage { networkingFunction = NETWORK_FUNCTIONS.PICK_UNIT, name = job.ToString(), message = gender.ToString() });
     }
 
     /// <summary>Keeps the lobby state (the message's name is this player's id) and shows it.</summary>

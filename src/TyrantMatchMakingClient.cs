@@ -30,9 +30,7 @@ public class TyrantMatchMakingClient : MonoBehaviour
     public Slider mapSize;
     public Slider gameSpeed;
 
-    private TcpClient tcp;
-    // Bytes arrived but not yet a whole message.
-    private readonly List<byte> received = new List<byte>();
+    private LobbyConnection tcp;
 
     public void Awake()
     {
@@ -44,7 +42,7 @@ public class TyrantMatchMakingClient : MonoBehaviour
         ClientSettings.MatchMakingClient server = MasterSettings.instance.clientSettings.matchMakingClient;
         try
         {
-            tcp = new TcpClient(server.ip, server.port);
+            tcp = new LobbyConnection(server.ip, server.port);
         }
         catch (SocketException)
         {
@@ -52,30 +50,15 @@ public class TyrantMatchMakingClient : MonoBehaviour
             enabled = false;
             return;
         }
-        Send(new LobbyMessage { networkingFunction = NETWORK_FUNCTIONS.SEND_NAME_CODE, message = MasterSettings.instance.userSettings.playerName });
-        Send(new LobbyMessage { networkingFunction = NETWORK_FUNCTIONS.SEND_LOBBY_GAMES });
+        tcp.Send(new LobbyMessage { networkingFunction = NETWORK_FUNCTIONS.SEND_NAME_CODE, message = MasterSettings.instance.userSettings.playerName });
+        tcp.Send(new LobbyMessage { networkingFunction = NETWORK_FUNCTIONS.SEND_LOBBY_GAMES });
     }
 
     void Update()
     {
-        // Takes only what has arrived, so the frame never waits on the network.
-        int available = tcp.Available;
-        if (available > 0)
+        foreach (LobbyMessage input in tcp.Receive())
         {
-            byte[] chunk = new byte[available];
-            int read = tcp.GetStream().Read(chunk, 0, available);
-            received.AddRange(new ArraySegment<byte>(chunk, 0, read));
-        }
-        while (received.Count >= 4)
-        {
-            int length = BitConverter.ToInt32(received.GetRange(0, 4).ToArray(), 0);
-            if (received.Count < 4 + length)
-            {
-                break;
-            }
-            byte[] data = received.GetRange(4, length).ToArray();
-            received.RemoveRange(0, 4 + length);
-            Receive((LobbyMessage)new LobbyMessage().LoadFromByteArray(data));
+            Receive(input);
         }
     }
 
@@ -90,7 +73,7 @@ public class TyrantMatchMakingClient : MonoBehaviour
     /// <summary>The join button: asks to join the game named in the join name field.</summary>
     public void Join()
     {
-        Send(new LobbyMessage { networkingFunction = NETWORK_FUNCTIONS.JOIN_GAME, message = joinGameName.text, secret = joinPassword.text });
+        tcp.Send(new LobbyMessage { networkingFunction = NETWORK_FUNCTIONS.JOIN_GAME, message = joinGameName.text, secret = joinPassword.text });
     }
 
     /// <summary>The create button: the current game settings, as the create panel sets them, make a new game.</summary>
@@ -103,14 +86,7 @@ public class TyrantMatchMakingClient : MonoBehaviour
         settings.mapSize = (int)mapSize.value;
         settings.gameSpeed = (int)gameSpeed.value;
         // The lobby has no map of its own to offer: an empty map is the plain hexagon of mapSize.
-        Send(new LobbyMessage { networkingFunction = NETWORK_FUNCTIONS.SEND_GAME_CODE, contents = settings, contents2 = new HexCellDataList() });
-    }
-
-    private void Send(LobbyMessage message)
-    {
-        byte[] data = message.ToByteArray();
-        tcp.GetStream().Write(BitConverter.GetBytes(data.Length));
-        tcp.GetStream().Write(data);
+        tcp.Send(new LobbyMessage { networkingFunction = NETWORK_FUNCTIONS.SEND_GAME_CODE, contents = settings, contents2 = new HexCellDataList() });
     }
 
     private void Receive(LobbyMessage input)

@@ -16,15 +16,6 @@ public class BattleFogAndPreviewTests
         return BattleManager._instance;
     }
 
-    static void FramesUntil(Func<bool> done)
-    {
-        for (int frame = 0; !done(); frame++)
-        {
-            Assert.True(frame < 1000, "the battle did not get there");
-            EngineLoop.Frame();
-        }
-    }
-
     static HexCoordinates Tile(int x, int z)
     {
         return new HexCoordinates(x, z);
@@ -51,12 +42,12 @@ public class BattleFogAndPreviewTests
         // The knight dashes to (0, 0), 3 tiles from the archer.
         int turns = 0;
         bm.sim.TurnEnded += next => turns++;
-        FramesUntil(() => turns == 1);
+        TestWorld.FramesUntil(() => turns == 1);
         Assert.True(archer.visible);
         Assert.True(archer.GetComponentInChildren<SkinnedMeshRenderer>().enabled);
 
         // The archer's trap appears on its tile, seen.
-        FramesUntil(() => GameObject.Find("MapObjects/10") != null);
+        TestWorld.FramesUntil(() => GameObject.Find("MapObjects/10") != null);
         GameObject trap = GameObject.Find("MapObjects/10");
         Assert.Equal(HexCoordinates.ToWorldPosition(Tile(2, -1)), trap.transform.position);
         Assert.True(trap.GetComponent<AbilityObjectManager>().visible);
@@ -99,11 +90,11 @@ public class BattleFogAndPreviewTests
         BattleManager bm = Load(fog: false);
         Color move = new Color(1f, 1f, 1f, 0.5f);
         // The knight's dash passes (-1, 0), then (0, 0).
-        FramesUntil(() => bm.castTiles != null && bm.castTiles.Highlights(Tile(0, 0), move));
+        TestWorld.FramesUntil(() => bm.castTiles != null && bm.castTiles.Highlights(Tile(0, 0), move));
         Assert.True(bm.castTiles.Highlights(Tile(-1, 0), move));
         int turns = 0;
         bm.sim.TurnEnded += next => turns++;
-        FramesUntil(() => turns == 1);
+        TestWorld.FramesUntil(() => turns == 1);
         Assert.Equal(0, bm.castTiles.Count);
 
         // Painted at half intensity, a tile is half as opaque.
@@ -131,10 +122,10 @@ public class BattleFogAndPreviewTests
             arrow = GameObject.Find("TileVisuals/premove path 2");
             dots = GameObject.Find("TileVisuals/premove 2");
         };
-        FramesUntil(() => arrow != null);
+        TestWorld.FramesUntil(() => arrow != null);
         Assert.Equal(new[] { Tile(-2, 1), Tile(0, 0) }, arrow.GetComponent<PathArrow>().path);
         Assert.Equal(Tile(0, 0), dots.GetComponent<PathDots>().to);
-        FramesUntil(() => bm.battleData.turnCounter == 3);
+        TestWorld.FramesUntil(() => bm.battleData.turnCounter == 3);
         Assert.True(arrow == null && dots == null);
     }
 

@@ -14,16 +14,6 @@ public class ExampleBattleTests
         return BattleManager._instance;
     }
 
-    /// <summary>Frames until the condition holds; fails past a bound, so a stuck battle cannot hang the test.</summary>
-    static void FramesUntil(Func<bool> done)
-    {
-        for (int frame = 0; !done(); frame++)
-        {
-            Assert.True(frame < 1000, "the battle did not get there");
-            EngineLoop.Frame();
-        }
-    }
-
     static string DebugLog(BattleManager bm)
     {
         return File.ReadAllText(Path.Combine(DirectoryConstants.GAMES_LOG_PATH, bm.gameName, "debug.log"));
@@ -84,7 +74,7 @@ public class ExampleBattleTests
         };
         bool won = false;
         bm.sim.BattleWon += () => won = true;
-        FramesUntil(() =>
+        TestWorld.FramesUntil(() =>
         {
             if (checkIn-- == 0)
             {
@@ -114,7 +104,7 @@ public class ExampleBattleTests
     public void StaleMapObjectsAreDroppedAfterATurn()
     {
         BattleManager bm = Load();
-        FramesUntil(() => GameObject.Find("MapObjects/10") != null);
+        TestWorld.FramesUntil(() => GameObject.Find("MapObjects/10") != null);
         Transform mapObjects = GameObject.Find("MapObjects").transform;
         new GameObject("orphan").transform.SetParent(mapObjects);
         GameObject gone = new GameObject("99");
@@ -124,14 +114,14 @@ public class ExampleBattleTests
 
         int turns = 0;
         bm.sim.TurnEnded += next => turns++;
-        FramesUntil(() => turns == 1);
+        TestWorld.FramesUntil(() => turns == 1);
         Assert.Equal(new[] { "10" }, Names(mapObjects));
         Assert.False(bm.battleObjects.ContainsKey(99));
 
         // The trap dissipates in the last turn.
         bool won = false;
         bm.sim.BattleWon += () => won = true;
-        FramesUntil(() => won);
+        TestWorld.FramesUntil(() => won);
         Assert.Empty(Names(mapObjects));
     }
 
@@ -148,7 +138,7 @@ public class ExampleBattleTests
         BattleManager bm = Load();
         bool won = false;
         bm.sim.BattleWon += () => won = true;
-        FramesUntil(() => won);
+        TestWorld.FramesUntil(() => won);
 
         // The last turn's dead unit is still in the turn order; the one before has left it.
         bm.sim.StartBattle();

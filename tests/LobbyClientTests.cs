@@ -42,7 +42,7 @@ public class LobbyClientTests : IDisposable
     public void OneCreatesAGameAndAnotherFindsAndJoinsIt()
     {
         string root = TestWorld.Fresh();
-        int port = FreePorts();
+        int port = TestWorld.FreePorts();
         foreach (string file in new[] { "ServerSettings.xml", "ClientSettings.xml" })
         {
             string path = Path.Combine(root, "Settings", file);
@@ -64,19 +64,19 @@ public class LobbyClientTests : IDisposable
         Assert.Equal("405 ms", GameObject.Find(Create + "GameSpeed/SliderText").GetComponent<Text>().text);
         GameObject.Find(Create + "GameSpeed/Slider").GetComponent<Slider>().value = 10;
         Click(Create + "CreateButton");
-        FramesUntil(() => TyrantGameAndLobbyClient.instance.lobbyServer != null);
+        TestWorld.FramesUntil(() => TyrantGameAndLobbyClient.instance.lobbyServer != null);
         Assert.True(TyrantGameAndLobbyClient.instance.lobbyServer.Connected);
         Assert.Equal("Alpha", TyrantGameAndLobbyClient.instance.gameSettings.gameName);
         Assert.NotEqual(0, TyrantGameAndLobbyClient.instance.hostId);
         // The stand-in reports A to the server before B looks.
-        FramesUntil(() => Listed(port).numPlayers == 1);
+        TestWorld.FramesUntil(() => Listed(port).numPlayers == 1);
 
         // Client B, a new user in a new lobby scene.
         MasterSettings.instance.userSettings.playerName = "Bob";
         SceneMaster.GoToMasterRoom();
         EngineLoop.Frame();
         Transform list = GameObject.Find(Join + "GamesPanel/GamesList").transform;
-        FramesUntil(() => list.childCount == 1 && list.GetChild(0).GetComponent<LobbyGameDisplay>().gameNameText != null);
+        TestWorld.FramesUntil(() => list.childCount == 1 && list.GetChild(0).GetComponent<LobbyGameDisplay>().gameNameText != null);
         LobbyGameDisplay row = list.GetChild(0).GetComponent<LobbyGameDisplay>();
         Assert.Equal("Alpha", row.gameNameText.text);
         Assert.Equal("1 / 2", row.numPlayersText.text);
@@ -100,17 +100,17 @@ public class LobbyClientTests : IDisposable
 
         Set(Join + "JoinPassword", "nope");
         Click(Join + "JoinButton");
-        FramesUntil(() => Error().text == "Wrong password.");
+        TestWorld.FramesUntil(() => Error().text == "Wrong password.");
         Set(Join + "JoinPassword", "pw");
         Click(Join + "JoinButton");
-        FramesUntil(() => TyrantGameAndLobbyClient.instance.lobbyServer != null);
+        TestWorld.FramesUntil(() => TyrantGameAndLobbyClient.instance.lobbyServer != null);
         Assert.True(TyrantGameAndLobbyClient.instance.lobbyServer.Connected);
         Assert.Equal(0, TyrantGameAndLobbyClient.instance.hostId);
-        FramesUntil(() => Listed(port).numPlayers == 2);
+        TestWorld.FramesUntil(() => Listed(port).numPlayers == 2);
 
         Set(Create + "Changeable/GameNameInputField", "Alpha");
         Click(Create + "CreateButton");
-        FramesUntil(() => Error().text == "Game name already exists.");
+        TestWorld.FramesUntil(() => Error().text == "Game name already exists.");
     }
 
     [Fact]
@@ -145,46 +145,12 @@ public class LobbyClientTests : IDisposable
             byte[] data = new LobbyMessage { networkingFunction = NetworkingConstants.NETWORK_FUNCTIONS.SEND_LOBBY_GAMES }.ToByteArray();
             asker.GetStream().Write(BitConverter.GetBytes(data.Length));
             asker.GetStream().Write(data);
-            FramesUntil(() => asker.Available >= 4);
+            TestWorld.FramesUntil(() => asker.Available >= 4);
             byte[] length = new byte[4];
             asker.GetStream().ReadExactly(length);
             byte[] reply = new byte[BitConverter.ToInt32(length)];
             asker.GetStream().ReadExactly(reply);
             return ((LobbyGamesContainer)((LobbyMessage)new LobbyMessage().LoadFromByteArray(reply)).contents).lobbyGameList[0];
-        }
-    }
-
-    /// <summary>Runs frames until the condition holds, for at most 20 s (a lobby server may be starting).</summary>
-    static void FramesUntil(Func<bool> condition)
-    {
-        Stopwatch clock = Stopwatch.StartNew();
-        while (!condition())
-        {
-            Assert.True(clock.Elapsed.TotalSeconds < 20, "no answer in time");
-            EngineLoop.Frame();
-            Thread.Sleep(1);
-        }
-    }
-
-    /// <summary>A loopback port whose next one is free too, for the one lobby server.</summary>
-    static int FreePorts()
-    {
-        for (int tries = 0; ; tries++)
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int found = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            TcpListener next = new TcpListener(IPAddress.Loopback, found + 1);
-            try
-            {
-                next.Start();
-                next.Stop();
-                return found;
-            }
-            catch (SocketException) when (tries < 10)
-            {
-            }
         }
     }
 }

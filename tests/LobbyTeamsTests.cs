@@ -64,7 +64,7 @@ public class LobbyTeamsTests : IDisposable
     {
         (Client a, Client b) = TwoInALobby(archetypeUnique: true);
         Client.Switch(b, a);
-        FramesUntil(() => a.lobby.players.Count == 2);
+        TestWorld.FramesUntil(() => a.lobby.players.Count == 2);
         Assert.True(a.lobby.isHost);
         Assert.False(b.lobby.isHost);
 
@@ -84,7 +84,7 @@ public class LobbyTeamsTests : IDisposable
 
         // A picks a knight: in both lobbies, and for A's team the fighters are greyed out.
         Button(Knight, Male).GetComponent<Button>().onClick.Invoke();
-        FramesUntil(() => a.lobby.lobbyTeam.ContainsJob(Knight));
+        TestWorld.FramesUntil(() => a.lobby.lobbyTeam.ContainsJob(Knight));
         LobbyUnitDisplay shown = GameObject.Find(Canvas + "Unassigned").GetComponentInChildren<LobbyUnitDisplay>();
         Assert.Equal(Knight, shown.lobbyUnit.job);
         Assert.Equal("0", shown.transform.Find("Edit/Job Image").GetComponent<Image>().sprite.name);
@@ -92,11 +92,11 @@ public class LobbyTeamsTests : IDisposable
         Assert.True(Button(Thief, Male).GetComponent<Button>().interactable);
 
         Client.Switch(a, b);
-        FramesUntil(() => b.lobby.players[0].units.Count == 1);
+        TestWorld.FramesUntil(() => b.lobby.players[0].units.Count == 1);
         Assert.Equal(Knight, b.lobby.players[0].units[0].job);
         Assert.True(Button(Knight, Male).GetComponent<Button>().interactable);
         GameObject.Find(Chooser + "random button").GetComponent<Button>().onClick.Invoke();
-        FramesUntil(() => b.lobby.lobbyTeam.units.Count == 1);
+        TestWorld.FramesUntil(() => b.lobby.lobbyTeam.units.Count == 1);
         Assert.NotEqual(JobUtility.JobEnum.Random, b.lobby.lobbyTeam.units[0].job);
         Assert.NotEqual(GenderUtility.GenderEnum.Random, b.lobby.lobbyTeam.units[0].gender);
 
@@ -106,12 +106,12 @@ public class LobbyTeamsTests : IDisposable
         Assert.Null(b.lobby.draggablePlayer);
 
         Client.Switch(b, a);
-        FramesUntil(() => a.lobby.players[1].units.Count == 1);
+        TestWorld.FramesUntil(() => a.lobby.players[1].units.Count == 1);
         Drag(Row(a.lobby.players[1].id), TeamUtility.TeamType.Blue);
-        FramesUntil(() => a.lobby.players[1].team == TeamUtility.TeamType.Blue);
+        TestWorld.FramesUntil(() => a.lobby.players[1].team == TeamUtility.TeamType.Blue);
         Assert.Equal("Blue", Row(a.lobby.players[1].id).transform.parent.name);
         Client.Switch(a, b);
-        FramesUntil(() => b.lobby.players[1].team == TeamUtility.TeamType.Blue);
+        TestWorld.FramesUntil(() => b.lobby.players[1].team == TeamUtility.TeamType.Blue);
     }
 
     [Fact]
@@ -121,7 +121,7 @@ public class LobbyTeamsTests : IDisposable
         b.lobby.MovePlayerToTeam(b.lobby.players[1].id, TeamUtility.TeamType.Red);
         // B's requests are dealt with in order, so once the pick shows, so would the move.
         b.lobby.ClickPickUnit(Thief, Female);
-        FramesUntil(() => b.lobby.lobbyTeam.ContainsJob(Thief));
+        TestWorld.FramesUntil(() => b.lobby.lobbyTeam.ContainsJob(Thief));
         Assert.Null(b.lobby.players[1].team);
     }
 
@@ -183,7 +183,7 @@ public class LobbyTeamsTests : IDisposable
     static (Client, Client) TwoInALobby(bool archetypeUnique)
     {
         string root = TestWorld.Fresh();
-        int port = FreePorts();
+        int port = TestWorld.FreePorts();
         foreach (string file in new[] { "ServerSettings.xml", "ClientSettings.xml" })
         {
             string path = Path.Combine(root, "Settings", file);
@@ -200,7 +200,7 @@ public class LobbyTeamsTests : IDisposable
         GameObject.Find("main canvas/main panel/right panel/game lobby panel/CreateCustomGameCanvas/CreateCustomGamePanel/Changeable/GameNameInputField").GetComponent<InputField>().text = "Alpha";
         GameObject.Find("main canvas/main panel/right panel/game lobby panel/CreateCustomGameCanvas/CreateCustomGamePanel/CreateButton").GetComponent<Button>().onClick.Invoke();
         Client a = new Client();
-        FramesUntil(() => a.lobby.players != null);
+        TestWorld.FramesUntil(() => a.lobby.players != null);
         UnityEngine.Object.DontDestroyOnLoad(a.canvas);
         a.Leave();
 
@@ -209,41 +209,7 @@ public class LobbyTeamsTests : IDisposable
         GameObject.Find("main canvas/main panel/right panel/game lobby panel/JoinCustomGameCanvas/JoinCustomGamePanel/JoinGameName").GetComponent<InputField>().text = "Alpha";
         GameObject.Find("main canvas/main panel/right panel/game lobby panel/JoinCustomGameCanvas/JoinCustomGamePanel/JoinButton").GetComponent<Button>().onClick.Invoke();
         Client b = new Client();
-        FramesUntil(() => b.lobby.players != null && b.lobby.players.Count == 2);
+        TestWorld.FramesUntil(() => b.lobby.players != null && b.lobby.players.Count == 2);
         return (a, b);
-    }
-
-    /// <summary>Runs frames until the condition holds, for at most 20 s (a lobby server may be starting).</summary>
-    static void FramesUntil(Func<bool> condition)
-    {
-        Stopwatch clock = Stopwatch.StartNew();
-        while (!condition())
-        {
-            Assert.True(clock.Elapsed.TotalSeconds < 20, "no answer in time");
-            EngineLoop.Frame();
-            Thread.Sleep(1);
-        }
-    }
-
-    /// <summary>A loopback port whose next one is free too, for the one lobby server.</summary>
-    static int FreePorts()
-    {
-        for (int tries = 0; ; tries++)
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int found = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            TcpListener next = new TcpListener(IPAddress.Loopback, found + 1);
-            try
-            {
-                next.Start();
-                next.Stop();
-                return found;
-            }
-            catch (SocketException) when (tries < 10)
-            {
-            }
-        }
     }
 }

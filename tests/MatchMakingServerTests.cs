@@ -24,7 +24,7 @@ public class MatchMakingServerTests : IDisposable
     public MatchMakingServerTests()
     {
         string root = TestWorld.Fresh();
-        port = FreePorts();
+        port = TestWorld.FreePorts();
         // One game at a time, so the second one finds no free port.
         string path = Path.Combine(root, "Settings", "ServerSettings.xml");
         string xml = Regex.Replace(File.ReadAllText(path), "<port>\\d+</port>", "<port>" + port + "</port>");
@@ -151,7 +151,7 @@ public class MatchMakingServerTests : IDisposable
 
         foreach (TcpClient dropped in new[] { tooLong, notXml })
         {
-            FramesUntil(() => dropped.Client.Poll(0, SelectMode.SelectRead) && dropped.Available == 0);
+            TestWorld.FramesUntil(() => dropped.Client.Poll(0, SelectMode.SelectRead) && dropped.Available == 0);
         }
         TcpClient bob = Connect("bob");
         Send(bob, Message(NETWORK_FUNCTIONS.SEND_LOBBY_GAMES));
@@ -211,46 +211,12 @@ public class MatchMakingServerTests : IDisposable
 
     private static LobbyMessage Reply(TcpClient client)
     {
-        FramesUntil(() => client.Available >= 4);
+        TestWorld.FramesUntil(() => client.Available >= 4);
         byte[] length = new byte[4];
         client.GetStream().ReadExactly(length);
         byte[] data = new byte[BitConverter.ToInt32(length)];
         client.GetStream().ReadExactly(data);
         return (LobbyMessage)new LobbyMessage().LoadFromByteArray(data);
-    }
-
-    /// <summary>Runs frames until the condition holds, for at most 20 s (a lobby server may be starting).</summary>
-    private static void FramesUntil(Func<bool> condition)
-    {
-        Stopwatch clock = Stopwatch.StartNew();
-        while (!condition())
-        {
-            Assert.True(clock.Elapsed.TotalSeconds < 20, "no answer from the server");
-            EngineLoop.Frame();
-            Thread.Sleep(1);
-        }
-    }
-
-    /// <summary>A loopback port whose next one is free too, for the one lobby server.</summary>
-    private static int FreePorts()
-    {
-        for (int tries = 0; ; tries++)
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int found = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            TcpListener next = new TcpListener(IPAddress.Loopback, found + 1);
-            try
-            {
-                next.Start();
-                next.Stop();
-                return found;
-            }
-            catch (SocketException) when (tries < 10)
-            {
-            }
-        }
     }
 
     /// <summary>The lobby servers this test process started (their parent is this process).</summary>

@@ -1,7 +1,12 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Xunit;
 
 /// <summary>
 /// A fresh world for a test: the stand-in's scene emptied and Application.dataPath pointed at a
@@ -42,6 +47,40 @@ public static class TestWorld
         for (int i = 0; i < count; i++)
         {
             EngineLoop.Frame();
+        }
+    }
+
+    /// <summary>Runs frames until the condition holds, for at most 20 s (a lobby server may be starting).</summary>
+    public static void FramesUntil(Func<bool> condition)
+    {
+        Stopwatch clock = Stopwatch.StartNew();
+        while (!condition())
+        {
+            Assert.True(clock.Elapsed.TotalSeconds < 20, "no answer in time");
+            EngineLoop.Frame();
+            Thread.Sleep(1);
+        }
+    }
+
+    /// <summary>A loopback port whose next one is free too, for the one lobby server.</summary>
+    public static int FreePorts()
+    {
+        for (int tries = 0; ; tries++)
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int found = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            TcpListener next = new TcpListener(IPAddress.Loopback, found + 1);
+            try
+            {
+                next.Start();
+                next.Stop();
+                return found;
+            }
+            catch (SocketException) when (tries < 10)
+            {
+            }
         }
     }
 

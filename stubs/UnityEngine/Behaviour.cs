@@ -16,7 +16,5 @@ namespace UnityEngine
                 UpdateLive();
             }
         }
-
-        public bool isActiveAndEnabled => enabledFlag && owner.activeInHierarchy;
     }
 }

@@ -16,11 +16,6 @@ namespace UnityEngine
             Console.Error.WriteLine(message);
         }
 
-        public static void LogError(object message)
-        {
-            Console.Error.WriteLine(message);
-        }
-
         public static void LogException(Exception exception)
         {
             Console.Error.WriteLine(exception);

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: KeyCode with Unity's numbers. OptionsMenu relies on the layout:
 // Alpha0-9, Keypad0-9 and Mouse0-6 run in order, and every keyboard and mouse key comes before
-// JoystickButton0. Of the joystick keys only the first joystick-independent buttons are listed.
+// JoystickButton0. Of the joystick keys only JoystickButton0, the bound it checks, is listed.
 namespace UnityEngine
 {
     public enum KeyCode
@@ -150,24 +150,5 @@ namespace UnityEngine
         Mouse5 = 328,
         Mouse6 = 329,
         JoystickButton0 = 330,
-        JoystickButton1 = 331,
-        JoystickButton2 = 332,
-        JoystickButton3 = 333,
-        JoystickButton4 = 334,
-        JoystickButton5 = 335,
-        JoystickButton6 = 336,
-        JoystickButton7 = 337,
-        JoystickButton8 = 338,
-        JoystickButton9 = 339,
-        JoystickButton10 = 340,
-        JoystickButton11 = 341,
-        JoystickButton12 = 342,
-        JoystickButton13 = 343,
-        JoystickButton14 = 344,
-        JoystickButton15 = 345,
-        JoystickButton16 = 346,
-        JoystickButton17 = 347,
-        JoystickButton18 = 348,
-        JoystickButton19 = 349,
     }
 }

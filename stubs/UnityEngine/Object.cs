@@ -26,10 +26,6 @@ namespace UnityEngine
             set => objectName = value;
         }
 
-        public int GetInstanceID() => instanceId;
-
-        public override string ToString() => name + " (" + GetType().FullName + ")";
-
         public override bool Equals(object other) => (other == null || other is Object) && this == (Object)other;
 
         public override int GetHashCode() => instanceId;
@@ -46,17 +42,7 @@ namespace UnityEngine
 
         public static implicit operator bool(Object exists) => exists != null;
 
-        public static Object Instantiate(Object original) => Clone(original, null, false, default, default);
-
-        public static Object Instantiate(Object original, Transform parent) => Clone(original, parent, false, default, default);
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, null, true, position, rotation);
-
-        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, false, default, default);
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false, default, default);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, null, true, position, rotation);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent);
 
         public static void Destroy(Object obj)
         {
@@ -95,7 +81,7 @@ namespace UnityEngine
 
         internal static void ForgetPendingDestroys() => pendingDestroys.Clear();
 
-        private static Object Clone(Object original, Transform parent, bool placed, Vector3 position, Quaternion rotation)
+        private static Object Clone(Object original, Transform parent)
         {
             var copies = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
@@ -123,12 +109,7 @@ namespace UnityEngine
 
             copy.name = source.name + "(Clone)";
             Transform transform = copy.transform;
-            if (placed)
-            {
-                transform.position = position;
-                transform.rotation = rotation;
-            }
-            else if (parent == null)
+            if (parent == null)
             {
                 // Without a parent the copy keeps the original's place in the world.
                 transform.position = source.transform.position;

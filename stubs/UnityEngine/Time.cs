@@ -17,8 +17,6 @@ namespace UnityEngine
 
         public static float time { get; private set; }
 
-        public static float unscaledTime => time;
-
         public static int frameCount { get; private set; }
 
         public static float fixedDeltaTime => 0.02f;

@@ -21,7 +21,6 @@ namespace UnityEngine
         public Transform parent
         {
             get => parentValue;
-            set => SetParent(value);
         }
 
         public int childCount => children.Count;
@@ -62,12 +61,6 @@ namespace UnityEngine
             set => rotation = Quaternion.Euler(value);
         }
 
-        public Vector3 localEulerAngles
-        {
-            get => localRotationValue.eulerAngles;
-            set => localRotationValue = Quaternion.Euler(value);
-        }
-
         // Like Unity's, only exact without skew: rotated parents with uneven scale make it approximate.
         public Vector3 lossyScale => parentValue == null ? localScaleValue : Vector3.Scale(parentValue.lossyScale, localScaleValue);
 
@@ -80,13 +73,7 @@ namespace UnityEngine
             }
         }
 
-        public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
-
         public Vector3 right => rotation * Vector3.right;
-
-        public Vector3 up => rotation * Vector3.up;
-
-        public Vector3 forward => rotation * Vector3.forward;
 
         public Vector3 TransformPoint(Vector3 point)
         {
@@ -98,12 +85,6 @@ namespace UnityEngine
         {
             Vector3 inParent = parentValue == null ? point : parentValue.InverseTransformPoint(point);
             return Divide(Quaternion.Inverse(localRotationValue) * (inParent - localPositionValue), localScaleValue);
-        }
-
-        public Vector3 TransformVector(Vector3 vector)
-        {
-            Vector3 inParent = localRotationValue * Vector3.Scale(localScaleValue, vector);
-            return parentValue == null ? inParent : parentValue.TransformVector(inParent);
         }
 
         public Vector3 InverseTransformVector(Vector3 vector)

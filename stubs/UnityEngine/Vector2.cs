@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Vector2. `==` is approximate, as in Unity.
+// Stand-in for the Unity engine: Vector2.
 using System;
 
 namespace UnityEngine
@@ -80,16 +80,6 @@ namespace UnityEngine
             return new Vector2(a.x / d, a.y / d);
         }
 
-        public static bool operator ==(Vector2 a, Vector2 b)
-        {
-            return (a - b).sqrMagnitude < 1e-10f;
-        }
-
-        public static bool operator !=(Vector2 a, Vector2 b)
-        {
-            return !(a == b);
-        }
-
         public static implicit operator Vector3(Vector2 v)
         {
             return new Vector3(v.x, v.y, 0f);
@@ -100,7 +90,7 @@ namespace UnityEngine
             return new Vector2(v.x, v.y);
         }
 
-        // Equals is exact, as in Unity; only == is approximate.
+        // Equals is exact, as in Unity.
         public bool Equals(Vector2 other)
         {
             return x.Equals(other.x) && y.Equals(other.y);

@@ -38,11 +38,6 @@ namespace UnityEngine
             get { return new Vector3(0f, 1f, 0f); }
         }
 
-        public static Vector3 down
-        {
-            get { return new Vector3(0f, -1f, 0f); }
-        }
-
         public static Vector3 right
         {
             get { return new Vector3(1f, 0f, 0f); }
@@ -56,11 +51,6 @@ namespace UnityEngine
         public static Vector3 forward
         {
             get { return new Vector3(0f, 0f, 1f); }
-        }
-
-        public static Vector3 back
-        {
-            get { return new Vector3(0f, 0f, -1f); }
         }
 
         public float sqrMagnitude
@@ -83,11 +73,6 @@ namespace UnityEngine
         {
             float length = value.magnitude;
             return length > 1e-5f ? value / length : zero;
-        }
-
-        public static float Dot(Vector3 a, Vector3 b)
-        {
-            return a.x * b.x + a.y * b.y + a.z * b.z;
         }
 
         public static Vector3 Cross(Vector3 a, Vector3 b)

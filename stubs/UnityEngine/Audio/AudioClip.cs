@@ -7,11 +7,5 @@ namespace UnityEngine
         public AudioClip()
         {
         }
-
-        /// <summary>In seconds: a silent placeholder lasts no time.</summary>
-        public float length
-        {
-            get { return 0f; }
-        }
     }
 }

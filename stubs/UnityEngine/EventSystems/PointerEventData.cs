@@ -12,6 +12,6 @@ namespace UnityEngine.EventSystems
         }
 
         /// <summary>Screen position of the pointer, in pixels.</summary>
-        public Vector2 position { get; set; }
+        public Vector2 position { get; }
     }
 }

@@ -9,16 +9,5 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         internal readonly List<Delegate> listeners = new List<Delegate>();
-
-        public void RemoveAllListeners()
-        {
-            listeners.Clear();
-        }
-
-        internal void Remove(Delegate call)
-        {
-            // Unity drops every registration of the same method on the same target.
-            listeners.RemoveAll(d => d.Equals(call));
-        }
     }
 }

@@ -45,27 +45,6 @@ namespace UnityEngine
             public float constant
             {
                 get { return m_ConstantMax; }
-                set { m_ConstantMax = value; }
-            }
-
-            public float constantMin
-            {
-                get { return m_ConstantMin; }
-            }
-
-            public float constantMax
-            {
-                get { return m_ConstantMax; }
-            }
-
-            public float curveMultiplier
-            {
-                get { return m_CurveMultiplier; }
-            }
-
-            public AnimationCurve curve
-            {
-                get { return m_Curve; }
             }
 
             public static implicit operator MinMaxCurve(float constant)
@@ -100,27 +79,6 @@ namespace UnityEngine
                 m_ColorMin = new Color(0f, 0f, 0f, 0f);
                 m_ColorMax = new Color(0f, 0f, 0f, 0f);
                 m_Gradient = gradient;
-            }
-
-            /// <summary>Shares its value with colorMax, as in Unity.</summary>
-            public Color color
-            {
-                get { return m_ColorMax; }
-            }
-
-            public Color colorMin
-            {
-                get { return m_ColorMin; }
-            }
-
-            public Color colorMax
-            {
-                get { return m_ColorMax; }
-            }
-
-            public Gradient gradient
-            {
-                get { return m_Gradient; }
             }
 
             public static implicit operator MinMaxGradient(Color color)
@@ -182,7 +140,6 @@ namespace UnityEngine
             public MinMaxCurve startDelay
             {
                 get { return system.m_StartDelay; }
-                set { system.m_StartDelay = value; }
             }
 
             public MinMaxCurve startLifetime
@@ -405,12 +362,6 @@ namespace UnityEngine
             get { return m_Playing; }
         }
 
-        /// <summary>Particles alive: what Emit added, until a clearing Stop or Clear.</summary>
-        public int particleCount
-        {
-            get { return m_ParticleCount; }
-        }
-
         public void Play(bool withChildren = true)
         {
             foreach (ParticleSystem system in Systems(withChildren))
@@ -445,14 +396,6 @@ namespace UnityEngine
         public void Emit(int count)
         {
             m_ParticleCount = Math.Min(m_MaxParticles, m_ParticleCount + count);
-        }
-
-        public void Clear(bool withChildren = true)
-        {
-            foreach (ParticleSystem system in Systems(withChildren))
-            {
-                system.m_ParticleCount = 0;
-            }
         }
 
         // With children: this system and every one below it, as in Unity.

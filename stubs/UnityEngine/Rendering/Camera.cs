@@ -12,7 +12,6 @@ namespace UnityEngine
 
         [SerializeField] private float m_FieldOfView = 60f;
         [SerializeField] private float m_NearClipPlane = 0.3f;
-        [SerializeField] private float m_FarClipPlane = 1000f;
 
         public Camera()
         {
@@ -43,19 +42,11 @@ namespace UnityEngine
         public float fieldOfView
         {
             get { return m_FieldOfView; }
-            set { m_FieldOfView = value; }
         }
 
         public float nearClipPlane
         {
             get { return m_NearClipPlane; }
-            set { m_NearClipPlane = value; }
-        }
-
-        public float farClipPlane
-        {
-            get { return m_FarClipPlane; }
-            set { m_FarClipPlane = value; }
         }
 
         /// <summary>

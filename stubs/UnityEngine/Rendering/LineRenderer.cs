@@ -31,11 +31,6 @@ namespace UnityEngine
             m_Positions[index] = position;
         }
 
-        public Vector3 GetPosition(int index)
-        {
-            return m_Positions[index];
-        }
-
         public float widthMultiplier
         {
             get { return m_WidthMultiplier; }

@@ -75,10 +75,5 @@ namespace UnityEngine
             object value;
             return properties.TryGetValue(name, out value) ? (float)value : 0f;
         }
-
-        public void SetTexture(string name, Texture value)
-        {
-            properties[name] = value;
-        }
     }
 }

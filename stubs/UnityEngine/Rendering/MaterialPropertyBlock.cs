@@ -22,24 +22,6 @@ namespace UnityEngine
             values[name] = value;
         }
 
-        public Color GetColor(string name)
-        {
-            object value;
-            return values.TryGetValue(name, out value) ? (Color)value : new Color(0f, 0f, 0f, 0f);
-        }
-
-        public float GetFloat(string name)
-        {
-            object value;
-            return values.TryGetValue(name, out value) ? (float)value : 0f;
-        }
-
-        public Texture GetTexture(string name)
-        {
-            object value;
-            return values.TryGetValue(name, out value) ? (Texture)value : null;
-        }
-
         public void Clear()
         {
             values.Clear();

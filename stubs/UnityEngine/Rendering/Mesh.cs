@@ -22,26 +22,6 @@ namespace UnityEngine
             get { return m_Vertices.ToArray(); }
         }
 
-        public Color[] colors
-        {
-            get { return m_Colors.ToArray(); }
-        }
-
-        public Vector3[] normals
-        {
-            get { return m_Normals.ToArray(); }
-        }
-
-        public Vector2[] uv
-        {
-            get { return UVs(0); }
-        }
-
-        public Vector2[] uv2
-        {
-            get { return UVs(1); }
-        }
-
         /// <summary>The triangles of every submesh, in submesh order.</summary>
         public int[] triangles
         {
@@ -132,11 +112,6 @@ namespace UnityEngine
         public void RecalculateBounds()
         {
             // Nothing to do: the stand-in keeps no bounds, as nothing culls or reads them.
-        }
-
-        private Vector2[] UVs(int channel)
-        {
-            return m_UVs[channel] == null ? new Vector2[0] : m_UVs[channel].ToArray();
         }
     }
 }

@@ -56,17 +56,6 @@ namespace UnityEngine
             set { m_Materials = (Material[])value.Clone(); }
         }
 
-        /// <summary>The first of `materials`: this renderer's own copy.</summary>
-        public Material material
-        {
-            get
-            {
-                Material[] all = materials;
-                return all.Length > 0 ? all[0] : null;
-            }
-            set { sharedMaterial = value; }
-        }
-
         /// <summary>
         /// This renderer's own copies of its materials, as in Unity: made on the first read from
         /// the shared ones and put in their place, so later reads and sharedMaterials return the

@@ -26,11 +26,5 @@ namespace UnityEngine.UI
         {
             get { return (RectTransform)transform; }
         }
-
-        /// <summary>Holds the visible alpha (SetAlpha) on top of color.</summary>
-        public CanvasRenderer canvasRenderer
-        {
-            get { return GetComponent<CanvasRenderer>(); }
-        }
     }
 }

@@ -18,7 +18,6 @@ namespace UnityEngine.UI
         public Constraint constraint
         {
             get { return m_Constraint; }
-            set { m_Constraint = value; }
         }
 
         /// <summary>Columns (or rows) the constraint fixes; at least 1, as in Unity.</summary>

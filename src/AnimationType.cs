@@ -5,6 +5,5 @@ public enum AnimationType
     MOVE,
     ATTACK,
     CAST,
-    HIT,
     DEATH
 }

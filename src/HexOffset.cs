@@ -7,16 +7,6 @@ public class HexOffset
     public int X;
     public int Z;
 
-    public HexOffset()
-    {
-    }
-
-    public HexOffset(int x, int z)
-    {
-        X = x;
-        Z = z;
-    }
-
     /// <summary>The tile this offset leads to from <paramref name="from"/>.</summary>
     public HexCoordinates newHexCoordinates(HexCoordinates from)
     {

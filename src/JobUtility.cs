@@ -17,11 +17,8 @@ public static class JobUtility
         Knight,
         Berserker,
         Thief,
-        Assassin,
         Archer,
-        Hunter,
         Wizard,
-        Cleric,
         Necromancer,
     }
 }

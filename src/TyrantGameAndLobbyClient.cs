@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.Net.Sockets;
 using UnityEngine;
 using UnityEngine.UI;
 using static NetworkingConstants;

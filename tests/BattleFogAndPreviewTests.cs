@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
@@ -58,7 +57,6 @@ public class BattleFogAndPreviewTests
     {
         BattleManager bm = Load(fog: true);
         PlayerController pc = PlayerController._instance;
-        InternalSettings vision = MasterSettings.instance.internalSettings;
         // The knight stands on (-2, 0) and the wizard on (-2, 1): (0, 0) is 2 tiles away, (-1, 0)
         // 1 (within fullVisionRadius), (1, 0) 3 (visionRadius) and (2, 0) 4.
         Assert.Subset(pc.visibleTiles, new HashSet<HexCoordinates> { Tile(0, 0), Tile(-1, 0), Tile(1, 0) });
@@ -72,7 +70,7 @@ public class BattleFogAndPreviewTests
         Assert.Contains(Tile(-1, 0), pc.visibleTiles);
         Assert.Equal(bm.grid.map.cells.Count - pc.visibleTiles.Count, Veil().FoggedCount);
 
-        vision.visionOffset = 2;
+        MasterSettings.instance.internalSettings.visionOffset = 2;
         pc.RefreshVisibleTiles();
         Assert.Contains(Tile(0, 0), pc.visibleTiles);
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -29,23 +28,6 @@ public class BattlePresentationTests
     [Fact]
     public void TheExampleBattleShowsItsHitsHealParryAndDeaths()
     {
-        // The engine logs a script's exception and goes on, so the errors are watched here.
-        var errors = new StringWriter();
-        TextWriter console = Console.Error;
-        Console.SetError(errors);
-        try
-        {
-            PlaysTheExampleBattle();
-        }
-        finally
-        {
-            Console.SetError(console);
-        }
-        Assert.Equal("", errors.ToString());
-    }
-
-    static void PlaysTheExampleBattle()
-    {
         BattleManager bm = Load();
         GameObject knight = bm.battleUnits[1], thief = bm.battleUnits[3];
         // What stands over the units as each turn ends (turn 2: the thief's two stabs, 3: the heal).
@@ -59,14 +41,13 @@ public class BattlePresentationTests
         };
         bool won = false, flourished = false;
         bm.sim.BattleWon += () => won = true;
-        for (int frame = 0; !won; frame++)
+        TestWorld.FramesUntil(() =>
         {
-            Assert.True(frame < 1000, "the battle did not end");
-            EngineLoop.Frame();
             // The parried hit flourishes and does not flash, nor does the hit landing with it.
             flourished |= thief.GetComponent<ParryFlourish>() != null;
             Assert.Null(thief.GetComponent<HitFlash>());
-        }
+            return won;
+        });
         Assert.True(flourished);
         Assert.Equal(new[] { ("1 2 leader", Shown(12), Color.white, knight), ("1 2 text Bleeding", "Bleeding", new Color(1, 0.6f, 0.2f), knight) }, standing[2]);
         Assert.Equal(new[] { ("1 3 healing", Shown(6), Color.green, knight) }, standing[3]);

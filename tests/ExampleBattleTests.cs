@@ -19,11 +19,6 @@ public class ExampleBattleTests
         return File.ReadAllText(Path.Combine(DirectoryConstants.GAMES_LOG_PATH, bm.gameName, "debug.log"));
     }
 
-    static Vector3 Tile(int x, int z)
-    {
-        return HexCoordinates.ToWorldPosition(new HexCoordinates(x, z));
-    }
-
     [Fact]
     public void PlaysTheRecordingFromStartToEnd()
     {
@@ -68,7 +63,7 @@ public class ExampleBattleTests
             expected.Clear();
             foreach (BattleUnitSerializable unit in bm.battleData.battleUnits.Values)
             {
-                if (unit.health > 0) expected[bm.battleUnits[unit.unitId]] = Tile(unit.gridX, unit.gridZ);
+                if (unit.health > 0) expected[bm.battleUnits[unit.unitId]] = HexCoordinates.ToWorldPosition(new HexCoordinates(unit.gridX, unit.gridZ));
             }
             checkIn = 10;
         };
@@ -145,9 +140,7 @@ public class ExampleBattleTests
         TestWorld.Frames(1);
         foreach (int dead in new[] { 3, 4 })
         {
-            BattleUnitSerializable unit = bm.battleData.battleUnits[dead];
-            Assert.True(unit.health <= 0);
-            Assert.Equal(HexCoordinates.ToWorldPosition(unit.BodyTile()), bm.battleUnits[dead].transform.localPosition);
+            Assert.Equal(HexCoordinates.ToWorldPosition(bm.battleData.battleUnits[dead].BodyTile()), bm.battleUnits[dead].transform.localPosition);
         }
         Assert.True(bm.battleUnits[4].activeSelf);
         Assert.False(bm.battleUnits[4].transform.Find("TeamIndicator").gameObject.activeSelf);

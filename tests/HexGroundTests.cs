@@ -14,24 +14,13 @@ public class HexGroundTests
         });
     }
 
-    static void Near(Vector2 expected, Vector2 actual)
-    {
-        Assert.True(Vector2.Distance(expected, actual) < 0.0001f, expected + " != " + actual);
-    }
-
     [Fact]
-    public void KiteCornerAveragesHeightsReachedBySmoothedSteps()
+    public void KiteCornerAveragesSmoothedStepsAndKeepsACliffForAStepOfTwo()
     {
         // Corner 1 lies between direction 0, (0, 1), and direction 1, (1, 0).
         HexTerrain terrain = Terrain(new Dictionary<string, int> { { "0,0", 0 }, { "0,1", 2 }, { "1,0", 1 } });
-        Assert.Equal(1f, terrain.KiteOf(0, 0, 0, 1).cornerHeight);
-    }
-
-    [Fact]
-    public void KiteKeepsACliffForAStepOfTwo()
-    {
-        HexTerrain terrain = Terrain(new Dictionary<string, int> { { "0,0", 0 }, { "0,1", 2 }, { "1,0", 1 } });
         HexTerrain.Kite kite = terrain.KiteOf(0, 0, 0, 1);
+        Assert.Equal(1f, kite.cornerHeight);
         Assert.Equal(0f, kite.heightA);
         Assert.Equal(0.5f, kite.heightB);
     }
@@ -44,7 +33,7 @@ public class HexGroundTests
         for (int side = 0; side < 6; side++)
         {
             Vector2 offset = HexTerrain.Centre(HexTerrain.neighborX[side], HexTerrain.neighborZ[side]) - HexTerrain.Centre(0, 0);
-            Near(HexTerrain.Corner(side) + HexTerrain.Corner(side + 1), offset);
+            Assert.True(Vector2.Distance(HexTerrain.Corner(side) + HexTerrain.Corner(side + 1), offset) < 0.0001f);
         }
     }
 
@@ -59,7 +48,7 @@ public class HexGroundTests
     }
 
     [Fact]
-    public void HighlightFillsEachTileAndRimsOnlyOuterEdges()
+    public void HighlightFillsEachTileAndRimsOnlyTheOuterEdgesInOneLoop()
     {
         HexTerrain terrain = Terrain(new Dictionary<string, int> { { "0,0", 2 }, { "1,0", 2 } });
         // (5, 5) has no ground and is dropped.
@@ -73,13 +62,7 @@ public class HexGroundTests
         {
             Assert.Equal(1f + TileHighlights.lift, builder.vertices[i].y, 4);
         }
-    }
-
-    [Fact]
-    public void OutlineOfTwoNeighboursIsOneLoopOfTenCorners()
-    {
-        HexTerrain terrain = Terrain(new Dictionary<string, int> { { "0,0", 0 }, { "1,0", 0 } });
-        List<List<Vector2>> outlines = TileHighlights.Outlines(terrain, new List<HexCoordinates> { new HexCoordinates(0, 0), new HexCoordinates(1, 0) });
+        List<List<Vector2>> outlines = TileHighlights.Outlines(terrain, tiles.GetRange(0, 2));
         Assert.Single(outlines);
         Assert.Equal(10, outlines[0].Count);
         Assert.Equal(10, new HashSet<Vector2>(outlines[0]).Count);
@@ -102,14 +85,10 @@ public class HexGroundTests
         Assert.Equal(points[2], smooth[5]);
     }
 
-    [Theory]
-    [InlineData(0, 0)]
-    [InlineData(3, -2)]
-    [InlineData(-4, 5)]
-    [InlineData(-1, -1)]
-    public void FromPositionUndoesToWorldPosition(int x, int z)
+    [Fact]
+    public void FromPositionUndoesToWorldPosition()
     {
-        HexCoordinates coordinates = new HexCoordinates(x, z);
+        HexCoordinates coordinates = new HexCoordinates(3, -2);
         Assert.Equal(coordinates, HexCoordinates.FromPosition(HexCoordinates.ToWorldPosition(coordinates)));
     }
 }

@@ -1,10 +1,5 @@
 using System;
-using System.Diagnostics;
-using System.IO;
-using System.Net;
 using System.Net.Sockets;
-using System.Text.RegularExpressions;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -15,21 +10,13 @@ using Xunit;
 /// </summary>
 public class LobbyClientTests : IDisposable
 {
-    const string Join = "main canvas/main panel/right panel/game lobby panel/JoinCustomGameCanvas/JoinCustomGamePanel/";
-    const string Create = "main canvas/main panel/right panel/game lobby panel/CreateCustomGameCanvas/CreateCustomGamePanel/";
+    const string Lobby = "main canvas/main panel/right panel/game lobby panel/";
+    const string Join = Lobby + "JoinCustomGameCanvas/JoinCustomGamePanel/";
+    const string Create = Lobby + "CreateCustomGameCanvas/CreateCustomGamePanel/";
 
     public void Dispose()
     {
-        EngineLoop.Reset();
-        foreach (Process lobby in Process.GetProcessesByName("LobbyServer"))
-        {
-            // Only those this test process started: /proc/<pid>/stat is "pid (comm) state ppid ...".
-            if (File.ReadAllText("/proc/" + lobby.Id + "/stat").Split(' ')[3] == Environment.ProcessId.ToString())
-            {
-                lobby.Kill();
-                lobby.WaitForExit(5000);
-            }
-        }
+        TestWorld.StopServers();
     }
 
     static void Set(string path, string text) => GameObject.Find(path).GetComponent<InputField>().text = text;
@@ -41,20 +28,8 @@ public class LobbyClientTests : IDisposable
     [Fact]
     public void OneCreatesAGameAndAnotherFindsAndJoinsIt()
     {
-        string root = TestWorld.Fresh();
-        int port = TestWorld.FreePorts();
-        foreach (string file in new[] { "ServerSettings.xml", "ClientSettings.xml" })
-        {
-            string path = Path.Combine(root, "Settings", file);
-            File.WriteAllText(path, Regex.Replace(File.ReadAllText(path), "<port>\\d+</port>", "<port>" + port + "</port>"));
-        }
-        // The server keeps running through the clients' scenes; its settings object is renamed so
-        // the client's own "Settings" is made.
-        TestWorld.Load("MatchMakingServer");
-        GameObject serverSettings = GameObject.Find("Settings");
-        serverSettings.name = "Server Settings";
-        UnityEngine.Object.DontDestroyOnLoad(serverSettings);
-        UnityEngine.Object.DontDestroyOnLoad(GameObject.Find("MatchMakingServer"));
+        TestWorld.Fresh();
+        int port = TestWorld.Server();
 
         // Client A creates Alpha and gets into its lobby.
         TestWorld.Load("SALTMasterRoom");
@@ -142,15 +117,8 @@ public class LobbyClientTests : IDisposable
     {
         using (TcpClient asker = new TcpClient("127.0.0.1", port))
         {
-            byte[] data = new LobbyMessage { networkingFunction = NetworkingConstants.NETWORK_FUNCTIONS.SEND_LOBBY_GAMES }.ToByteArray();
-            asker.GetStream().Write(BitConverter.GetBytes(data.Length));
-            asker.GetStream().Write(data);
-            TestWorld.FramesUntil(() => asker.Available >= 4);
-            byte[] length = new byte[4];
-            asker.GetStream().ReadExactly(length);
-            byte[] reply = new byte[BitConverter.ToInt32(length)];
-            asker.GetStream().ReadExactly(reply);
-            return ((LobbyGamesContainer)((LobbyMessage)new LobbyMessage().LoadFromByteArray(reply)).contents).lobbyGameList[0];
+            TestWorld.Send(asker, new LobbyMessage { networkingFunction = NetworkingConstants.NETWORK_FUNCTIONS.SEND_LOBBY_GAMES });
+            return ((LobbyGamesContainer)TestWorld.Reply(asker).contents).lobbyGameList[0];
         }
     }
 }

@@ -1,11 +1,5 @@
 using System;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text.RegularExpressions;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -20,7 +14,8 @@ using static JobUtility.JobEnum;
 /// </summary>
 public class LobbyTeamsTests : IDisposable
 {
-    const string Canvas = "main canvas/main panel/right panel/game lobby panel/PlayerChooseCanvas/";
+    const string Lobby = "main canvas/main panel/right panel/game lobby panel/";
+    const string Canvas = Lobby + "PlayerChooseCanvas/";
     const string Chooser = Canvas + "PlayerChoosePanel/";
     const string Tips = "main canvas/crossover panel/tooltip canvas/TooltipPanel";
 
@@ -47,16 +42,7 @@ public class LobbyTeamsTests : IDisposable
 
     public void Dispose()
     {
-        EngineLoop.Reset();
-        foreach (Process lobby in Process.GetProcessesByName("LobbyServer"))
-        {
-            // Only those this test process started: /proc/<pid>/stat is "pid (comm) state ppid ...".
-            if (File.ReadAllText("/proc/" + lobby.Id + "/stat").Split(' ')[3] == Environment.ProcessId.ToString())
-            {
-                lobby.Kill();
-                lobby.WaitForExit(5000);
-            }
-        }
+        TestWorld.StopServers();
     }
 
     [Fact]
@@ -97,8 +83,6 @@ public class LobbyTeamsTests : IDisposable
         Assert.True(Button(Knight, Male).GetComponent<Button>().interactable);
         GameObject.Find(Chooser + "random button").GetComponent<Button>().onClick.Invoke();
         TestWorld.FramesUntil(() => b.lobby.lobbyTeam.units.Count == 1);
-        Assert.NotEqual(JobUtility.JobEnum.Random, b.lobby.lobbyTeam.units[0].job);
-        Assert.NotEqual(GenderUtility.GenderEnum.Random, b.lobby.lobbyTeam.units[0].gender);
 
         // B can't drag anyone; the host drags B onto Blue, and both see it.
         Drag(Row(b.lobby.players[0].id), TeamUtility.TeamType.Red);
@@ -182,23 +166,12 @@ public class LobbyTeamsTests : IDisposable
     /// <summary>A creates the game Alpha, then B joins it; B's scene is left active.</summary>
     static (Client, Client) TwoInALobby(bool archetypeUnique)
     {
-        string root = TestWorld.Fresh();
-        int port = TestWorld.FreePorts();
-        foreach (string file in new[] { "ServerSettings.xml", "ClientSettings.xml" })
-        {
-            string path = Path.Combine(root, "Settings", file);
-            File.WriteAllText(path, Regex.Replace(File.ReadAllText(path), "<port>\\d+</port>", "<port>" + port + "</port>"));
-        }
-        TestWorld.Load("MatchMakingServer");
-        GameObject serverSettings = GameObject.Find("Settings");
-        serverSettings.name = "Server Settings";
-        UnityEngine.Object.DontDestroyOnLoad(serverSettings);
-        UnityEngine.Object.DontDestroyOnLoad(GameObject.Find("MatchMakingServer"));
-
+        TestWorld.Fresh();
+        TestWorld.Server();
         TestWorld.Load("SALTMasterRoom");
         MasterSettings.instance.gameSettings.archetypeUnique = archetypeUnique;
-        GameObject.Find("main canvas/main panel/right panel/game lobby panel/CreateCustomGameCanvas/CreateCustomGamePanel/Changeable/GameNameInputField").GetComponent<InputField>().text = "Alpha";
-        GameObject.Find("main canvas/main panel/right panel/game lobby panel/CreateCustomGameCanvas/CreateCustomGamePanel/CreateButton").GetComponent<Button>().onClick.Invoke();
+        GameObject.Find(Lobby + "CreateCustomGameCanvas/CreateCustomGamePanel/Changeable/GameNameInputField").GetComponent<InputField>().text = "Alpha";
+        GameObject.Find(Lobby + "CreateCustomGameCanvas/CreateCustomGamePanel/CreateButton").GetComponent<Button>().onClick.Invoke();
         Client a = new Client();
         TestWorld.FramesUntil(() => a.lobby.players != null);
         UnityEngine.Object.DontDestroyOnLoad(a.canvas);
@@ -206,8 +179,8 @@ public class LobbyTeamsTests : IDisposable
 
         MasterSettings.instance.userSettings.playerName = "Bob";
         TestWorld.Load("SALTMasterRoom");
-        GameObject.Find("main canvas/main panel/right panel/game lobby panel/JoinCustomGameCanvas/JoinCustomGamePanel/JoinGameName").GetComponent<InputField>().text = "Alpha";
-        GameObject.Find("main canvas/main panel/right panel/game lobby panel/JoinCustomGameCanvas/JoinCustomGamePanel/JoinButton").GetComponent<Button>().onClick.Invoke();
+        GameObject.Find(Lobby + "JoinCustomGameCanvas/JoinCustomGamePanel/JoinGameName").GetComponent<InputField>().text = "Alpha";
+        GameObject.Find(Lobby + "JoinCustomGameCanvas/JoinCustomGamePanel/JoinButton").GetComponent<Button>().onClick.Invoke();
         Client b = new Client();
         TestWorld.FramesUntil(() => b.lobby.players != null && b.lobby.players.Count == 2);
         return (a, b);

@@ -72,17 +72,7 @@ public class MapEditorTests
     }
 
     [Fact]
-    public void ASizeOutOfBoundsLeavesTheGridAsItWas()
-    {
-        Open();
-        Generate(3);
-        Generate(SettingsConstants.MIN_MAP_SIZE - 1);
-        Find<Button>("Clear").onClick.Invoke();
-        Assert.Equal(37, HexGrid._instance.map.cells.Count);
-    }
-
-    [Fact]
-    public void SavingWithoutANameAsksForOne()
+    public void AnEmptyNameIsAskedForAndASizeOutOfBoundsLeavesTheGridAsItWas()
     {
         Open();
         Generate(3);
@@ -90,5 +80,9 @@ public class MapEditorTests
         Find<Button>("Save").onClick.Invoke();
         Assert.Equal("Enter Map Name", Find<Text>("EnterMapName").text);
         Assert.False(Directory.Exists(MapLibrary.OwnFolder));
+
+        Generate(SettingsConstants.MIN_MAP_SIZE - 1);
+        Find<Button>("Clear").onClick.Invoke();
+        Assert.Equal(37, HexGrid._instance.map.cells.Count);
     }
 }

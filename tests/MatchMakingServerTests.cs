@@ -2,14 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
-using UnityEngine;
 using Xunit;
 using static NetworkingConstants;
+using static TestWorld;
 
 /// <summary>
 /// The matchmaking server scene, run by the stand-in's loop on a free loopback port, talked to
@@ -23,13 +21,11 @@ public class MatchMakingServerTests : IDisposable
 
     public MatchMakingServerTests()
     {
-        string root = TestWorld.Fresh();
-        port = TestWorld.FreePorts();
+        Fresh();
         // One game at a time, so the second one finds no free port.
-        string path = Path.Combine(root, "Settings", "ServerSettings.xml");
-        string xml = Regex.Replace(File.ReadAllText(path), "<port>\\d+</port>", "<port>" + port + "</port>");
-        File.WriteAllText(path, Regex.Replace(xml, "<gameLimit>\\d+</gameLimit>", "<gameLimit>1</gameLimit>"));
-        TestWorld.Load("MatchMakingServer");
+        string path = DirectoryConstants.SERVER_SETTINGS_PATH;
+        File.WriteAllText(path, Regex.Replace(File.ReadAllText(path), "<gameLimit>\\d+</gameLimit>", "<gameLimit>1</gameLimit>"));
+        port = Server();
     }
 
     public void Dispose()
@@ -38,11 +34,7 @@ public class MatchMakingServerTests : IDisposable
         {
             socket.Close();
         }
-        foreach (Process lobby in LobbyServers())
-        {
-            lobby.Kill();
-            lobby.WaitForExit(5000);
-        }
+        StopServers();
     }
 
     [Fact]
@@ -55,8 +47,6 @@ public class MatchMakingServerTests : IDisposable
         Assert.Equal((port + 1).ToString(), info.name);
         Assert.True(int.TryParse(info.secret, out _));
         Assert.Equal("g1", ((GameSettings)info.contents).gameName);
-        // The lobby server holds the players' connections on its port.
-        sockets.Add(new TcpClient("127.0.0.1", port + 1));
 
         TcpClient bob = Connect("bob");
         Send(bob, Message(NETWORK_FUNCTIONS.SEND_LOBBY_GAMES));
@@ -133,7 +123,7 @@ public class MatchMakingServerTests : IDisposable
         lobby.Kill();
         lobby.WaitForExit(5000);
         // Its connection closed with it; the server notices in its next fixed step.
-        TestWorld.Frames(3);
+        Frames(3);
 
         Send(alice, Message(NETWORK_FUNCTIONS.SEND_LOBBY_GAMES));
         Assert.Empty(((LobbyGamesContainer)Reply(alice).contents).lobbyGameList);
@@ -151,7 +141,7 @@ public class MatchMakingServerTests : IDisposable
 
         foreach (TcpClient dropped in new[] { tooLong, notXml })
         {
-            TestWorld.FramesUntil(() => dropped.Client.Poll(0, SelectMode.SelectRead) && dropped.Available == 0);
+            FramesUntil(() => dropped.Client.Poll(0, SelectMode.SelectRead) && dropped.Available == 0);
         }
         TcpClient bob = Connect("bob");
         Send(bob, Message(NETWORK_FUNCTIONS.SEND_LOBBY_GAMES));
@@ -174,72 +164,15 @@ public class MatchMakingServerTests : IDisposable
         return Reply(client);
     }
 
-    private static GameSettings Settings(string name, string password = null)
+    private static GameSettings Settings(string name, string password = null) => new GameSettings
     {
-        GameSettings settings = new GameSettings();
-        settings.gameName = name;
-        settings.gamePassword = password;
-        settings.players = 2;
-        settings.mapSize = 5;
-        settings.gameSpeed = 5;
-        settings.jobsMeta = new JobsMeta();
-        settings.abilitiesMeta = new AbilitiesMeta();
-        settings.effectsMeta = new EffectsMeta();
-        settings.passivesMeta = new PassivesMeta();
-        return settings;
-    }
+        gameName = name, gamePassword = password, players = 2, mapSize = 5, gameSpeed = 5,
+        jobsMeta = new JobsMeta(), abilitiesMeta = new AbilitiesMeta(), effectsMeta = new EffectsMeta(), passivesMeta = new PassivesMeta()
+    };
 
     private static LobbyMessage Message(NETWORK_FUNCTIONS function, string name = null, string message = null,
-        string secret = null, TyrantSerializable contents = null, TyrantSerializable contents2 = null)
-    {
-        LobbyMessage lobbyMessage = new LobbyMessage();
-        lobbyMessage.networkingFunction = function;
-        lobbyMessage.name = name;
-        lobbyMessage.message = message;
-        lobbyMessage.secret = secret;
-        lobbyMessage.contents = contents;
-        lobbyMessage.contents2 = contents2;
-        return lobbyMessage;
-    }
-
-    private static void Send(TcpClient client, LobbyMessage message)
-    {
-        byte[] data = message.ToByteArray();
-        client.GetStream().Write(BitConverter.GetBytes(data.Length));
-        client.GetStream().Write(data);
-    }
-
-    private static LobbyMessage Reply(TcpClient client)
-    {
-        TestWorld.FramesUntil(() => client.Available >= 4);
-        byte[] length = new byte[4];
-        client.GetStream().ReadExactly(length);
-        byte[] data = new byte[BitConverter.ToInt32(length)];
-        client.GetStream().ReadExactly(data);
-        return (LobbyMessage)new LobbyMessage().LoadFromByteArray(data);
-    }
-
-    /// <summary>The lobby servers this test process started (their parent is this process).</summary>
-    private static List<Process> LobbyServers()
-    {
-        List<Process> started = new List<Process>();
-        foreach (Process process in Process.GetProcessesByName("LobbyServer"))
-        {
-            try
-            {
-                // /proc/<pid>/stat: pid (comm) state ppid ...
-                if (File.ReadAllText("/proc/" + process.Id + "/stat").Split(' ')[3] == Environment.ProcessId.ToString())
-                {
-                    started.Add(process);
-                }
-            }
-            catch (IOException)
-            {
-                // gone meanwhile
-            }
-        }
-        return started;
-    }
+        string secret = null, TyrantSerializable contents = null, TyrantSerializable contents2 = null) =>
+        new LobbyMessage { networkingFunction = function, name = name, message = message, secret = secret, contents = contents, contents2 = contents2 };
 
     private static string Arg(Process process, string name)
     {

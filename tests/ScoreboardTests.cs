@@ -15,11 +15,7 @@ public class ScoreboardTests
         BattleManager bm = BattleManager._instance;
         bool won = false;
         bm.sim.BattleWon += () => won = true;
-        for (int frame = 0; !won; frame++)
-        {
-            Assert.True(frame < 1000, "the battle did not end");
-            EngineLoop.Frame();
-        }
+        TestWorld.FramesUntil(() => won);
         return bm;
     }
 

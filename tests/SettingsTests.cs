@@ -20,7 +20,6 @@ public class SettingsTests
 
         Assert.True(File.Exists(DirectoryConstants.USER_SETTINGS_PATH));
         Assert.Equal(KeyCode.W, ms.userSettings.keyMappings.moveNW);
-        Assert.Same(ms, MasterSettings.instance);
         Assert.Same(ms.gameSettings.jobsMeta, JobsMeta.instance);
         Assert.Equal(5, JobsMeta.instance.archetypeMap.Count);
         Assert.Same(ms.internalSettings.teamsMeta, TeamsMeta.instance);

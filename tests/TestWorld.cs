@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -82,6 +84,76 @@ public static class TestWorld
             {
             }
         }
+    }
+
+    /// <summary>
+    /// The matchmaking server on free ports, named by the client settings too, kept through the
+    /// clients' scenes; its "Settings" is renamed so a client's scene makes its own. Returns the port.
+    /// </summary>
+    public static int Server()
+    {
+        int port = FreePorts();
+        foreach (string path in new[] { DirectoryConstants.SERVER_SETTINGS_PATH, DirectoryConstants.CLIENT_SETTINGS_PATH })
+        {
+            File.WriteAllText(path, Regex.Replace(File.ReadAllText(path), "<port>\\d+</port>", "<port>" + port + "</port>"));
+        }
+        Load("MatchMakingServer");
+        GameObject settings = GameObject.Find("Settings");
+        settings.name = "Server Settings";
+        UnityEngine.Object.DontDestroyOnLoad(settings);
+        UnityEngine.Object.DontDestroyOnLoad(GameObject.Find("MatchMakingServer"));
+        return port;
+    }
+
+    /// <summary>The lobby servers this test process started (their parent is this process).</summary>
+    public static List<Process> LobbyServers()
+    {
+        List<Process> started = new List<Process>();
+        foreach (Process process in Process.GetProcessesByName("LobbyServer"))
+        {
+            try
+            {
+                // /proc/<pid>/stat: pid (comm) state ppid ...
+                if (File.ReadAllText("/proc/" + process.Id + "/stat").Split(' ')[3] == Environment.ProcessId.ToString())
+                {
+                    started.Add(process);
+                }
+            }
+            catch (IOException)
+            {
+                // gone meanwhile
+            }
+        }
+        return started;
+    }
+
+    /// <summary>Ends the scene and the lobby servers it started.</summary>
+    public static void StopServers()
+    {
+        EngineLoop.Reset();
+        foreach (Process lobby in LobbyServers())
+        {
+            lobby.Kill();
+            lobby.WaitForExit(5000);
+        }
+    }
+
+    /// <summary>A message in the servers' framing: 4-byte length, then the message bytes.</summary>
+    public static void Send(TcpClient client, LobbyMessage message)
+    {
+        byte[] data = message.ToByteArray();
+        client.GetStream().Write(BitConverter.GetBytes(data.Length));
+        client.GetStream().Write(data);
+    }
+
+    public static LobbyMessage Reply(TcpClient client)
+    {
+        FramesUntil(() => client.Available >= 4);
+        byte[] length = new byte[4];
+        client.GetStream().ReadExactly(length);
+        byte[] data = new byte[BitConverter.ToInt32(length)];
+        client.GetStream().ReadExactly(data);
+        return (LobbyMessage)new LobbyMessage().LoadFromByteArray(data);
     }
 
     private static void Copy(string from, string to)

@@ -8,12 +8,6 @@ public static class BattleScene
 {
     const string Canvas = "UIManager/UICanvas/";
 
-    // The demo's Settings are its own: SceneMaster.GoToDemo destroys the ones before.
-    public static void BuildExample()
-    {
-        Build();
-    }
-
     public static void Build()
     {
         Scenes.Settings();
@@ -29,11 +23,9 @@ public static class BattleScene
         grid.Refresh();
 
         // The tile under the pointer: a sprite laid flat, which its GroundDecal lays on the ground.
-        // The TileCursor first, as CursorManager looks for it in Awake.
-        GameObject cursor = Scenes.Make("CursorManager/TileCursor", typeof(TileCursor));
+        GameObject cursor = Scenes.TileCursor();
         cursor.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
         cursor.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Sprites/TileCursor");
-        cursor.transform.parent.gameObject.AddComponent<CursorManager>();
 
         foreach (string container in new[] { "Units", "Effects", "MapObjects", "LingeringParticles", "TileVisuals/CastTiles" })
         {
@@ -53,7 +45,7 @@ public static class BattleScene
         // The player's unit's health, shown on hover.
         Scenes.Make(Canvas + "HealthBar/Text", typeof(Text)).transform.parent.gameObject.AddComponent<HealthBar>();
         Scenes.Make(Canvas + "AboveUnitPanels");
-        Scenes.Make(Canvas + "Leave", typeof(Button)).GetComponent<Button>().onClick.AddListener(SceneMaster.GoToMasterRoom);
+        Scenes.Button(Canvas + "Leave", SceneMaster.GoToMasterRoom);
 
         Scenes.Make("PlayerController", typeof(PlayerController));
         Scenes.Make("LevelManager", typeof(BattleManager));

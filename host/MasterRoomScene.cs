@@ -1,20 +1,22 @@
 using System;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 /// <summary>SALTMasterRoom, the client's first scene: the lobby.</summary>
 public static class MasterRoomScene
 {
+    // The create panel: issue 7's options menu clones its controls, issue 9 wires them to the client.
+    private const string CreatePanel = "main canvas/main panel/right panel/game lobby panel/CreateCustomGameCanvas/CreateCustomGamePanel";
+
     public static void Build()
     {
         Scenes.Settings();
         // Kept across scene loads like Settings, so the lobby links reach the battle; SceneMaster
         // drops it on the way back here or to the demo, and this scene makes new ones.
         Scenes.Make("Clients", typeof(PersistentData), typeof(TyrantMatchMakingClient), typeof(TyrantGameAndLobbyClient));
-        Button("main canvas/main panel/map editor button", SceneMaster.GoToMapEditor);
-        Button("main canvas/main panel/demo button", SceneMaster.GoToDemo);
-        Button("main canvas/main panel/exit button", SceneMaster.Exit);
+        Scenes.Button("main canvas/main panel/map editor button", SceneMaster.GoToMapEditor);
+        Scenes.Button("main canvas/main panel/demo button", SceneMaster.GoToDemo);
+        Scenes.Button("main canvas/main panel/exit button", SceneMaster.Exit);
         BuildOptions();
         BuildLobby();
         BuildTeams();
@@ -72,7 +74,6 @@ public static class MasterRoomScene
     private static void BuildLobby()
     {
         const string join = "main canvas/main panel/right panel/game lobby panel/JoinCustomGameCanvas/JoinCustomGamePanel";
-        const string create = "main canvas/main panel/right panel/game lobby panel/CreateCustomGameCanvas/CreateCustomGamePanel";
         TyrantMatchMakingClient client = GameObject.Find("Clients").GetComponent<TyrantMatchMakingClient>();
         GameSettings settings = MasterSettings.instance.gameSettings;
 
@@ -82,27 +83,17 @@ public static class MasterRoomScene
         client.joinGameName = Scenes.Make(join + "/JoinGameName", typeof(InputField)).GetComponent<InputField>();
         client.joinPassword = Scenes.Make(join + "/JoinPassword", typeof(InputField)).GetComponent<InputField>();
         client.errorText = Scenes.Make(join + "/ErrorText", typeof(Text)).GetComponent<Text>();
-        Button(join + "/JoinButton", client.Join);
+        Scenes.Button(join + "/JoinButton", client.Join);
 
-        client.gameName = GameObject.Find(create + "/Changeable/GameNameInputField").GetComponent<InputField>();
-        client.gamePassword = Scenes.Make(create + "/Changeable/GamePasswordInputField", typeof(InputField)).GetComponent<InputField>();
-        client.fogOfWar = GameObject.Find(create + "/FogOfWar").GetComponent<Toggle>();
+        client.gameName = GameObject.Find(CreatePanel + "/Changeable/GameNameInputField").GetComponent<InputField>();
+        client.gamePassword = Scenes.Make(CreatePanel + "/Changeable/GamePasswordInputField", typeof(InputField)).GetComponent<InputField>();
+        client.fogOfWar = GameObject.Find(CreatePanel + "/FogOfWar").GetComponent<Toggle>();
         client.fogOfWar.isOn = settings.fogOfWar;
-        client.mapSize = Range(GameObject.Find(create + "/MapSize/Slider"), SettingsConstants.MIN_MAP_SIZE, SettingsConstants.MAX_MAP_SIZE, settings.mapSize);
-        Scenes.Make(create + "/GameSpeed", typeof(GameSpeedSlider));
-        Scenes.Make(create + "/GameSpeed/SliderText", typeof(Text));
-        client.gameSpeed = Range(Scenes.Make(create + "/GameSpeed/Slider", typeof(Slider)), SettingsConstants.MIN_GAME_SPEED, SettingsConstants.MAX_GAME_SPEED, settings.gameSpeed);
-        Button(create + "/CreateButton", client.Create);
-    }
-
-    private static Slider Range(GameObject sliderObject, int min, int max, int value)
-    {
-        Slider slider = sliderObject.GetComponent<Slider>();
-        slider.wholeNumbers = true;
-        slider.minValue = min;
-        slider.maxValue = max;
-        slider.value = value;
-        return slider;
+        client.mapSize = Scenes.Range(GameObject.Find(CreatePanel + "/MapSize/Slider"), SettingsConstants.MIN_MAP_SIZE, SettingsConstants.MAX_MAP_SIZE, settings.mapSize);
+        Scenes.Make(CreatePanel + "/GameSpeed", typeof(GameSpeedSlider));
+        Scenes.Make(CreatePanel + "/GameSpeed/SliderText", typeof(Text));
+        client.gameSpeed = Scenes.Range(Scenes.Make(CreatePanel + "/GameSpeed/Slider", typeof(Slider)), SettingsConstants.MIN_GAME_SPEED, SettingsConstants.MAX_GAME_SPEED, settings.gameSpeed);
+        Scenes.Button(CreatePanel + "/CreateButton", client.Create);
     }
 
     /// <summary>
@@ -111,33 +102,27 @@ public static class MasterRoomScene
     /// </summary>
     private static void BuildOptions()
     {
-        const string create = "main canvas/main panel/right panel/game lobby panel/CreateCustomGameCanvas/CreateCustomGamePanel";
-        Scenes.Make(create + "/SettingsHeader", typeof(Text));
-        Scenes.Make(create + "/GameNameText", typeof(Text));
-        Scenes.Make(create + "/FogOfWar", typeof(Toggle));
-        Scenes.Make(create + "/FogOfWar/Background", typeof(Image));
-        Scenes.Make(create + "/FogOfWar/Label", typeof(Text));
-        Scenes.Make(create + "/MapSize", typeof(SliderPanel));
-        Scenes.Make(create + "/MapSize/Text", typeof(Text));
-        Scenes.Make(create + "/MapSize/Slider", typeof(Slider));
-        Scenes.Make(create + "/MapSize/SliderText", typeof(Text));
-        Scenes.Make(create + "/Changeable/GameNameInputField", typeof(InputField));
+        Scenes.Make(CreatePanel + "/SettingsHeader", typeof(Text));
+        Scenes.Make(CreatePanel + "/GameNameText", typeof(Text));
+        Scenes.Make(CreatePanel + "/FogOfWar", typeof(Toggle));
+        Scenes.Make(CreatePanel + "/FogOfWar/Background", typeof(Image));
+        Scenes.Make(CreatePanel + "/FogOfWar/Label", typeof(Text));
+        Scenes.Make(CreatePanel + "/MapSize", typeof(SliderPanel));
+        Scenes.Make(CreatePanel + "/MapSize/Text", typeof(Text));
+        Scenes.Make(CreatePanel + "/MapSize/Slider", typeof(Slider));
+        Scenes.Make(CreatePanel + "/MapSize/SliderText", typeof(Text));
+        Scenes.Make(CreatePanel + "/Changeable/GameNameInputField", typeof(InputField));
 
         GameObject popup = Scenes.Make("main canvas/options popup");
-        Button("main canvas/options popup/close button", () => popup.SetActive(false));
-        Button("main canvas/options popup/exit button", () => popup.SetActive(false));
+        Scenes.Button("main canvas/options popup/close button", () => popup.SetActive(false));
+        Scenes.Button("main canvas/options popup/exit button", () => popup.SetActive(false));
         Scenes.Make("main canvas/options popup/exit button/Text", typeof(Text));
         popup.SetActive(false);
 
         MainLobbyManager lobby = Scenes.Make("LobbyManager", typeof(MainLobbyManager)).GetComponent<MainLobbyManager>();
         lobby.playerNameText = Scenes.Make("main canvas/main panel/player name", typeof(Text)).GetComponent<Text>();
         lobby.optionsPopup = (RectTransform)popup.transform;
-        lobby.createPanel = GameObject.Find(create).transform;
-        Button("main canvas/main panel/options button", lobby.ShowOptions);
-    }
-
-    private static void Button(string path, UnityAction click)
-    {
-        Scenes.Make(path, typeof(Button)).GetComponent<Button>().onClick.AddListener(click);
+        lobby.createPanel = GameObject.Find(CreatePanel).transform;
+        Scenes.Button("main canvas/main panel/options button", lobby.ShowOptions);
     }
 }

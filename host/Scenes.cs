@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
 
 // The objects each scene holds, only those the scripts find or need (scenes themselves are not
 // written). One builder per scene, in its own file.
@@ -10,7 +12,9 @@ public static class Scenes
     {
         { "SALTMasterRoom", MasterRoomScene.Build },
         { "Map Editor", MapEditorScene.Build },
-        { "ExampleBattle", BattleScene.BuildExample },
+        // The demo is the battle scene too; its Settings are its own, as SceneMaster.GoToDemo
+        // destroys the ones before.
+        { "ExampleBattle", BattleScene.Build },
         { "Battle", BattleScene.Build },
         { "GameRunner", GameRunnerScene.Build },
         { "MatchMakingServer", MatchMakingServerScene.Build },
@@ -63,5 +67,33 @@ public static class Scenes
             made.AddComponent(component);
         }
         return made;
+    }
+
+    /// <summary>A button at a slash path, calling onClick when clicked.</summary>
+    public static void Button(string path, UnityAction onClick)
+    {
+        Make(path, typeof(Button)).GetComponent<Button>().onClick.AddListener(onClick);
+    }
+
+    /// <summary>A slider's range of whole numbers and its value in it.</summary>
+    public static Slider Range(GameObject sliderObject, int min, int max, int value)
+    {
+        Slider slider = sliderObject.GetComponent<Slider>();
+        slider.wholeNumbers = true;
+        slider.minValue = min;
+        slider.maxValue = max;
+        slider.value = value;
+        return slider;
+    }
+
+    /// <summary>
+    /// The TileCursor under its CursorManager: the cursor first, as CursorManager looks for it in
+    /// Awake.
+    /// </summary>
+    public static GameObject TileCursor()
+    {
+        GameObject cursor = Make("CursorManager/TileCursor", typeof(TileCursor));
+        cursor.transform.parent.gameObject.AddComponent<CursorManager>();
+        return cursor;
     }
 }

@@ -19,11 +19,7 @@ public static class AdjustmentPresenter
     public static void PostAdjustmentAnimate(TierOneAdjustment adjustment, EntityManager entity)
     {
         // The entity turns to the side the adjustment faced it to.
-        if (entity.entityDisplay != null)
-        {
-            entity.entityDisplay.hexDirection = entity.hexDirection;
-            entity.entityDisplay.faceHexDirection();
-        }
+        entity.FaceDisplay();
         // A unit's ability leaves its particle where the unit stands, if the player sees it; an
         // ability that makes an object shows its particle on the object instead.
         BattleUnitManager unit = entity as BattleUnitManager;

@@ -10,9 +10,7 @@ public class EffectsManager : MonoBehaviour
     /// <summary>Shows an icon per effect on the unit.</summary>
     public void Refresh()
     {
-        var old = new List<GameObject>();
-        foreach (Transform icon in transform) old.Add(icon.gameObject);
-        foreach (GameObject icon in old) DestroyImmediate(icon);
+        Utility.ClearChildren(transform);
         InternalSettings settings = MasterSettings.instance.internalSettings;
         List<Effect> effects = bum.battleUnit.effects;
         int shown = Mathf.Min(effects.Count, settings.numberOfVisibleEffects);

@@ -16,6 +16,7 @@ public class EntityManager : UnitAnimationManager
     public override void Update()
     {
         base.Update();
+        FaceDisplay();
         // Durations count in milliseconds, like the battle clock.
         translator.Advance(Time.deltaTime * 1000f);
     }

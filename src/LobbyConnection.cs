@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net.Sockets;
 
 /// <summary>
@@ -17,9 +18,15 @@ public class LobbyConnection : TcpClient
 
     public void Send(LobbyMessage message)
     {
+        Write(GetStream(), message);
+    }
+
+    /// <summary>Writes one message in this framing to any stream, a server's own connections too.</summary>
+    public static void Write(Stream stream, LobbyMessage message)
+    {
         byte[] data = message.ToByteArray();
-        GetStream().Write(BitConverter.GetBytes(data.Length));
-        GetStream().Write(data);
+        stream.Write(BitConverter.GetBytes(data.Length));
+        stream.Write(data);
     }
 
     /// <summary>The messages that have arrived whole; takes only what has arrived, so the frame never waits on the network.</summary>

@@ -133,7 +133,7 @@ public class PlayerController : MonoBehaviour, IBattleComponent
     /// <summary>Whether the player sees an object standing on tile: their own always.</summary>
     public bool SeesObject(AbilityObjectSerializable abilityObject, HexCoordinates tile)
     {
-        return (seated && bm.battlePlayers[playerId].units.Contains(abilityObject.parent)) || visibleTiles.Contains(new HexCoordinates(tile.X, tile.Z));
+        return (seated && bm.battlePlayers[playerId].units.Contains(abilityObject.parent)) || visibleTiles.Contains(tile);
     }
 
     // The views were rebuilt, so the controlled unit's view is a new object; the first refresh of
@@ -165,9 +165,8 @@ public class PlayerController : MonoBehaviour, IBattleComponent
     {
         foreach (GameObject unit in BattleManager._instance.battleUnits.Values)
         {
-            BattleUnitManager view = unit.GetComponent<BattleUnitManager>();
-            view.WipeAttackPreviews();
-            view.WipePremovePreviews();
+            // The premove previews include the attack previews.
+            unit.GetComponent<BattleUnitManager>().WipePremovePreviews();
         }
     }
 }

@@ -23,11 +23,16 @@ public class UnitAnimationManager : MonoBehaviour
         entityDisplay = GetComponent<EntityDisplay>();
     }
 
-    // Plays the clip on (a clip lasts a second at speed 1) and keeps the display facing the
-    // entity's side of its hex.
+    // Plays the clip on (a clip lasts a second at speed 1). Facing is left to the subclasses:
+    // GhostManager faces its display itself, after its glide.
     public virtual void Update()
     {
         animationTime = Mathf.Min(1f, animationTime + Time.deltaTime * animationSpeed);
+    }
+
+    /// <summary>Turns the display, if any, to the entity's side of its hex at once.</summary>
+    public void FaceDisplay()
+    {
         if (entityDisplay != null)
         {
             entityDisplay.hexDirection = hexDirection;

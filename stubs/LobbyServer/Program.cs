@@ -166,7 +166,7 @@ public static class Program
             message.contents2 = lobby;
             try
             {
-                Write(player.Value, message);
+                LobbyConnection.Write(player.Value, message);
             }
             catch (IOException)
             {
@@ -185,15 +185,8 @@ public static class Program
         message.message = text;
         lock (matchMaking)
         {
-            Write(matchMaking, message);
+            LobbyConnection.Write(matchMaking, message);
         }
-    }
-
-    private static void Write(Stream stream, LobbyMessage message)
-    {
-        byte[] data = message.ToByteArray();
-        stream.Write(BitConverter.GetBytes(data.Length));
-        stream.Write(data);
     }
 
     /// <summary>The next message, or null once the server has closed the connection.</summary>

@@ -37,13 +37,10 @@ namespace UnityEngine
             Messages.Send(this, wanted ? "OnEnable" : "OnDisable");
         }
 
+        // DestroyImmediate has marked it as being destroyed, which ends its live state.
         internal override void DestroyNow()
         {
-            if (live)
-            {
-                live = false;
-                Messages.Send(this, "OnDisable");
-            }
+            UpdateLive();
             if (awoken) Messages.Send(this, "OnDestroy");
             owner.components.Remove(this);
             destroyed = true;

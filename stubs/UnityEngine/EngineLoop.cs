@@ -23,6 +23,9 @@ namespace UnityEngine
         };
 
         private static bool initialized;
+        // The [RuntimeInitializeOnLoadMethod] statics, found on the first frame only: the scripts'
+        // assemblies stay the same for the whole run, however often Reset starts the loop again.
+        private static List<(RuntimeInitializeLoadType, MethodInfo)> initializers;
         // Time gathered that the fixed steps have not used up yet.
         private static double fixedTimeLeft;
 
@@ -35,7 +38,10 @@ namespace UnityEngine
             SceneManager.LoadPending();
             if (first) RunInitializers(afterSceneLoad: true);
 
-            foreach (Component component in GameObject.SceneComponents())
+            // One walk of the scene for the whole frame: what the scripts make during it is not
+            // started, so it would wait for the next frame's Start anyway.
+            List<Component> components = GameObject.SceneComponents();
+            foreach (Component component in components)
             {
                 if (component.started || !component.live) continue;
                 component.started = true;
@@ -44,11 +50,11 @@ namespace UnityEngine
             for (fixedTimeLeft += deltaTime; fixedTimeLeft >= Time.fixedDeltaTime; fixedTimeLeft -= Time.fixedDeltaTime)
             {
                 Time.inFixedStep = true;
-                SendToStarted("FixedUpdate");
+                SendToStarted(components, "FixedUpdate");
                 Time.inFixedStep = false;
             }
-            SendToStarted("Update");
-            SendToStarted("LateUpdate");
+            SendToStarted(components, "Update");
+            SendToStarted(components, "LateUpdate");
 
             Object.DestroyPending();
             Input.EndFrame();
@@ -75,9 +81,9 @@ namespace UnityEngine
             fixedTimeLeft = 0;
         }
 
-        private static void SendToStarted(string message)
+        private static void SendToStarted(List<Component> components, string message)
         {
-            foreach (Component component in GameObject.SceneComponents())
+            foreach (Component component in components)
             {
                 // Checked at the call, since an earlier script may have switched this one off.
                 if (component.started && component.live) Messages.Send(component, message);
@@ -85,6 +91,16 @@ namespace UnityEngine
         }
 
         private static void RunInitializers(bool afterSceneLoad)
+        {
+            initializers ??= FindInitializers();
+            foreach ((RuntimeInitializeLoadType loadType, MethodInfo method) in initializers)
+            {
+                if ((loadType == RuntimeInitializeLoadType.AfterSceneLoad) == afterSceneLoad) Messages.Call(method, null);
+            }
+        }
+
+        // In Unity's order of their load types.
+        private static List<(RuntimeInitializeLoadType, MethodInfo)> FindInitializers()
         {
             var methods = new List<(RuntimeInitializeLoadType, MethodInfo)>();
             foreach (Assembly assembly in ScriptAssemblies())
@@ -95,24 +111,11 @@ namespace UnityEngine
                     foreach (MethodInfo method in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
                         var attribute = method.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
-                        if (attribute != null && (attribute.loadType == RuntimeInitializeLoadType.AfterSceneLoad) == afterSceneLoad)
-                        {
-                            methods.Add((attribute.loadType, method));
-                        }
+                        if (attribute != null) methods.Add((attribute.loadType, method));
                     }
                 }
             }
-            foreach ((RuntimeInitializeLoadType _, MethodInfo method) in methods.OrderBy(m => Array.IndexOf(initializeOrder, m.Item1)))
-            {
-                try
-                {
-                    method.Invoke(null, BindingFlags.DoNotWrapExceptions, null, null, null);
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                }
-            }
+            return methods.OrderBy(m => Array.IndexOf(initializeOrder, m.Item1)).ToList();
         }
 
         // The assemblies compiled against the engine, including those only referenced so far (the

@@ -99,32 +99,21 @@ namespace UnityEngine
             return component != null;
         }
 
-        // Depth first, this object first; inactive objects only when asked for.
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
-            if (!includeInactive && !activeInHierarchy) return default;
-            T found = GetComponent<T>();
-            if (found != null) return found;
-            foreach (Transform child in rectTransform.children)
-            {
-                found = child.gameObject.GetComponentInChildren<T>(includeInactive);
-                if (found != null) return found;
-            }
-            return default;
+            T[] found = GetComponentsInChildren<T>(includeInactive);
+            return found.Length > 0 ? found[0] : default;
         }
 
+        // Depth first, this object first; inactive objects only when asked for.
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var found = new List<T>();
-            CollectInChildren(found, includeInactive);
+            foreach (Component component in TreeComponents())
+            {
+                if (component is T match && (includeInactive || component.gameObject.activeInHierarchy)) found.Add(match);
+            }
             return found.ToArray();
-        }
-
-        private void CollectInChildren<T>(List<T> found, bool includeInactive)
-        {
-            if (!includeInactive && !activeInHierarchy) return;
-            found.AddRange(GetComponents<T>());
-            foreach (Transform child in rectTransform.children) child.gameObject.CollectInChildren(found, includeInactive);
         }
 
         // "a/b/c" finds c whose parent is b whose parent is a; a leading "/" pins the path to a root.
@@ -167,6 +156,14 @@ namespace UnityEngine
             return found;
         }
 
+        // This object's components and those of every object below it, in the same order.
+        private List<Component> TreeComponents()
+        {
+            var found = new List<Component>();
+            Collect(found);
+            return found;
+        }
+
         private void Collect(List<Component> found)
         {
             found.AddRange(components);
@@ -178,8 +175,7 @@ namespace UnityEngine
         internal static void Refresh(GameObject root)
         {
             if (!root.inScene) return;
-            var found = new List<Component>();
-            root.Collect(found);
+            List<Component> found = root.TreeComponents();
             foreach (Component component in found)
             {
                 if (!component.awoken && !component.destroying && component.gameObject.activeInHierarchy)
@@ -191,23 +187,17 @@ namespace UnityEngine
             foreach (Component component in found) component.UpdateLive();
         }
 
-        // OnDisable for everything live in the tree, then OnDestroy for everything that was awake;
-        // only then is the tree gone.
+        // OnDisable for everything live in the tree (being destroyed ends it), then OnDestroy for
+        // everything that was awake; only then is the tree gone.
         internal override void DestroyNow()
         {
-            var found = new List<Component>();
-            Collect(found);
+            List<Component> found = TreeComponents();
             foreach (Component component in found)
             {
                 component.destroying = true;
                 component.gameObject.destroying = true;
             }
-            foreach (Component component in found)
-            {
-                if (!component.live) continue;
-                component.live = false;
-                Messages.Send(component, "OnDisable");
-            }
+            foreach (Component component in found) component.UpdateLive();
             foreach (Component component in found)
             {
                 if (component.awoken) Messages.Send(component, "OnDestroy");

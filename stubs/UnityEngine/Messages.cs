@@ -13,7 +13,12 @@ namespace UnityEngine
         internal static void Send(Component target, string message)
         {
             MethodInfo method = Find(target.GetType(), message);
-            if (method == null) return;
+            if (method != null) Call(method, target);
+        }
+
+        // A parameterless method of a script (an instance message, or a static when target is null).
+        internal static void Call(MethodInfo method, object target)
+        {
             try
             {
                 method.Invoke(target, BindingFlags.DoNotWrapExceptions, null, null, null);

@@ -4,8 +4,10 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using UnityEngine.Events;
 
 namespace UnityEngine
 {
@@ -13,6 +15,7 @@ namespace UnityEngine
     {
         private static int lastInstanceId;
         private static readonly List<Object> pendingDestroys = new List<Object>();
+        private static readonly Dictionary<Type, FieldInfo[]> copiedFields = new Dictionary<Type, FieldInfo[]>();
 
         private readonly int instanceId = ++lastInstanceId;
         private string objectName = "";
@@ -84,25 +87,13 @@ namespace UnityEngine
         private static Object Clone(Object original, Transform parent)
         {
             var copies = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-            GameObject source = original as GameObject ?? (original as Component)?.gameObject;
-            if ((object)source == null)
-            {
-                // An asset (mesh, material, ...): a plain member-wise copy.
-                var asset = (Object)CreateInstance(original.GetType());
-                copies[original] = asset;
-                CopyFields(original, asset, copies);
-                asset.name = original.name + "(Clone)";
-                return asset;
-            }
-
+            // The scripts only copy object trees (a GameObject, or a component standing for its object).
+            GameObject source = original as GameObject ?? ((Component)original).gameObject;
             GameObject copy = CopyObjects(source, copies);
-            var components = new List<KeyValuePair<object, object>>();
-            foreach (KeyValuePair<object, object> pair in copies)
+            // A snapshot: copying the fields adds the plain objects they hold to copies.
+            foreach (KeyValuePair<object, object> pair in copies.ToArray())
             {
-                if (pair.Key is Component && !(pair.Key is Transform)) components.Add(pair);
-            }
-            foreach (KeyValuePair<object, object> pair in components)
-            {
+                if (!(pair.Key is Component) || pair.Key is Transform) continue;
                 if (pair.Key is Behaviour enabled) ((Behaviour)pair.Value).enabledFlag = enabled.enabledFlag;
                 CopyFields(pair.Key, pair.Value, copies);
             }
@@ -147,22 +138,28 @@ namespace UnityEngine
             return copy;
         }
 
-        // The engine's own fields (object identity, owner, lifecycle) are not copied; the engine's
-        // components (UI, renderers, ...) keep all their state; scripts only what Unity serializes.
         private static void CopyFields(object from, object to, Dictionary<object, object> copies)
         {
-            for (Type type = from.GetType(); type != null && type != typeof(Object) && type != typeof(Component)
+            foreach (FieldInfo field in CopiedFields(from.GetType())) field.SetValue(to, CopyValue(field.GetValue(from), copies));
+        }
+
+        // The engine's own fields (object identity, owner, lifecycle) are not copied; the engine's
+        // components (UI, renderers, ...) keep all their state; scripts only what Unity serializes.
+        // Worked out once per type.
+        private static FieldInfo[] CopiedFields(Type copied)
+        {
+            if (copiedFields.TryGetValue(copied, out FieldInfo[] fields)) return fields;
+            var found = new List<FieldInfo>();
+            for (Type type = copied; type != null && type != typeof(Object) && type != typeof(Component)
                 && type != typeof(Behaviour) && type != typeof(MonoBehaviour); type = type.BaseType)
             {
                 bool engine = type.Assembly == typeof(Object).Assembly;
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (engine || IsSerialized(field))
-                    {
-                        field.SetValue(to, CopyValue(field.GetValue(from), copies));
-                    }
+                    if (engine || IsSerialized(field)) found.Add(field);
                 }
             }
+            return copiedFields[copied] = found.ToArray();
         }
 
         private static object CopyValue(object value, Dictionary<object, object> copies)
@@ -224,14 +221,7 @@ namespace UnityEngine
             return !type.IsArray && !(type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) && IsSerializable(type);
         }
 
-        private static bool IsUnityEvent(Type type)
-        {
-            for (; type != null; type = type.BaseType)
-            {
-                if (type.Name.StartsWith("UnityEvent")) return true;
-            }
-            return false;
-        }
+        private static bool IsUnityEvent(Type type) => typeof(UnityEventBase).IsAssignableFrom(type);
 
         private static bool IsSystem(Type type) => type.Namespace != null && type.Namespace.StartsWith("System");
 

@@ -55,9 +55,8 @@ namespace UnityEngine
         /// </summary>
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
-            Quaternion r = transform.rotation;
             // Into the camera's own axes: the inverse rotation of the offset.
-            Vector3 local = Rotate(-r.x, -r.y, -r.z, r.w, position - transform.position);
+            Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
             float tan = HalfFovTan();
             float x = (local.x / (local.z * tan * Aspect()) + 1f) * 0.5f * Screen.width;
             float y = (local.y / (local.z * tan) + 1f) * 0.5f * Screen.height;
@@ -72,8 +71,7 @@ namespace UnityEngine
                 (position.x / Screen.width * 2f - 1f) * tan * Aspect(),
                 (position.y / Screen.height * 2f - 1f) * tan,
                 1f);
-            Quaternion r = transform.rotation;
-            Vector3 direction = Rotate(r.x, r.y, r.z, r.w, through);
+            Vector3 direction = transform.rotation * through;
             // through has z = 1, so scaling it by the near distance lands on the near plane.
             return new Ray(transform.position + direction * nearClipPlane, direction);
         }
@@ -86,18 +84,6 @@ namespace UnityEngine
         private static float Aspect()
         {
             return (float)Screen.width / Screen.height;
-        }
-
-        // Rotates v by the unit quaternion q = (x, y, z, w): with t = 2 (q x v), v + w t + q x t.
-        private static Vector3 Rotate(float x, float y, float z, float w, Vector3 v)
-        {
-            float tx = 2f * (y * v.z - z * v.y);
-            float ty = 2f * (z * v.x - x * v.z);
-            float tz = 2f * (x * v.y - y * v.x);
-            return new Vector3(
-                v.x + w * tx + (y * tz - z * ty),
-                v.y + w * ty + (z * tx - x * tz),
-                v.z + w * tz + (x * ty - y * tx));
         }
     }
 }

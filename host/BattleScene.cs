@@ -22,10 +22,8 @@ public static class BattleScene
         grid.CreateDefaultHexagonGrid();
         grid.Refresh();
 
-        // The tile under the pointer: a sprite laid flat, which its GroundDecal lays on the ground.
-        GameObject cursor = Scenes.TileCursor();
-        cursor.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
-        cursor.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Sprites/TileCursor");
+        // The tile under the pointer.
+        Scenes.TileCursor();
 
         foreach (string container in new[] { "Units", "Effects", "MapObjects", "LingeringParticles", "TileVisuals/CastTiles" })
         {

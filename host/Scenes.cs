@@ -88,12 +88,13 @@ public static class Scenes
 
     /// <summary>
     /// The TileCursor under its CursorManager: the cursor first, as CursorManager looks for it in
-    /// Awake.
+    /// Awake. A sprite laid flat, which its GroundDecal lays on the ground.
     /// </summary>
-    public static GameObject TileCursor()
+    public static void TileCursor()
     {
         GameObject cursor = Make("CursorManager/TileCursor", typeof(TileCursor));
+        cursor.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+        cursor.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Sprites/TileCursor");
         cursor.transform.parent.gameObject.AddComponent<CursorManager>();
-        return cursor;
     }
 }

@@ -85,4 +85,24 @@ public class MapEditorTests
         Find<Button>("Clear").onClick.Invoke();
         Assert.Equal(37, HexGrid._instance.map.cells.Count);
     }
+
+    [Fact]
+    public void TheCursorLiesOnTheHoveredCellRaisedOrNot()
+    {
+        Open();
+        Generate(3);
+        Press(0, 1, -1);
+        MeshFilter onGround = GameObject.Find("TileCursor (on ground)").GetComponent<MeshFilter>();
+        foreach (HexCoordinates cell in new[] { new HexCoordinates(1, -1, 1), new HexCoordinates(-1, 1) })
+        {
+            Vector3 top = HexCoordinates.ToWorldPosition(cell);
+            Input.mousePosition = Camera.main.WorldToScreenPoint(top);
+            TestWorld.Frames(1);
+            Assert.True(onGround.GetComponent<MeshRenderer>().enabled);
+            // Laid on the ground around the cell's middle, which is on the cell's top.
+            Vector3[] vertices = onGround.sharedMesh.vertices;
+            Assert.All(vertices, vertex => Assert.Equal(HexGrid._instance.GroundY(vertex, 0f) + GroundDecal.lift, vertex.y, 4));
+            Assert.Contains(vertices, vertex => (vertex - top - Vector3.up * GroundDecal.lift).magnitude < 0.001f);
+        }
+    }
 }

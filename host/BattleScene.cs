@@ -46,6 +46,8 @@ public static class BattleScene
         Scenes.Button(Canvas + "Leave", SceneMaster.GoToMasterRoom);
 
         Scenes.Make("PlayerController", typeof(PlayerController));
+        // The debugSwitchPlayer key seats the player at the next player.
+        Scenes.Make("DebugMultiplayer", typeof(DebugMultiplayerController));
         Scenes.Make("LevelManager", typeof(BattleManager));
         Scenes.Make("BattleComponentInitializer", typeof(Salt.Battle.BattleComponentInitializer));
     }

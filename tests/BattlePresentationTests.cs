@@ -150,4 +150,21 @@ public class BattlePresentationTests
         Assert.Null(HitTiming.ArrivesAt(run.GetRange(0, 3), 1, null, 0.5f, out landingAt));
         Assert.Null(HitTiming.ArrivesAt(run, 3, null, 0.5f, out landingAt));
     }
+
+    [Fact]
+    public void TheDebugKeySeatsThePlayerAtEachNextPlayer()
+    {
+        BattleManager bm = Load();
+        PlayerController pc = PlayerController._instance;
+        Assert.Equal(1, pc.playerId);
+        KeyCode key = MasterSettings.instance.userSettings.keyMappings.debugSwitchPlayer;
+        foreach (int next in new[] { 2, 1 })
+        {
+            Input.SetKey(key, true);
+            TestWorld.Frames(1);
+            Input.SetKey(key, false);
+            Assert.Equal(next, pc.playerId);
+            Assert.Equal(bm.battlePlayers[next].units[0].unitId, pc.currentUnitId);
+        }
+    }
 }

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 /// <summary>SALTMasterRoom, the client's first scene: the lobby.</summary>
 public static class MasterRoomScene
 {
-    // The create panel: issue 7's options menu clones its controls, issue 9 wires them to the client.
+    // The create panel: the options menu clones its controls, the lobby wires them to the client.
     private const string CreatePanel = "main canvas/main panel/right panel/game lobby panel/CreateCustomGameCanvas/CreateCustomGamePanel";
 
     public static void Build()
@@ -23,7 +23,7 @@ public static class MasterRoomScene
     }
 
     /// <summary>
-    /// Issue 10: the pick screen, shown once the player is in a game: the chooser with its
+    /// The pick screen, shown once the player is in a game: the chooser with its
     /// archetype panels (each after its "Image" in a grid) and random button, the class info panel,
     /// the unassigned players and the team containers; and the tooltip panel its buttons fill.
     /// </summary>
@@ -67,9 +67,9 @@ public static class MasterRoomScene
     }
 
     /// <summary>
-    /// Issue 9: the join panel (the open games list, the join fields and button, the error line and
+    /// The join panel (the open games list, the join fields and button, the error line and
     /// the game info panel a hovered row fills) and the create panel's create controls, wired to the
-    /// matchmaking client. The create panel's name, fog of war and map size are issue 7's objects.
+    /// matchmaking client. The create panel's name, fog of war and map size are the options' objects.
     /// </summary>
     private static void BuildLobby()
     {
@@ -97,7 +97,7 @@ public static class MasterRoomScene
     }
 
     /// <summary>
-    /// Issue 7: the lobby manager with the player's name and the options button, the popup the
+    /// The lobby manager with the player's name and the options button, the popup the
     /// options menu is built in, and the create panel's controls it clones.
     /// </summary>
     private static void BuildOptions()

@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Fog of war, cast tiles, premove previews and the tile cursor in the example battle (issue 13).</summary>
+/// <summary>Fog of war, cast tiles, premove previews and the tile cursor in the example battle.</summary>
 public class BattleFogAndPreviewTests
 {
     static BattleManager Load(bool fog)

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Hits, heals, notices and deaths as the battle shows them (issue 12).</summary>
+/// <summary>Hits, heals, notices and deaths as the battle shows them; the debug seat switch.</summary>
 public class BattlePresentationTests
 {
     static BattleManager Load()

@@ -4,7 +4,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The example battle, played through its scene (issue 11).</summary>
+/// <summary>The example battle, played through its scene.</summary>
 public class ExampleBattleTests
 {
     static BattleManager Load()

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The ground geometry the battle and the editor rest on (issue 3).</summary>
+/// <summary>The ground geometry the battle and the editor rest on.</summary>
 public class HexGroundTests
 {
     /// <summary>A terrain holding exactly the given tiles, keyed "x,z".</summary>

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The lobby's games list, create and join (issue 9), against the matchmaking server run in the
+/// The lobby's games list, create and join, against the matchmaking server run in the
 /// same loop on a free loopback port and the lobby server stand-in it starts.
 /// </summary>
 public class LobbyClientTests : IDisposable

@@ -8,7 +8,7 @@ using static GenderUtility.GenderEnum;
 using static JobUtility.JobEnum;
 
 /// <summary>
-/// The lobby's teams and unit picks (issue 10): two clients in one game, against the matchmaking
+/// The lobby's teams and unit picks: two clients in one game, against the matchmaking
 /// server run in the same loop and the lobby server stand-in it starts. Each client has its own
 /// scene objects; only the one being played is active, as if each ran on its own machine.
 /// </summary>

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The map editor scene (issue 8): generate, edit, save and load maps.</summary>
+/// <summary>The map editor scene: generate, edit, save and load maps.</summary>
 public class MapEditorTests
 {
     const string Panel = "UIManager/UICanvas/MapEditor/";

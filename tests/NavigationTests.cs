@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The client's start and its moves between scenes (issue 6).</summary>
+/// <summary>The client's start and its moves between scenes.</summary>
 public class NavigationTests
 {
     static void Click(string path)

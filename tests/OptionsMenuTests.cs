@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The options menu: opens from the lobby and saves each change (issue 7).</summary>
+/// <summary>The options menu: opens from the lobby and saves each change.</summary>
 public class OptionsMenuTests
 {
     const string Popup = "main canvas/options popup/";

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The battle's scoreboard breakdowns and the effect tooltips (issue 14).</summary>
+/// <summary>The battle's scoreboard breakdowns and the effect tooltips.</summary>
 public class ScoreboardTests
 {
     const string Scoreboard = "UIManager/UICanvas/Scoreboard/";

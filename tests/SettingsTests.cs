@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Settings: load, save and become current (issue 5).</summary>
+/// <summary>Settings: load, save and become current.</summary>
 public class SettingsTests
 {
     /// <summary>The client's "Settings" object, made as a scene makes it, after the loop's start.</summary>

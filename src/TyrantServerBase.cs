@@ -256,6 +256,12 @@ public abstract class TyrantServer<I, O> : MonoBehaviour
 		{
 			StateObject so = (StateObject) ar.AsyncState;
 			int bytesRead = so.tsc.tcp.GetStream().EndRead(ar);
+			if (bytesRead == 0)
+			{
+				// the client closed mid-message: stop reading, and FixedUpdate's connection check drops it
+				so.tsc.streamBeingReadFrom = false;
+				return;
+			}
 
 			if (bytesRead > 0)
 			{

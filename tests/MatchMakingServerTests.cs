@@ -148,6 +148,22 @@ public class MatchMakingServerTests : IDisposable
         Assert.Equal(NETWORK_FUNCTIONS.SEND_LOBBY_GAMES, Reply(bob).networkingFunction);
     }
 
+    [Fact]
+    public void ClientCutOffMidMessageIsDroppedAndOthersAnswered()
+    {
+        TyrantMatchMakingServer server = UnityEngine.GameObject.Find("MatchMakingServer").GetComponent<TyrantMatchMakingServer>();
+        TcpClient cut = Connect("cut");
+        cut.GetStream().Write(BitConverter.GetBytes(1000));
+        cut.GetStream().Write(new byte[10]);
+        cut.Close();
+
+        FramesUntil(() => server.clients.Exists(c => c.clientName == "cut"));
+        FramesUntil(() => !server.clients.Exists(c => c.clientName == "cut"));
+        TcpClient bob = Connect("bob");
+        Send(bob, Message(NETWORK_FUNCTIONS.SEND_LOBBY_GAMES));
+        Assert.Equal(NETWORK_FUNCTIONS.SEND_LOBBY_GAMES, Reply(bob).networkingFunction);
+    }
+
     private TcpClient Connect(string name)
     {
         TcpClient client = new TcpClient("127.0.0.1", port);

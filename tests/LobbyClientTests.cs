@@ -1,5 +1,4 @@
 using System;
-using System.Net.Sockets;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -29,7 +28,7 @@ public class LobbyClientTests : IDisposable
     public void OneCreatesAGameAndAnotherFindsAndJoinsIt()
     {
         TestWorld.Fresh();
-        int port = TestWorld.Server();
+        TestWorld.Server();
 
         // Client A creates Alpha and gets into its lobby.
         TestWorld.Load("SALTMasterRoom");
@@ -44,9 +43,10 @@ public class LobbyClientTests : IDisposable
         Assert.Equal("Alpha", TyrantGameAndLobbyClient.instance.gameSettings.gameName);
         Assert.NotEqual(0, TyrantGameAndLobbyClient.instance.hostId);
         // The stand-in reports A to the server before B looks.
-        TestWorld.FramesUntil(() => Listed(port).numPlayers == 1);
+        TestWorld.FramesUntil(() => TestWorld.Listed("Alpha").numPlayers == 1);
 
-        // Client B, a new user in a new lobby scene.
+        // Client B, a new user in a new lobby scene; A's client stays in Alpha, as on its own machine.
+        GameObject.Find("Clients").SetActive(false);
         MasterSettings.instance.userSettings.playerName = "Bob";
         SceneMaster.GoToMasterRoom();
         EngineLoop.Frame();
@@ -81,7 +81,7 @@ public class LobbyClientTests : IDisposable
         TestWorld.FramesUntil(() => TyrantGameAndLobbyClient.instance.lobbyServer != null);
         Assert.True(TyrantGameAndLobbyClient.instance.lobbyServer.Connected);
         Assert.Equal(0, TyrantGameAndLobbyClient.instance.hostId);
-        TestWorld.FramesUntil(() => Listed(port).numPlayers == 2);
+        TestWorld.FramesUntil(() => TestWorld.Listed("Alpha").numPlayers == 2);
 
         Set(Create + "Changeable/GameNameInputField", "Alpha");
         Click(Create + "CreateButton");
@@ -110,15 +110,5 @@ public class LobbyClientTests : IDisposable
         row.lobbyGame = new LobbyGame();
         row.lobbyGame.gs = new GameSettings { gameName = "Alpha", gameTypeName = typeName, gameTypeHash = typeHash, gamePassword = password, players = 2 };
         return row;
-    }
-
-    /// <summary>The one open game, as a raw client asking the server would see it.</summary>
-    static LobbyGame Listed(int port)
-    {
-        using (TcpClient asker = new TcpClient("127.0.0.1", port))
-        {
-            TestWorld.Send(asker, new LobbyMessage { networkingFunction = NetworkingConstants.NETWORK_FUNCTIONS.SEND_LOBBY_GAMES });
-            return ((LobbyGamesContainer)TestWorld.Reply(asker).contents).lobbyGameList[0];
-        }
     }
 }

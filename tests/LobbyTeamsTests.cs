@@ -110,6 +110,19 @@ public class LobbyTeamsTests : IDisposable
     }
 
     [Fact]
+    public void APlayerWhoLeavesLeavesTheLobbyAndTheGamesList()
+    {
+        (Client a, Client b) = TwoInALobby(archetypeUnique: false);
+        Client.Switch(b, a);
+        TestWorld.FramesUntil(() => a.lobby.players.Count == 2);
+        // B's client closes.
+        UnityEngine.Object.DestroyImmediate(b.clients);
+        TestWorld.FramesUntil(() => a.lobby.players.Count == 1);
+        Assert.Single(GameObject.Find(Canvas.TrimEnd('/')).GetComponentsInChildren<UnassignedLobbyPlayer>());
+        TestWorld.FramesUntil(() => TestWorld.Listed("Alpha").numPlayers == 1);
+    }
+
+    [Fact]
     public void UniqueArchetypesAndClassesGreyOutWhatTheTeamHolds()
     {
         TestWorld.Fresh();

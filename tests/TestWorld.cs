@@ -156,6 +156,17 @@ public static class TestWorld
         return (LobbyMessage)new LobbyMessage().LoadFromByteArray(data);
     }
 
+    /// <summary>The open game of that name, as a raw client asking the client settings' server would see it.</summary>
+    public static LobbyGame Listed(string game)
+    {
+        ClientSettings.MatchMakingClient server = MasterSettings.instance.clientSettings.matchMakingClient;
+        using (TcpClient asker = new TcpClient(server.ip, server.port))
+        {
+            Send(asker, new LobbyMessage { networkingFunction = NetworkingConstants.NETWORK_FUNCTIONS.SEND_LOBBY_GAMES });
+            return ((LobbyGamesContainer)Reply(asker).contents).lobbyGameList.Find(listed => listed.gs.gameName == game);
+        }
+    }
+
     private static void Copy(string from, string to)
     {
         Directory.CreateDirectory(to);

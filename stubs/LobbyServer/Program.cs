@@ -2,8 +2,8 @@
 // matchmaking server starts one per new game (ServerSettings linuxExec) as
 // `--port P --secret S --hostId H -settingsDir D [-logFile F]`; this one does the handshake with
 // it, in the project's own LobbyMessage and framing (4-byte length, then the message bytes), and
-// runs the lobby on P: players join, the host moves them between teams, everyone picks units, and
-// each change sends the lobby state to every player.
+// runs the lobby on P: players join and leave, the host moves them between teams, everyone picks
+// units, and each change sends the lobby state to every player.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,6 +18,8 @@ public static class Program
     private static readonly LobbyState lobby = new LobbyState();
     private static readonly Dictionary<int, Stream> players = new Dictionary<int, Stream>();
     private static int hostId;
+    // Players who joined so far, leavers too, so each joiner's id is new.
+    private static int joins;
     private static GameSettings settings;
     private static HexCellDataList gridData;
     private static string port;
@@ -97,7 +99,7 @@ public static class Program
                     if (input.networkingFunction == NetworkingConstants.NETWORK_FUNCTIONS.SEND_NAME_CODE)
                     {
                         // The creator hears of the game first, so the first to join is the host.
-                        player = new LobbyState.Player { id = hostId + lobby.players.Count, name = input.message };
+                        player = new LobbyState.Player { id = hostId + joins++, name = input.message };
                         lobby.players.Add(player);
                         players.Add(player.id, stream);
                         // The open games list shows the count.
@@ -123,12 +125,15 @@ public static class Program
         catch (IOException)
         {
         }
-        // A player who left keeps their place and picks; they are only no longer sent to.
+        // A player who left leaves the lobby: the others and the games list no longer show them.
         lock (lobby)
         {
             if (player != null)
             {
                 players.Remove(player.id);
+                lobby.players.Remove(player);
+                Send(NetworkingConstants.NETWORK_FUNCTIONS.SEND_PLAYER_COUNT, lobby.players.Count + "");
+                SendState();
             }
         }
     }

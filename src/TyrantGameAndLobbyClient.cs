@@ -45,10 +45,12 @@ public class TyrantGameAndLobbyClient : MonoBehaviour
 
     /// <summary>
     /// Connects to the game's lobby server on port, at the matchmaking server's address (the lobby
-    /// servers run beside it), and keeps the connection.
+    /// servers run beside it), and keeps the connection; a game joined before is left.
     /// </summary>
     public void Connect(int port, GameSettings settings, int hostId)
     {
+        lobbyServer?.Close();
+        joined = false;
         gameSettings = settings;
         this.hostId = hostId;
         lobbyServer = new LobbyConnection(MasterSettings.instance.clientSettings.matchMakingClient.ip, port);

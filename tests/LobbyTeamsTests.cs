@@ -110,6 +110,22 @@ public class LobbyTeamsTests : IDisposable
     }
 
     [Fact]
+    public void ACreatorWhoJoinsAnotherGameIsInThatLobby()
+    {
+        (Client a, Client b) = TwoInALobby(archetypeUnique: false);
+        // B, in Alpha, creates Beta; then A, Alpha's creator, joins Beta.
+        GameObject.Find(Lobby + "CreateCustomGameCanvas/CreateCustomGamePanel/Changeable/GameNameInputField").GetComponent<InputField>().text = "Beta";
+        GameObject.Find(Lobby + "CreateCustomGameCanvas/CreateCustomGamePanel/CreateButton").GetComponent<Button>().onClick.Invoke();
+        TestWorld.FramesUntil(() => b.lobby.players.Count == 1 && b.lobby.isHost);
+        Client.Switch(b, a);
+        GameObject.Find(Lobby + "JoinCustomGameCanvas/JoinCustomGamePanel/JoinGameName").GetComponent<InputField>().text = "Beta";
+        GameObject.Find(Lobby + "JoinCustomGameCanvas/JoinCustomGamePanel/JoinButton").GetComponent<Button>().onClick.Invoke();
+        TestWorld.FramesUntil(() => a.lobby.players.Count == 2 && a.lobby.players[0].id == b.lobby.hostId);
+        Assert.False(a.lobby.isHost);
+        TestWorld.FramesUntil(() => TestWorld.Listed("Beta").numPlayers == 2);
+    }
+
+    [Fact]
     public void APlayerWhoLeavesLeavesTheLobbyAndTheGamesList()
     {
         (Client a, Client b) = TwoInALobby(archetypeUnique: false);

@@ -49,7 +49,7 @@ public class TyrantMatchMakingClient : MonoBehaviour
             enabled = false;
             return;
         }
-        tcp.Send(new LobbyMessage { networkingFunction = NETWORK_FUNCTIONS.SEND_NAME_CODE, message = MasterSettings.instance.userSettings.playerName });
+        SendName();
         tcp.Send(new LobbyMessage { networkingFunction = NETWORK_FUNCTIONS.SEND_LOBBY_GAMES });
     }
 
@@ -72,6 +72,7 @@ public class TyrantMatchMakingClient : MonoBehaviour
     /// <summary>The join button: asks to join the game named in the join name field.</summary>
     public void Join()
     {
+        SendName();
         tcp.Send(new LobbyMessage { networkingFunction = NETWORK_FUNCTIONS.JOIN_GAME, message = joinGameName.text, secret = joinPassword.text });
     }
 
@@ -84,8 +85,15 @@ public class TyrantMatchMakingClient : MonoBehaviour
         settings.fogOfWar = fogOfWar.isOn;
         settings.mapSize = (int)mapSize.value;
         settings.gameSpeed = (int)gameSpeed.value;
+        SendName();
         // The lobby has no map of its own to offer: an empty map is the plain hexagon of mapSize.
         tcp.Send(new LobbyMessage { networkingFunction = NETWORK_FUNCTIONS.SEND_GAME_CODE, contents = settings, contents2 = new HexCellDataList() });
+    }
+
+    /// <summary>The player's current name, which a rename in the options menu may have changed; the server lists a created game under it.</summary>
+    private void SendName()
+    {
+        tcp.Send(new LobbyMessage { networkingFunction = NETWORK_FUNCTIONS.SEND_NAME_CODE, message = MasterSettings.instance.userSettings.playerName });
     }
 
     private void Receive(LobbyMessage input)

@@ -32,7 +32,8 @@ public class LobbyClientTests : IDisposable
 
         // Client A creates Alpha and gets into its lobby.
         TestWorld.Load("SALTMasterRoom");
-        string hostName = MasterSettings.instance.userSettings.playerName;
+        // Renamed after the client's start: the game is listed under the new name.
+        MasterSettings.instance.userSettings.playerName = "Ann";
         Set(Create + "Changeable/GameNameInputField", "Alpha");
         Set(Create + "Changeable/GamePasswordInputField", "pw");
         Assert.Equal("405 ms", GameObject.Find(Create + "GameSpeed/SliderText").GetComponent<Text>().text);
@@ -62,7 +63,7 @@ public class LobbyClientTests : IDisposable
         row.OnPointerEnter(null);
         EngineLoop.Frame();
         Assert.Equal(Vector3.one, info.transform.localScale);
-        Assert.Equal("Host Name: " + hostName + "\nPlayers: 2\nMap Size: 5\nGame Speed: 10\nFog of War: Off\nUnique Archetypes: No\nUnique Classes: No",
+        Assert.Equal("Host Name: Ann\nPlayers: 2\nMap Size: 5\nGame Speed: 10\nFog of War: Off\nUnique Archetypes: No\nUnique Classes: No",
             info.GetComponentInChildren<Text>().text);
         row.OnPointerExit(null);
         EngineLoop.Frame();

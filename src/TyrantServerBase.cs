@@ -65,6 +65,11 @@ public abstract class TyrantServer<I, O> : MonoBehaviour
 	{
 		masterServerSettings = GameObject.Find("Settings").GetComponent<MasterServerSettings>();
 		serverSettings = masterServerSettings.serverSettings;
+		if (serverSettings.networkingLogEnabled)
+		{
+			// in the Logs folder, beside the lobby servers' logs
+			networkingLog = new EventLog(Path.Combine(Path.GetDirectoryName(Application.consoleLogPath), GetType().Name + "-networking.log"));
+		}
 
 		SetPort();
 

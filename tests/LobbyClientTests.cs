@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -27,7 +28,9 @@ public class LobbyClientTests : IDisposable
     [Fact]
     public void OneCreatesAGameAndAnotherFindsAndJoinsIt()
     {
-        TestWorld.Fresh();
+        string root = TestWorld.Fresh();
+        string path = DirectoryConstants.SERVER_SETTINGS_PATH;
+        File.WriteAllText(path, File.ReadAllText(path).Replace("<networkingLogEnabled>false", "<networkingLogEnabled>true"));
         TestWorld.Server();
 
         // Client A creates Alpha and gets into its lobby.
@@ -87,6 +90,10 @@ public class LobbyClientTests : IDisposable
         Set(Create + "Changeable/GameNameInputField", "Alpha");
         Click(Create + "CreateButton");
         TestWorld.FramesUntil(() => Error().text == "Game name already exists.");
+
+        string log = File.ReadAllText(Path.Combine(root, "Logs", "TyrantMatchMakingServer-networking.log"));
+        Assert.Contains("<networkingFunction>SEND_GAME_CODE</networkingFunction>", log);
+        Assert.Contains("<networkingFunction>JOIN_GAME</networkingFunction>", log);
     }
 
     [Fact]

@@ -81,6 +81,20 @@ public class BattleUnitManager : EntityManager
         if (path != null) moveArrow = AbilityPresenter.Track(PathArrow.Create(tileVisuals, "premove path " + battleUnit.unitId, path, color, 1f));
     }
 
+    /// <summary>A ghost of the unit, with its model, in look, standing on tile.</summary>
+    public GhostManager MakeGhost(BattleManager bm, string name, GhostManager.Look look, HexCoordinates tile)
+    {
+        GameObject ghost = Instantiate(bm.ghostPrefab, bm.battleUnitContainer.transform);
+        ghost.name = name;
+        Instantiate(transform.Find("Model").gameObject, ghost.transform).name = "Model";
+        GhostManager manager = ghost.GetComponent<GhostManager>();
+        manager.look = look;
+        manager.battleEntity = battleUnit;
+        manager.gridPosition = tile;
+        manager.hexDirection = battleUnit.hexDirection;
+        return manager;
+    }
+
     /// <summary>Removes the arrow of the unit's planned move, and the dots to its chosen tile.</summary>
     public void WipePremovePreviews()
     {

@@ -152,6 +152,17 @@ public class GhostAura : MonoBehaviour
         tether.enabled = false;
     }
 
+    // The aura's own root object is shown and hidden with the ghost.
+    void OnEnable()
+    {
+        if (glowObj != null) { glowObj.SetActive(true); }
+    }
+
+    void OnDisable()
+    {
+        if (glowObj != null) { glowObj.SetActive(false); }
+    }
+
     void OnDestroy()
     {
         if (glowObj != null) { Destroy(glowObj); }

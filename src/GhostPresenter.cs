@@ -32,21 +32,20 @@ public class GhostPresenter
         foreach (int unitId in new List<int>(ghosts.Keys))
         {
             if (ghosts[unitId] != null || !bm.battleUnits.TryGetValue(unitId, out GameObject body) || body == null) continue;
-            BattleUnitSerializable unit = body.GetComponent<BattleUnitManager>().battleUnit;
-            GameObject ghost = Object.Instantiate(bm.ghostPrefab, bm.battleUnitContainer.transform);
-            ghost.name = "ghost " + unitId;
-            Object.Instantiate(body.transform.Find("Model").gameObject, ghost.transform).name = "Model";
-            GhostManager manager = ghost.GetComponent<GhostManager>();
-            manager.look = GhostManager.Look.Dead;
-            manager.battleEntity = unit;
-            manager.gridPosition = unit.BodyTile();
-            manager.hexDirection = unit.hexDirection;
+            BattleUnitManager unit = body.GetComponent<BattleUnitManager>();
+            GhostManager manager = unit.MakeGhost(bm, "ghost " + unitId, GhostManager.Look.Dead, unit.battleUnit.BodyTile());
+            GameObject ghost = manager.gameObject;
             // The look is applied now: until then the copy shares the body's materials, which
             // the body's greying changes.
             manager.Start();
             GhostAura.Add(ghost, manager.color).body = body.transform;
             if (body.GetComponent<CorpseLook>() == null) body.AddComponent<CorpseLook>();
             ghosts[unitId] = ghost;
+        }
+        // A ghost shows only while the player sees its tile, as units do.
+        foreach (GameObject ghost in ghosts.Values)
+        {
+            if (ghost != null) ghost.SetActive(PlayerController._instance == null || PlayerController._instance.visibleTiles.Contains(ghost.GetComponent<GhostManager>().gridPosition));
         }
     }
 }

@@ -96,6 +96,9 @@ public class PlayerController : MonoBehaviour, IBattleComponent
         foreach (GameObject view in bm.battleUnits.Values)
         {
             BattleUnitManager unit = view.GetComponent<BattleUnitManager>();
+            // The dead are left as they fell (their panels and team indicator are already off);
+            // their ghosts follow the tile's sight instead.
+            if (unit.battleUnit.health <= 0) continue;
             bool seen = visibleTiles.Contains(new HexCoordinates(unit.battleUnit.gridX, unit.battleUnit.gridZ));
             if (seen && !unit.visible) bm.ShowUnit(unit.battleUnit.unitId);
             if (!seen && unit.visible) bm.HideUnit(unit.battleUnit.unitId);

@@ -6,11 +6,40 @@ using Xunit;
 /// <summary>Fog of war, cast tiles, premove previews and the tile cursor in the example battle.</summary>
 public class BattleFogAndPreviewTests
 {
-    static BattleManager Load(bool fog)
+    // The archer dies to the clock where none of the player's units sees it, the knight to the
+    // thief's stab out of the wizard's sight; the wizard's premove, a dash, brings the archer's
+    // tile into sight; the thief dies to the clock.
+    const string Unseen = """
+        <Recording xmlns:xsi="http://www.w3.org/2001/XMLSchema-instance"><battle><battleTeams>
+        <BattleTeamSerializable><teamType>Red</teamType><battlePlayers><BattlePlayerSerializable><playerId>1</playerId><playerName>Player</playerName><units>
+        <BattleUnitSerializable><entityId>1</entityId><gridX>2</gridX><gridZ>0</gridZ><job>Knight</job><health>100</health></BattleUnitSerializable>
+        <BattleUnitSerializable><entityId>2</entityId><gridX>-3</gridX><gridZ>0</gridZ><job>Wizard</job><health>100</health>
+        <abilities><AbilityInstance><abilityType>Dash</abilityType><animationType>MOVE</animationType></AbilityInstance></abilities>
+        <premove><abilityType>Dash</abilityType><targetX>-3</targetX><targetZ>1</targetZ></premove></BattleUnitSerializable>
+        </units></BattlePlayerSerializable></battlePlayers></BattleTeamSerializable>
+        <BattleTeamSerializable><teamType>Blue</teamType><battlePlayers><BattlePlayerSerializable><playerId>2</playerId><playerName>Rival</playerName><units>
+        <BattleUnitSerializable><entityId>3</entityId><gridX>3</gridX><gridZ>0</gridZ><job>Thief</job><health>30</health></BattleUnitSerializable>
+        <BattleUnitSerializable><entityId>4</entityId><gridX>-3</gridX><gridZ>4</gridZ><job>Archer</job><health>25</health></BattleUnitSerializable>
+        </units></BattlePlayerSerializable></battlePlayers></BattleTeamSerializable>
+        </battleTeams><unitTurnOrder><int>4</int><int>3</int><int>2</int><int>1</int></unitTurnOrder></battle><turns>
+        <RecordedTurn><unitId>4</unitId><timeDamage>25</timeDamage><miniEvents><MiniEvent><adjustments>
+        <Adjustment xsi:type="DeathAdjustment"><entityId>4</entityId></Adjustment></adjustments></MiniEvent></miniEvents></RecordedTurn>
+        <RecordedTurn><unitId>3</unitId><miniEvents><MiniEvent><adjustments>
+        <Adjustment xsi:type="DamageAdjustment"><entityId>1</entityId><attackerId>3</attackerId><damage>100</damage></Adjustment>
+        <Adjustment xsi:type="DeathAdjustment"><entityId>1</entityId></Adjustment></adjustments></MiniEvent></miniEvents></RecordedTurn>
+        <RecordedTurn><unitId>2</unitId><miniEvents><MiniEvent><adjustments><Adjustment xsi:type="AbilityAdjustment"><entityId>2</entityId><abilityType>Dash</abilityType>
+        <tileAdjustment><moveType>TOTAL_MOVE</moveType><actualMovement><X>0</X><Z>1</Z></actualMovement></tileAdjustment></Adjustment></adjustments></MiniEvent></miniEvents></RecordedTurn>
+        <RecordedTurn><unitId>3</unitId><timeDamage>30</timeDamage><miniEvents><MiniEvent><adjustments>
+        <Adjustment xsi:type="DeathAdjustment"><entityId>3</entityId></Adjustment></adjustments></MiniEvent></miniEvents></RecordedTurn>
+        </turns></Recording>
+        """;
+
+    static BattleManager Load(bool fog, string recording = null)
     {
         string root = TestWorld.Fresh();
         string settings = Path.Combine(root, "Settings", "GameConfig", "GameSettings.xml");
         File.WriteAllText(settings, File.ReadAllText(settings).Replace("<fogOfWar>false</fogOfWar>", "<fogOfWar>" + (fog ? "true" : "false") + "</fogOfWar>"));
+        if (recording != null) File.WriteAllText(Path.Combine(root, "Settings", "Recordings", "ExampleBattle.xml"), recording);
         TestWorld.Load("ExampleBattle");
         return BattleManager._instance;
     }
@@ -50,6 +79,28 @@ public class BattleFogAndPreviewTests
         GameObject trap = GameObject.Find("MapObjects/10");
         Assert.Equal(HexCoordinates.ToWorldPosition(Tile(2, -1)), trap.transform.position);
         Assert.True(trap.GetComponent<AbilityObjectManager>().visible);
+    }
+
+    [Fact]
+    public void AUnitDyingUnseenLeavesTheBattleGoingAndItsGhostHiddenUntilSeen()
+    {
+        BattleManager bm = Load(fog: true, Unseen);
+        int turns = 0;
+        bool won = false;
+        bm.sim.TurnEnded += next => turns++;
+        bm.sim.BattleWon += () => won = true;
+        // The archer's ghost, raised on its unseen tile, stays hidden with its aura.
+        TestWorld.FramesUntil(() => turns == 2);
+        GameObject ghost = bm.battleUnitContainer.transform.Find("ghost 4").gameObject;
+        Assert.False(ghost.activeSelf);
+        Assert.Null(GameObject.Find("ghost 4 aura"));
+        // The wizard's dash brings the archer's tile into sight, not the knight's.
+        TestWorld.FramesUntil(() => turns == 3 && ghost.activeSelf);
+        Assert.NotNull(GameObject.Find("ghost 4 aura"));
+        Assert.False(bm.battleUnitContainer.transform.Find("ghost 1").gameObject.activeSelf);
+        // Each turn but the last ends and passes the turn on.
+        TestWorld.FramesUntil(() => won);
+        Assert.Equal(3, turns);
     }
 
     [Fact]

@@ -15,9 +15,11 @@ public class BattleUnitManager : EntityManager
     public bool visible;
     public bool lastFrameVisible;
 
-    // What ShowPremove drew: the dots to the chosen tile and the arrow of the move.
+    // What ShowPremove drew: the dots to the chosen tile, the arrow of the move and the ghost
+    // where the move leaves the unit.
     private PathDots targetDots;
     private PathArrow moveArrow;
+    private GhostManager planGhost;
 
     /// <summary>The unit this view shows: the same object as battleEntity.</summary>
     public BattleUnitSerializable battleUnit
@@ -79,6 +81,10 @@ public class BattleUnitManager : EntityManager
         // chosen tile; none when the unit stays where it is.
         List<HexCoordinates> path = PathArrow.MovePath(battleUnit.unitId, gridPosition, target, new List<MiniEvent>());
         if (path != null) moveArrow = AbilityPresenter.Track(PathArrow.Create(tileVisuals, "premove path " + battleUnit.unitId, path, color, 1f));
+        // With the user's showPreviewGhost, a plan that moves the unit shows it, in the plan's look,
+        // where the move ends.
+        if (path != null && battleUnit.Ability(premove.abilityType)?.animationType == AnimationType.MOVE && MasterSettings.instance.userSettings.showPreviewGhost)
+            planGhost = AbilityPresenter.Track(MakeGhost(bm, "premove ghost " + battleUnit.unitId, GhostManager.Look.Plan, target));
     }
 
     /// <summary>A ghost of the unit, with its model, in look, standing on tile.</summary>
@@ -95,10 +101,11 @@ public class BattleUnitManager : EntityManager
         return manager;
     }
 
-    /// <summary>Removes the arrow of the unit's planned move, and the dots to its chosen tile.</summary>
+    /// <summary>Removes the arrow and ghost of the unit's planned move, and the dots to its chosen tile.</summary>
     public void WipePremovePreviews()
     {
         if (moveArrow != null) DestroyImmediate(moveArrow.gameObject);
+        if (planGhost != null) DestroyImmediate(planGhost.gameObject);
         WipeAttackPreviews();
     }
 

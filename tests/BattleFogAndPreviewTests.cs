@@ -162,8 +162,10 @@ public class BattleFogAndPreviewTests
         Assert.Equal(new[] { Tile(-2, 0), Tile(-1, 0) }, PathArrow.MovePath(1, Tile(-2, 0), Tile(-1, 0), dash));
         Assert.Null(PathArrow.MovePath(1, Tile(0, 0), new HexCoordinates(0, 0, 1), dash));
 
-        // The wizard's heal on (0, 0) is shown once the wizard is next, until its turn plays it.
+        // The wizard's heal on (0, 0) is shown once the wizard is next, until its turn plays it; it
+        // moves no one, so it shows no ghost.
         // The handler only takes notes: an exception there would be the engine's to log.
+        MasterSettings.instance.userSettings.showPreviewGhost = true;
         GameObject arrow = null, dots = null;
         bm.sim.TurnEnded += next =>
         {
@@ -174,8 +176,30 @@ public class BattleFogAndPreviewTests
         TestWorld.FramesUntil(() => arrow != null);
         Assert.Equal(new[] { Tile(-2, 1), Tile(0, 0) }, arrow.GetComponent<PathArrow>().path);
         Assert.Equal(Tile(0, 0), dots.GetComponent<PathDots>().to);
+        Assert.Null(bm.battleUnitContainer.transform.Find("premove ghost 2"));
         TestWorld.FramesUntil(() => bm.battleData.turnCounter == 3);
         Assert.True(arrow == null && dots == null);
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void APlannedMoveShowsTheUnitWhereItEndsWithShowPreviewGhost(bool on)
+    {
+        BattleManager bm = Load(fog: false, Unseen);
+        MasterSettings.instance.userSettings.showPreviewGhost = on;
+        // The wizard's dash to (-3, 1) is shown once the wizard is next, until its turn plays it.
+        GameObject arrow = null;
+        bm.sim.TurnEnded += next =>
+        {
+            if (next == 2) arrow = GameObject.Find("TileVisuals/premove path 2");
+        };
+        TestWorld.FramesUntil(() => arrow != null);
+        GhostManager ghost = bm.battleUnitContainer.transform.Find("premove ghost 2")?.GetComponent<GhostManager>();
+        Assert.Equal(on, ghost != null);
+        if (on) Assert.Equal((GhostManager.Look.Plan, Tile(-3, 1)), (ghost.look, ghost.gridPosition));
+        TestWorld.FramesUntil(() => bm.battleData.turnCounter == 3);
+        Assert.True(arrow == null && ghost == null);
     }
 
     [Fact]

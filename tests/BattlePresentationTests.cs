@@ -58,8 +58,12 @@ public class BattlePresentationTests
         foreach (Transform panel in panels)
             Assert.Equal(panel.name == bm.battleData.unitTurnOrder[0].ToString(), panel.Find("PlayerName").GetComponent<TextColorOscillator>().oscillate);
 
-        // The corpse has greyed and its ghost stands on its tile, tethered to it.
+        // The corpse has greyed and its ghost stands on its tile, tethered to it; half a swing on,
+        // the acting unit's name has changed colour.
+        UnityEngine.UI.Text name = panels.Find(bm.battleData.unitTurnOrder[0] + "/PlayerName").GetComponent<UnityEngine.UI.Text>();
+        Color swung = name.color;
         TestWorld.Frames(90);
+        Assert.NotEqual(swung, name.color);
         Assert.False(bm.aboveUnitPanelsContainer.transform.Find("3").gameObject.activeSelf);
         Assert.False(thief.transform.Find("TeamIndicator").gameObject.activeSelf);
         Renderer[] body = thief.transform.Find("Model").GetComponentsInChildren<Renderer>(true);

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: a UI text label; it holds the text and its layout settings.
+// Stand-in for the Unity engine: a UI text label; it holds the text and its layout settings, and
+// starts in Unity's default text colour, a dark grey.
 namespace UnityEngine.UI
 {
     public class Text : MaskableGraphic
@@ -10,6 +11,11 @@ namespace UnityEngine.UI
         [SerializeField] private HorizontalWrapMode m_HorizontalOverflow = HorizontalWrapMode.Wrap;
         [SerializeField] private VerticalWrapMode m_VerticalOverflow = VerticalWrapMode.Truncate;
         [SerializeField] private bool m_BestFit;
+
+        public Text()
+        {
+            color = new Color(50f / 255f, 50f / 255f, 50f / 255f, 1f);
+        }
 
         public string text
         {

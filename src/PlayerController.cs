@@ -95,6 +95,8 @@ public class PlayerController : MonoBehaviour, IBattleComponent
         }
         foreach (GameObject view in bm.battleUnits.Values)
         {
+            // A queued unit waits off the board, its view off until it deploys.
+            if (!view.activeSelf) continue;
             BattleUnitManager unit = view.GetComponent<BattleUnitManager>();
             // The dead are left as they fell (their panels and team indicator are already off);
             // their ghosts follow the tile's sight instead.

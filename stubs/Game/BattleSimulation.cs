@@ -1,9 +1,13 @@
 // Stand-in for the battle rules authority, which the first commit does not hold. It plays a
-// recorded battle: each turn's adjustments are applied to the battle data and the turn is then
-// played out on the simulation's clock, raising the events BattleManager presents.
+// recorded battle: after a recorded countdown, each turn's adjustments are applied to the battle
+// data and the turn is then played out on the simulation's clock, raising the events
+// BattleManager presents; the next turn begins a turn's length later. A recorded turn may also
+// deploy a queued unit, change another unit's premove, be corrected (rolled back and replayed)
+// or end the round, which then begins again from the battle's start.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Xml.Serialization;
 
 public class BattleSimulation
@@ -29,20 +33,32 @@ public class BattleSimulation
         }
     }
 
-    // A recorded battle: the battle at its start and its turns in order.
+    // A recorded battle: the battle at its start (units outside its turn order wait in the
+    // deployment queue), the countdown before its first turn in milliseconds, and its turns in
+    // order.
     public class Recording
     {
         public BattleSerializable battle = new BattleSerializable();
+        public float countdown;
         public List<RecordedTurn> turns = new List<RecordedTurn>();
     }
 
-    // One turn: the acting unit, the life it lost to the clock, its mini events and notices.
+    // One turn: the acting unit, the life it lost to the clock, its mini events and notices. It
+    // may deploy a queued unit on deployTile facing deployFacing, set another unit's premove to
+    // plan, be corrected by the server once played, and end the round, which then begins again.
     public class RecordedTurn
     {
         public int unitId;
         public float timeDamage;
         public List<MiniEvent> miniEvents = new List<MiniEvent>();
         public List<BattleNotice> notices = new List<BattleNotice>();
+        public int deployUnitId;
+        public HexCoordinates deployTile;
+        public DirectionUtility.sideHexagonDirections deployFacing;
+        public int planUnitId;
+        public BattleUnitSerializable.UnitAction plan;
+        public bool corrected;
+        public bool restart;
     }
 
     public event Action<float> ClockAdvanced;
@@ -87,7 +103,16 @@ public class BattleSimulation
     public float timeDamageTaken;
 
     readonly List<RecordedTurn> turns;
+    readonly float countdown;
+    // The battle as it started, which a restarted round begins from.
+    BattleSerializable start;
     int nextTurn;
+    // Milliseconds before the next turn begins: the countdown, then a turn's length between turns.
+    float untilNextTurn;
+    // The server's correction of the turn just played is due before the next turn begins.
+    bool correctionDue;
+    // A corrected turn is being solved and replayed again.
+    bool replaying;
     int actingUnit = -1;
     List<BattleNotice> lastTurnNotices = new List<BattleNotice>();
     bool turnRunning;
@@ -102,6 +127,7 @@ public class BattleSimulation
         Recording recording = battle != null ? new Recording { battle = battle } : Load(RecordingPath());
         battleData = recording.battle;
         turns = recording.turns;
+        countdown = recording.countdown;
         foreach (BattleTeamSerializable team in battleData.battleTeams)
             foreach (BattlePlayerSerializable player in team.battlePlayers) scores[player.playerId] = new ScoreEntry();
     }
@@ -124,27 +150,47 @@ public class BattleSimulation
         return recording;
     }
 
+    // A countdown is a phase before the battle; the first turn begins once it has run.
     public void StartBattle()
     {
         battleData.levelPhase = BattleSerializable.LevelPhaseType.WAITING_ON_PLAYER;
-        gameStates[battleData.turnCounter] = Copy(battleData);
+        start = gameStates[battleData.turnCounter] = Copy(battleData);
+        untilNextTurn = countdown;
+        if (countdown > 0) battleData.levelPhase = BattleSerializable.LevelPhaseType.PRE_BATTLE;
         StateLoaded?.Invoke();
+        if (countdown > 0) CountdownStarting?.Invoke();
     }
 
-    // Advances the clock; a turn starts on the first tick after the last one ended.
+    // Advances the clock. A turn begins once the countdown or the wait after the last turn has
+    // run, so that the unit up is seen with its premove first; a correction of the last turn
+    // comes at that moment instead, and the wait begins again.
     public void Tick(float milliseconds)
     {
         if (over) return;
         if (!turnRunning)
         {
+            untilNextTurn -= milliseconds;
+            if (untilNextTurn > 0) return;
+            if (correctionDue)
+            {
+                Correct(turns[nextTurn - 1], milliseconds);
+                return;
+            }
             if (nextTurn >= turns.Count) return;
+            // Any countdown is over.
+            battleData.levelPhase = BattleSerializable.LevelPhaseType.WAITING_ON_PLAYER;
             BeginTurn(turns[nextTurn++]);
         }
         float previousMinimumMoveTimer = minimumMoveTimer;
         moveTimer = Math.Min(minimumMoveTimerMax, moveTimer + milliseconds);
         minimumMoveTimer = Math.Max(0f, minimumMoveTimer - milliseconds);
         ClockAdvanced?.Invoke(previousMinimumMoveTimer);
-        if (minimumMoveTimer <= 0) EndTurn();
+        if (minimumMoveTimer > 0) return;
+        RecordedTurn played = turns[nextTurn - 1];
+        EndTurn();
+        if (over || replaying) return;
+        correctionDue = played.corrected;
+        if (played.restart) Restart();
     }
 
     public List<MiniEvent> GetLastTurnMiniEvents()
@@ -190,6 +236,21 @@ public class BattleSimulation
             TimeDamageDealt?.Invoke(unit, timeDamageTaken);
         }
         foreach (MiniEvent miniEvent in turn.miniEvents) Apply(miniEvent);
+        // A queued unit deployed by the turn stands on its tile and joins the turn order.
+        if (turn.deployTile != null)
+        {
+            BattleUnitSerializable deployed = battleData.battleUnits[turn.deployUnitId];
+            deployed.gridX = turn.deployTile.X;
+            deployed.gridZ = turn.deployTile.Z;
+            deployed.hexDirection = turn.deployFacing;
+            battleData.unitTurnOrder.Add(turn.deployUnitId);
+            UnitDeployed?.Invoke(turn.deployUnitId, turn.deployTile, turn.deployFacing);
+        }
+        if (turn.plan != null)
+        {
+            battleData.battleUnits[turn.planUnitId].premove = turn.plan;
+            GhostMoved?.Invoke(turn.planUnitId);
+        }
         latestMiniEventsPerUnit[turn.unitId] = turn.miniEvents;
         lastTurnNotices = turn.notices;
         battleData.turnCounter++;
@@ -205,6 +266,7 @@ public class BattleSimulation
     void EndTurn()
     {
         turnRunning = false;
+        untilNextTurn = minimumMoveTimerMax;
         var teamsAlive = new HashSet<BattleTeamSerializable>();
         foreach (BattleUnitSerializable unit in battleData.battleUnits.Values)
             if (unit.health > 0) teamsAlive.Add(battleData.GetTeamFromUnit(unit));
@@ -224,6 +286,37 @@ public class BattleSimulation
         order.Add(actingUnit);
         order.RemoveAll(id => battleData.battleUnits[id].health <= 0);
         TurnEnded?.Invoke(order[0]);
+    }
+
+    // The server corrected the turn played last: the battle goes back to the state before it,
+    // solves the turn again (the same, as the recording holds one solve) and replays its clock
+    // in ticks of the given length through the resume it hands on.
+    void Correct(RecordedTurn turn, float tick)
+    {
+        correctionDue = false;
+        Restore(gameStates[battleData.turnCounter - 1]);
+        RolledBack?.Invoke(false);
+        replaying = true;
+        BeginTurn(turn);
+        var resume = new RollbackResume { sim = this };
+        for (float left = minimumMoveTimerMax; left > 0; left -= tick) resume.steps.Add(tick);
+        CaughtUp?.Invoke(resume);
+        replaying = false;
+    }
+
+    // The round begins again from the battle's start; the recording's next turns are its own.
+    void Restart()
+    {
+        Restore(start);
+        BattleRestarting?.Invoke();
+        StateLoaded?.Invoke();
+    }
+
+    // Puts a copy of a kept state into battleData, the very object the view holds.
+    void Restore(BattleSerializable state)
+    {
+        BattleSerializable copy = Copy(state);
+        foreach (FieldInfo field in typeof(BattleSerializable).GetFields()) field.SetValue(battleData, field.GetValue(copy));
     }
 
     // Applies a mini event's own effects to the battle data.
@@ -300,10 +393,10 @@ public class BattleSimulation
     }
 
     // A hit counts as dealt for the attacker's player and taken for the defender's; heals and hits
-    // without an attacker do not count.
+    // without an attacker do not count, nor does a corrected turn's hit again when it is replayed.
     void Score(DamageAdjustment hit, int defenderId)
     {
-        if (hit.IsHealing() || hit.attackerId < 0) return;
+        if (hit.IsHealing() || hit.attackerId < 0 || replaying) return;
         var key = new DamageBreakdownKey { attackerId = hit.attackerId, defenderId = defenderId, damageOrigin = hit.origin };
         ScoreEntry.Add(scores[PlayerOf(hit.attackerId)].damageHistory, key, hit.damage);
         ScoreEntry.Add(scores[PlayerOf(defenderId)].damageTakenHistory, key, hit.damage);

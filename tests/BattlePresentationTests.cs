@@ -29,14 +29,14 @@ public class BattlePresentationTests
     public void TheExampleBattleShowsItsHitsHealParryAndDeaths()
     {
         BattleManager bm = Load();
-        GameObject knight = bm.battleUnits[1], thief = bm.battleUnits[3];
         // What stands over the units as each turn ends (turn 2: the thief's two stabs, 3: the heal).
-        var standing = new Dictionary<int, List<(string name, string text, Color color, GameObject over)>>();
+        // The restart and the correction rebuild the views, so they are looked up as they are.
+        var standing = new Dictionary<int, List<(string name, string text, Color color, string over)>>();
         bm.sim.TurnEnded += next =>
         {
-            var numbers = new List<(string, string, Color, GameObject)>();
+            var numbers = new List<(string, string, Color, string)>();
             foreach (CombatNumber cn in bm.abilityCombatNumberContainer.GetComponentsInChildren<CombatNumber>())
-                numbers.Add((cn.transform.parent.name, cn.damageText.text, cn.damageText.color, cn.battleUnit));
+                numbers.Add((cn.transform.parent.name, cn.damageText.text, cn.damageText.color, cn.battleUnit.name));
             standing[bm.battleData.turnCounter] = numbers;
         };
         bool won = false, flourished = false;
@@ -44,13 +44,13 @@ public class BattlePresentationTests
         TestWorld.FramesUntil(() =>
         {
             // The parried hit flourishes and does not flash, nor does the hit landing with it.
-            flourished |= thief.GetComponent<ParryFlourish>() != null;
-            Assert.Null(thief.GetComponent<HitFlash>());
+            flourished |= bm.battleUnits[3].GetComponent<ParryFlourish>() != null;
+            Assert.Null(bm.battleUnits[3].GetComponent<HitFlash>());
             return won;
         });
         Assert.True(flourished);
-        Assert.Equal(new[] { ("1 2 leader", Shown(12), Color.white, knight), ("1 2 text Bleeding", "Bleeding", new Color(1, 0.6f, 0.2f), knight) }, standing[2]);
-        Assert.Equal(new[] { ("1 3 healing", Shown(6), Color.green, knight) }, standing[3]);
+        Assert.Equal(new[] { ("1 2 leader", Shown(12), Color.white, "1"), ("1 2 text Bleeding", "Bleeding", new Color(1, 0.6f, 0.2f), "1") }, standing[2]);
+        Assert.Equal(new[] { ("1 3 healing", Shown(6), Color.green, "1") }, standing[3]);
 
         // The knight's bleeding announces itself over it; the acting unit's name oscillates.
         Transform panels = bm.aboveUnitPanelsContainer.transform;
@@ -64,6 +64,7 @@ public class BattlePresentationTests
         Color swung = name.color;
         TestWorld.Frames(90);
         Assert.NotEqual(swung, name.color);
+        GameObject thief = bm.battleUnits[3];
         Assert.False(bm.aboveUnitPanelsContainer.transform.Find("3").gameObject.activeSelf);
         Assert.False(thief.transform.Find("TeamIndicator").gameObject.activeSelf);
         Renderer[] body = thief.transform.Find("Model").GetComponentsInChildren<Renderer>(true);
@@ -118,6 +119,7 @@ public class BattlePresentationTests
         Assert.Equal(others.maxScale * CombatNumber.OTHERS_SIZE, others.transform.localScale);
 
         // With onlyMyUnitsSounds, the others' hits are not heard.
+        BattleSounds.Hit(new DamageAdjustment { damage = 5 }, CombatNumber.Relevance.MINE, bm.ms.gameSettings);
         AudioSource sound = GameObject.Find("SoundPlayer").GetComponent<AudioSource>();
         int played = sound.playCount;
         BattleSounds.Hit(new DamageAdjustment { damage = 5 }, CombatNumber.Relevance.OTHERS, bm.ms.gameSettings);

@@ -198,6 +198,9 @@ public class BattleFogAndPreviewTests
         GhostManager ghost = bm.battleUnitContainer.transform.Find("premove ghost 2")?.GetComponent<GhostManager>();
         Assert.Equal(on, ghost != null);
         if (on) Assert.Equal((GhostManager.Look.Plan, Tile(-3, 1)), (ghost.look, ghost.gridPosition));
+        // It stands there while the next turn waits.
+        TestWorld.Frames(5);
+        if (on) Assert.Equal(HexCoordinates.ToWorldPosition(Tile(-3, 1)), ghost.transform.localPosition);
         TestWorld.FramesUntil(() => bm.battleData.turnCounter == 3);
         Assert.True(arrow == null && ghost == null);
     }

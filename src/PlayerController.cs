@@ -89,7 +89,8 @@ public class PlayerController : MonoBehaviour, IBattleComponent
         {
             foreach (BattleUnitSerializable unit in bm.battlePlayers[playerId].units)
             {
-                if (unit.health > 0) AddVision(unit, board);
+                // A queued unit waits off the board and sees nothing until it deploys.
+                if (unit.health > 0 && bm.battleUnits[unit.unitId].activeSelf) AddVision(unit, board);
             }
             Veil().Show(bm.grid.terrain, board, visibleTiles);
         }

@@ -206,6 +206,21 @@ public class BattleFogAndPreviewTests
     }
 
     [Fact]
+    public void AQueuedUnitSeesNothingUntilItDeploys()
+    {
+        // The example's queued necromancer waits on a board tile none of the others sees.
+        string shipped = File.ReadAllText(Path.Combine(TestWorld.Repo, "Settings", "Recordings", "ExampleBattle.xml"));
+        BattleManager bm = Load(fog: true, shipped.Replace("<gridX>-9</gridX><gridZ>0</gridZ>", "<gridX>4</gridX><gridZ>-4</gridZ>"));
+        bool deployed = false;
+        bm.sim.UnitDeployed += (unitId, tile, facing) => deployed = true;
+        TestWorld.FramesUntil(() =>
+        {
+            Assert.DoesNotContain(Tile(4, -4), PlayerController._instance.visibleTiles);
+            return deployed;
+        });
+    }
+
+    [Fact]
     public void TheCursorLiesOnTheTileUnderThePointer()
     {
         Load(fog: false);

@@ -15,8 +15,9 @@ public class TurnListView : MonoBehaviour
     /// <summary>Re-ranks the entries after the turn order changed (turnEnded: at a turn's end).</summary>
     public void OrderChanged(bool turnEnded)
     {
-        List<int> order = bm.battleData.unitTurnOrder;
-        // Entries are named by unit id; those of units that left the order go.
+        // The living units in turn order; the dead stay at the order's back but are not listed.
+        List<int> order = bm.battleData.unitTurnOrder.FindAll(id => bm.battleData.battleUnits[id].health > 0);
+        // Entries are named by unit id; those of units no longer listed go.
         var gone = new List<GameObject>();
         foreach (Transform entry in transform)
         {

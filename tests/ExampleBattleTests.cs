@@ -7,9 +7,11 @@ using Xunit;
 /// <summary>The example battle, played through its scene.</summary>
 public class ExampleBattleTests
 {
-    static BattleManager Load()
+    // The example battle, its recording first changed by edit where one is given.
+    static BattleManager Load(Func<string, string> edit = null)
     {
-        TestWorld.Fresh();
+        string recording = Path.Combine(TestWorld.Fresh(), "Settings", "Recordings", "ExampleBattle.xml");
+        if (edit != null) File.WriteAllText(recording, edit(File.ReadAllText(recording)));
         TestWorld.Load("ExampleBattle");
         return BattleManager._instance;
     }
@@ -72,7 +74,7 @@ public class ExampleBattleTests
         {
             var listed = new List<int>();
             foreach (Transform entry in GameObject.Find("UIManager/UICanvas/TurnListPanel").transform) listed.Add(int.Parse(entry.name));
-            lists.Add((new List<int>(bm.battleData.unitTurnOrder), listed));
+            lists.Add((bm.battleData.unitTurnOrder.FindAll(id => bm.battleData.battleUnits[id].health > 0), listed));
             checkIn = 10;
         };
         bool won = false;
@@ -169,7 +171,7 @@ public class ExampleBattleTests
         bm.sim.BattleWon += () => won = true;
         TestWorld.FramesUntil(() => won);
 
-        // The last turn's dead unit is still in the turn order; the one before has left it.
+        // Both dead units are still in the turn order.
         bm.sim.StartBattle();
         TestWorld.Frames(1);
         foreach (int dead in new[] { 3, 4 })
@@ -221,6 +223,21 @@ public class ExampleBattleTests
         Assert.Single(Array.FindAll(bm.battleUnitContainer.GetComponentsInChildren<GhostManager>(), ghost => ghost.name == "ghost 3"));
         Assert.Equal(new[] { "10" }, Names(GameObject.Find("MapObjects").transform));
         Assert.Single(bm.battleObjects);
+
+        // The wizard's shot, which now only wounds the archer, is corrected instead: the thief,
+        // dead the turn before, lies on its body tile with one ghost and is not listed.
+        bm = Load(recording => recording.Replace("<corrected>true</corrected>", "").Replace("<damage>22</damage>", "<damage>2</damage>")
+            .Replace("<Adjustment xsi:type=\"DeathAdjustment\"><entityId>4</entityId></Adjustment>", "")
+            .Replace("<deployUnitId>", "<corrected>true</corrected><deployUnitId>"));
+        caughtUp = false;
+        bm.sim.CaughtUp += resume => caughtUp = true;
+        TestWorld.FramesUntil(() => caughtUp);
+        TestWorld.Frames(1);
+        Assert.True(bm.battleUnits[3].activeSelf);
+        Assert.Equal(HexCoordinates.ToWorldPosition(bm.battleData.battleUnits[3].BodyTile()), bm.battleUnits[3].transform.localPosition);
+        Assert.Single(Array.FindAll(bm.battleUnitContainer.GetComponentsInChildren<GhostManager>(), ghost => ghost.name == "ghost 3"));
+        Assert.Null(GameObject.Find("UIManager/UICanvas/TurnListPanel/3"));
+        Assert.NotNull(GameObject.Find("UIManager/UICanvas/TurnListPanel/4"));
     }
 
     [Fact]

@@ -262,7 +262,8 @@ public class BattleSimulation
     }
 
     // The clock ran out: the battle ends when at most one team has a unit alive; otherwise the
-    // acting unit goes to the back of the turn order, the dead leave it, and the next unit is up.
+    // acting unit goes to the back of the turn order, the dead go behind the living, and the next
+    // unit is up. The dead stay in the order, as the views lay a body for each unit in it.
     void EndTurn()
     {
         turnRunning = false;
@@ -284,7 +285,9 @@ public class BattleSimulation
         List<int> order = battleData.unitTurnOrder;
         order.Remove(actingUnit);
         order.Add(actingUnit);
-        order.RemoveAll(id => battleData.battleUnits[id].health <= 0);
+        List<int> dead = order.FindAll(id => battleData.battleUnits[id].health <= 0);
+        order.RemoveAll(dead.Contains);
+        order.AddRange(dead);
         TurnEnded?.Invoke(order[0]);
     }
 

@@ -34,7 +34,7 @@ public class BattleFogAndPreviewTests
         </turns></Recording>
         """;
 
-    static BattleManager Load(bool fog, string recording = null)
+    internal static BattleManager Load(bool fog, string recording = null)
     {
         string root = TestWorld.Fresh();
         string settings = Path.Combine(root, "Settings", "GameConfig", "GameSettings.xml");

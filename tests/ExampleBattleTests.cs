@@ -7,11 +7,9 @@ using Xunit;
 /// <summary>The example battle, played through its scene.</summary>
 public class ExampleBattleTests
 {
-    // The example battle, its recording first changed by edit where one is given.
-    static BattleManager Load(Func<string, string> edit = null)
+    static BattleManager Load()
     {
-        string recording = Path.Combine(TestWorld.Fresh(), "Settings", "Recordings", "ExampleBattle.xml");
-        if (edit != null) File.WriteAllText(recording, edit(File.ReadAllText(recording)));
+        TestWorld.Fresh();
         TestWorld.Load("ExampleBattle");
         return BattleManager._instance;
     }
@@ -226,7 +224,8 @@ public class ExampleBattleTests
 
         // The wizard's shot, which now only wounds the archer, is corrected instead: the thief,
         // dead the turn before, lies on its body tile with one ghost and is not listed.
-        bm = Load(recording => recording.Replace("<corrected>true</corrected>", "").Replace("<damage>22</damage>", "<damage>2</damage>")
+        string shipped = File.ReadAllText(Path.Combine(TestWorld.Repo, "Settings", "Recordings", "ExampleBattle.xml"));
+        bm = BattleFogAndPreviewTests.Load(false, shipped.Replace("<corrected>true</corrected>", "").Replace("<damage>22</damage>", "<damage>2</damage>")
             .Replace("<Adjustment xsi:type=\"DeathAdjustment\"><entityId>4</entityId></Adjustment>", "")
             .Replace("<deployUnitId>", "<corrected>true</corrected><deployUnitId>"));
         caughtUp = false;

@@ -42,7 +42,7 @@ public class CursorManager : MonoBehaviour
         {
             return null;
         }
-        // Walks down the ray from above the tallest cell the editor can make (MAX_MAP_HEIGHT + 1)
+        // Walks down the ray from a level above the tallest cell the editor can make (MAX_MAP_HEIGHT)
         // to height 0, so the cell found is the first whose ground the ray passes below: the one
         // seen there, even behind a raised cell or on top of a tall one.
         float top = (SettingsConstants.MAX_MAP_HEIGHT + 1) * 0.5f;

@@ -51,8 +51,8 @@ public class MapEditor : MonoBehaviour, IPointerEnterHandler, IPointerExitHandle
             if (Input.GetMouseButton(0)) {
                 // alter position as we go
                 HexCoordinates PositionCoordOld = CursorManager._instance.hexCoordinatePosition;
-                // The hovered hex is raised only while its height is at most MAX_MAP_HEIGHT.
-                if (PositionCoordOld.Height <= SettingsConstants.MAX_MAP_HEIGHT) {
+                // The hovered hex is raised only while its height is below MAX_MAP_HEIGHT.
+                if (PositionCoordOld.Height < SettingsConstants.MAX_MAP_HEIGHT) {
                     if (!clickedCoords.Contains(PositionCoordOld)) {
                         // Puts a cell one step higher at the same X and Z, in the picker's colour.
                         HexGrid._instance.CreateCellFromHexCoordAndAddToCellList(new HexCoordinates(PositionCoordOld.X, PositionCoordOld.Z, PositionCoordOld.Height + 1), colorPicker.Color);

@@ -27,6 +27,9 @@ public class AboveBattleUnit : UIThing
     Collider2D myCollider;
     Rigidbody2D myRigidBody;
     BattleManager bm;
+    // The anchor's screen point the tag was last placed at; the tag's distance from it is how far
+    // the trigger callbacks have pushed it.
+    Vector2 placed;
 
     public void Awake()
     {
@@ -105,7 +108,7 @@ public class AboveBattleUnit : UIThing
     public override void Hide()
     {
         base.Hide();
-        // Keeps the tag at the anchor even while it is hidden.
+        // Keeps the tag following the anchor even while it is hidden.
         ForceAboveBattleUnit();
     }
 
@@ -119,10 +122,10 @@ public class AboveBattleUnit : UIThing
         color = new Color (color.r, color.g, color.b, 0.75f);
         healthJuice.color = color;
         playerName.text = bum.battlePlayer.playerName;
-        // Places the rigidbody at the anchor's screen point before the first frame, so trigger
-        // overlaps start from the right spot.
+        // Places the tag and its rigidbody at the anchor's screen point before the first frame, so
+        // trigger overlaps start from the right spot and the tag starts with no push.
         Vector3 position = Camera.main.WorldToScreenPoint(anchor.position);
-        myRigidBody.position = new Vector2(position.x, position.y);
+        placed = myRigidBody.position = transform.position = new Vector2(position.x, position.y);
         ForceAboveBattleUnit();
     }
 
@@ -154,9 +157,12 @@ public class AboveBattleUnit : UIThing
     public void ForceAboveBattleUnit()
     {
         Vector3 position = Camera.main.WorldToScreenPoint(anchor.position);
-        // Setting both the rigidbody and the transform keeps physics and rendering in agreement
-        // this frame.
-        myRigidBody.position = transform.position = new Vector2(position.x, position.y);
+        // The tag follows the anchor but keeps the push the trigger callbacks gave it, so tags pushed
+        // apart stay apart. Setting both the rigidbody and the transform keeps physics and rendering
+        // in agreement this frame.
+        Vector2 pushed = (Vector2)transform.position - placed;
+        placed = new Vector2(position.x, position.y);
+        myRigidBody.position = transform.position = placed + pushed;
     }
 
     /// <summary>

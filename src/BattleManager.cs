@@ -673,9 +673,9 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
             skinnedMeshRenderer.enabled = false;
         }
         foreach (Transform child in UnityEngine.GameObject.Find("UIManager/UICanvas/CombatNumbers/TimeDamage").transform) {
-            // Time damage numbers are matched by a name starting with the unit id, following
-            // InstantiateCombatNumber's naming.
-            if (child.gameObject.name.StartsWith(unitId.ToString())) {
+            // Time damage numbers are matched by a name starting with the unit id and a space,
+            // following InstantiateCombatNumber's naming, so unit 1 does not match unit 12's.
+            if (child.gameObject.name.StartsWith(unitId + " ")) {
                 foreach (CanvasRenderer renderer in child.gameObject.GetAllComponentsInChildren<CanvasRenderer>()) {
                     renderer.SetAlpha(0);
                 }
@@ -701,7 +701,7 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
             skinnedMeshRenderer.enabled = true;
         }
         foreach (Transform child in UnityEngine.GameObject.Find("UIManager/UICanvas/CombatNumbers/TimeDamage").transform) {
-            if (child.gameObject.name.StartsWith(unitId.ToString())) {
+            if (child.gameObject.name.StartsWith(unitId + " ")) {
                 CombatNumber cn = child.GetComponentInChildren<CombatNumber>();
                 foreach (CanvasRenderer renderer in child.gameObject.GetAllComponentsInChildren<CanvasRenderer>()) {
                     renderer.SetAlpha(cn.ShownAlpha());

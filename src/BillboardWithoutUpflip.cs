@@ -9,7 +9,7 @@ public class BillboardWithoutUpflip : MonoBehaviour
     void Start()
     {
         initialRotation = transform.rotation.z;
-        initialXRotation = transform.rotation.x;
+        initialXRotation = transform.eulerAngles.x;
         gameCamera = Camera.main;
     }
 

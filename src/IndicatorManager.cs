@@ -43,8 +43,9 @@ public class IndicatorManager : UIThing {
 
 		alpha = originalAlpha = sr.color.a;
 		activatedAlpha = alpha * alphaIncrease;
-		if(activatedAlpha > 255) {
-			activatedAlpha = 255;
+		// Colour alpha runs from 0 to 1, so the activated alpha is capped at full opacity.
+		if(activatedAlpha > 1) {
+			activatedAlpha = 1;
 		}
 
 		// The start pose is read from the transform, replacing the field initializers above.
@@ -101,7 +102,7 @@ public class IndicatorManager : UIThing {
 		z += zRotateSpeed;
 		z = RotationUtility.ClampAngle(z);
 
-		y += zRotateSpeed;
+		y += yRotateSpeed;
 		y = RotationUtility.ClampAngle(y);
 
 		height = Mathf.Lerp(height, activatedHeight, smoothHeight);

@@ -132,6 +132,37 @@ public class BattlePresentationTests
         MasterSettings.instance.gameSettings.fogOfWar = true;
         bm.InstantiateCombatNumber(3, archer, -1, bm.timeDamageCombatNumberContainer, Color.red, 5000, 20, false);
         Assert.Equal(0f, Number(bm.timeDamageCombatNumberContainer, "4" + turn + "leader").GetComponent<CanvasRenderer>().GetAlpha());
+        // Showing the archer (4) shows its own hidden numbers, not those of unit 41.
+        bm.InstantiateCombatNumber(3, new BattleUnitSerializable { unitId = 41 }, -1, bm.timeDamageCombatNumberContainer, Color.red, 5000, 20, false);
+        bm.ShowUnit(4);
+        Assert.NotEqual(0f, Number(bm.timeDamageCombatNumberContainer, "4" + turn + "leader").GetComponent<CanvasRenderer>().GetAlpha());
+        Assert.Equal(0f, Number(bm.timeDamageCombatNumberContainer, "41" + turn + "leader").GetComponent<CanvasRenderer>().GetAlpha());
+    }
+
+    [Fact]
+    public void TagsPushedApartStayApartAndABillboardKeepsItsStartingTilt()
+    {
+        BattleManager bm = Load();
+        // With the knight (1) stood where the wizard (2) is, their tags overlap; the physics
+        // step's trigger callback pushes them apart, and the next frames keep them apart.
+        Transform panels = bm.aboveUnitPanelsContainer.transform;
+        AboveBattleUnit knight = panels.Find("1").GetComponent<AboveBattleUnit>(), wizard = panels.Find("2").GetComponent<AboveBattleUnit>();
+        bm.battleUnits[1].transform.position = bm.battleUnits[2].transform.position;
+        TestWorld.Frames(1);
+        Collider2D knightBox = knight.GetComponent<Collider2D>(), wizardBox = wizard.GetComponent<Collider2D>();
+        Assert.True(knightBox.Distance(wizardBox).isOverlapped);
+        wizard.OnTriggerStay2D(knightBox);
+        Vector3 apart = knight.transform.position - wizard.transform.position;
+        TestWorld.Frames(2);
+        Assert.False(knightBox.Distance(wizardBox).isOverlapped);
+        Assert.Equal(apart, knight.transform.position - wizard.transform.position);
+
+        // A sprite tilted 30 degrees around x keeps that tilt while facing the camera.
+        GameObject sprite = new GameObject("sprite");
+        sprite.transform.rotation = Quaternion.Euler(30f, 0f, 0f);
+        sprite.AddComponent<BillboardWithoutUpflip>();
+        TestWorld.Frames(1);
+        Assert.Equal(30f, sprite.transform.eulerAngles.x, 3);
     }
 
     [Fact]

@@ -204,12 +204,12 @@ public class TyrantMatchMakingServer : TyrantServer<LobbyMessage, LobbyMessage>
         int port = Convert.ToInt32(data.name);
         LobbyGame lg = usedPorts[port];
 
+        if (!data.secret.Equals(lg.secret))
+            return;
+
         c.clientName = port + ""; //lobbyserver name is set to its connection port for identification elsewhere
 
         c.isLobby = true;
-
-        if (!data.secret.Equals(lg.secret))
-            return;
 
         lg.lobbyServer = c;
 
@@ -309,7 +309,8 @@ public class TyrantMatchMakingServer : TyrantServer<LobbyMessage, LobbyMessage>
         LobbyGame cgv = new LobbyGame(port, gs, hcdl, c);
         usedPorts.Add(port, cgv);
 
-        Process runThis = new Process();
+        // disposing releases only this handle on the child: the lobby server runs on
+        using Process runThis = new Process();
 
         runThis.StartInfo.Arguments = "--port " + port + " --secret " + cgv.secret + " --hostId " + cgv.hostId;
         runThis.StartInfo.Arguments +=

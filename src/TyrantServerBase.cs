@@ -37,7 +37,7 @@ public abstract class TyrantServer<I, O> : MonoBehaviour
 	protected EventLog networkingLog;
 	
 	// guards against a corrupt or malicious frame declaring a bogus payload length
-	// (the prefix below is a raw 4-byte int32, not written by BinaryWriter's 7-bit
+	// (binary mode's prefix below is a raw 4-byte int32, not written by BinaryWriter's 7-bit
 	// preceded length, so without a cap a single bad frame could either stall a
 	// client's read loop forever or allocate gigabytes) - see BeginRead
 	public const int MaxMessageBytes = 32 * 1024 * 1024;
@@ -184,10 +184,19 @@ public abstract class TyrantServer<I, O> : MonoBehaviour
 	
 	protected void AcceptTcpClient(IAsyncResult ar)
 	{
-		TyrantServerClient c = new TyrantServerClient(((TcpListener) ar.AsyncState).EndAcceptTcpClient(ar));
+		// one failed accept loses only that client: the server goes on listening for the next
+		try
+		{
+			TyrantServerClient c = new TyrantServerClient(((TcpListener) ar.AsyncState).EndAcceptTcpClient(ar));
 
-		Debug.Log("adding tsc to clientsToConnect " + c.tcp);
-		clientsToConnect.Add(c);
+			Debug.Log("adding tsc to clientsToConnect " + c.tcp);
+			// this runs on a pool thread while FixedUpdate takes the list's clients on the main thread
+			lock (clientsToConnect) clientsToConnect.Add(c);
+		}
+		catch (SocketException e)
+		{
+			Debug.Log("accept error: " + e.Message);
+		}
 
 		StartListening();
 	}
@@ -225,7 +234,8 @@ public abstract class TyrantServer<I, O> : MonoBehaviour
 		byte[] endianBytes = new byte[4];
 		int prefixRead = 0;
 		
-		while (prefixRead < 4)
+		// string mode leaves its prefix in the stream, below
+		while (prefixRead < 4 && !serverSettings.stringMessages)
 		{
 			int got = nStream.Read(endianBytes, prefixRead, 4 - prefixRead);
 			
@@ -238,6 +248,14 @@ public abstract class TyrantServer<I, O> : MonoBehaviour
 		}
 		
 		int dataSize = BitConverter.ToInt32(endianBytes, 0);
+		
+		if (serverSettings.stringMessages)
+		{
+			// BinaryWriter.Write(string)'s 7-bit length, peeked from the 4 bytes there: the whole
+			// frame, length too, is read as one message for ReadString (a length up to the cap takes 4 bytes at most)
+			MemoryStream head = new MemoryStream(endianBytes, 0, tsc.tcp.Client.Receive(endianBytes, SocketFlags.Peek));
+			dataSize = new BinaryReader(head).Read7BitEncodedInt() + (int) head.Position;
+		}
 		
 		if (dataSize <= 0 || dataSize > MaxMessageBytes)
 		{
@@ -316,6 +334,8 @@ public abstract class TyrantServer<I, O> : MonoBehaviour
 		{
 			Debug.Log("PROBLEM 2");
 			Debug.Log(e);
+			// the read is over: FixedUpdate checks the client again, dropping it if its connection failed
+			((StateObject) ar.AsyncState).tsc.streamBeingReadFrom = false;
 		}
 	}
 
@@ -332,6 +352,8 @@ public abstract class TyrantServer<I, O> : MonoBehaviour
 		}
 
 
+		// held against AcceptTcpClient adding to the list on its pool thread
+		lock (clientsToConnect)
 		for (int i = clientsToConnect.Count - 1; i >= 0; i--)
 		{
 			TyrantServerClient c = clientsToConnect[i];
@@ -341,8 +363,11 @@ public abstract class TyrantServer<I, O> : MonoBehaviour
 				break;
 			}
 
-			OnClientConnect(c);
-			clients.Add(c);
+			// a client the subclass turns away is closed, not served
+			if (OnClientConnect(c))
+				clients.Add(c);
+			else
+				c.tcp.Close();
 			clientsToConnect.RemoveAt(i);
 		}
 
@@ -400,7 +425,7 @@ public abstract class TyrantServer<I, O> : MonoBehaviour
 				I message = new I();
 				try
 				{
-					message = (I) message.LoadFromByteArray(data);
+					message = serverSettings.stringMessages ? ReadString(new BinaryReader(new MemoryStream(data))) : (I) message.LoadFromByteArray(data);
 				}
 				catch (Exception e)
 				{

@@ -117,8 +117,18 @@ public class MatchMakingServerTests : IDisposable
     [Fact]
     public void GoneLobbyServerFreesItsPortAndGame()
     {
+        TyrantMatchMakingServer server = UnityEngine.GameObject.Find("MatchMakingServer").GetComponent<TyrantMatchMakingServer>();
         TcpClient alice = Connect("alice");
         Create(alice, Settings("g1"));
+        // One naming the game's port with a wrong secret frees nothing when it goes.
+        TcpClient other = Connect("other");
+        Send(other, Message(NETWORK_FUNCTIONS.LOBBY_CREATED, (port + 1).ToString(), null, "wrong"));
+        FramesUntil(() => server.clients.Count == 3);
+        other.Close();
+        FramesUntil(() => server.clients.Count == 2);
+        Send(alice, Message(NETWORK_FUNCTIONS.SEND_LOBBY_GAMES));
+        Assert.Single(((LobbyGamesContainer)Reply(alice).contents).lobbyGameList);
+
         Process lobby = Assert.Single(LobbyServers());
         lobby.Kill();
         lobby.WaitForExit(5000);
@@ -162,6 +172,19 @@ public class MatchMakingServerTests : IDisposable
         TcpClient bob = Connect("bob");
         Send(bob, Message(NETWORK_FUNCTIONS.SEND_LOBBY_GAMES));
         Assert.Equal(NETWORK_FUNCTIONS.SEND_LOBBY_GAMES, Reply(bob).networkingFunction);
+    }
+
+    [Fact]
+    public void StringMessagesAreReadAsTheyAreWritten()
+    {
+        UnityEngine.GameObject.Find("MatchMakingServer").GetComponent<TyrantMatchMakingServer>().serverSettings.stringMessages = true;
+        TcpClient bob = new TcpClient("127.0.0.1", port);
+        sockets.Add(bob);
+        new BinaryWriter(bob.GetStream()).Write(Message(NETWORK_FUNCTIONS.SEND_LOBBY_GAMES).ToXML());
+
+        FramesUntil(() => bob.Available > 0);
+        LobbyMessage reply = (LobbyMessage)new LobbyMessage().LoadFromXML(new BinaryReader(bob.GetStream()).ReadString());
+        Assert.Equal(NETWORK_FUNCTIONS.SEND_LOBBY_GAMES, reply.networkingFunction);
     }
 
     private TcpClient Connect(string name)

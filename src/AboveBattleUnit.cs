@@ -122,10 +122,12 @@ public class AboveBattleUnit : UIThing
         color = new Color (color.r, color.g, color.b, 0.75f);
         healthJuice.color = color;
         playerName.text = bum.battlePlayer.playerName;
-        // Places the tag and its rigidbody at the anchor's screen point before the first frame, so
-        // trigger overlaps start from the right spot and the tag starts with no push.
+        // Places the rigidbody at the anchor's screen point before the first frame, so trigger
+        // overlaps start from the right spot.
         Vector3 position = Camera.main.WorldToScreenPoint(anchor.position);
-        placed = myRigidBody.position = transform.position = new Vector2(position.x, position.y);
+        myRigidBody.position = new Vector2(position.x, position.y);
+        // Where the tag stands now counts as unpushed, so it starts on its anchor.
+        placed = transform.position;
         ForceAboveBattleUnit();
     }
 

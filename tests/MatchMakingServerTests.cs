@@ -117,7 +117,7 @@ public class MatchMakingServerTests : IDisposable
     [Fact]
     public void GoneLobbyServerFreesItsPortAndGame()
     {
-        TyrantMatchMakingServer server = UnityEngine.GameObject.Find("MatchMakingServer").GetComponent<TyrantMatchMakingServer>();
+        TyrantMatchMakingServer server = Running;
         TcpClient alice = Connect("alice");
         Create(alice, Settings("g1"));
         // One naming the game's port with a wrong secret frees nothing when it goes.
@@ -161,7 +161,7 @@ public class MatchMakingServerTests : IDisposable
     [Fact]
     public void ClientCutOffMidMessageIsDroppedAndOthersAnswered()
     {
-        TyrantMatchMakingServer server = UnityEngine.GameObject.Find("MatchMakingServer").GetComponent<TyrantMatchMakingServer>();
+        TyrantMatchMakingServer server = Running;
         TcpClient cut = Connect("cut");
         cut.GetStream().Write(BitConverter.GetBytes(1000));
         cut.GetStream().Write(new byte[10]);
@@ -177,7 +177,7 @@ public class MatchMakingServerTests : IDisposable
     [Fact]
     public void StringMessagesAreReadAsTheyAreWritten()
     {
-        UnityEngine.GameObject.Find("MatchMakingServer").GetComponent<TyrantMatchMakingServer>().serverSettings.stringMessages = true;
+        Running.serverSettings.stringMessages = true;
         TcpClient bob = new TcpClient("127.0.0.1", port);
         sockets.Add(bob);
         new BinaryWriter(bob.GetStream()).Write(Message(NETWORK_FUNCTIONS.SEND_LOBBY_GAMES).ToXML());
@@ -186,6 +186,8 @@ public class MatchMakingServerTests : IDisposable
         LobbyMessage reply = (LobbyMessage)new LobbyMessage().LoadFromXML(new BinaryReader(bob.GetStream()).ReadString());
         Assert.Equal(NETWORK_FUNCTIONS.SEND_LOBBY_GAMES, reply.networkingFunction);
     }
+
+    private static TyrantMatchMakingServer Running => UnityEngine.GameObject.Find("MatchMakingServer").GetComponent<TyrantMatchMakingServer>();
 
     private TcpClient Connect(string name)
     {

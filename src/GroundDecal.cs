@@ -135,9 +135,9 @@ public class GroundDecal : MonoBehaviour
 				for (int v = 0; u + v <= n; v++)
 				{
 					// u = v = 0 gives vertex a, u = n gives b, v = n gives c.
-					float wa = (float)u / n, wb = (float)v / n, wc = 1f - wa - wb;
-					Vector2 local = wc * vertices[a] + wa * vertices[b] + wb * vertices[c];
-					Vector2 uv = wc * uvs[a] + wa * uvs[b] + wb * uvs[c];
+					float wb = (float)u / n, wc = (float)v / n, wa = 1f - wb - wc;
+					Vector2 local = wa * vertices[a] + wb * vertices[b] + wc * vertices[c];
+					Vector2 uv = wa * uvs[a] + wb * uvs[b] + wc * uvs[c];
 
 					Vector3 position = matrix.MultiplyPoint3x4(local);
 					// Keeps x and z from the transform and replaces only the height.

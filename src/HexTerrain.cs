@@ -79,16 +79,16 @@ public class HexTerrain {
 
             // The floor on the divisor keeps u or v near 1 from dividing by zero, and the clamp
             // keeps the weights in 0..1.
-            float weightB = Mathf.Clamp01(2 * v / Mathf.Max(0.000001f, 1 - u));
-            float weightA = Mathf.Clamp01(2 * u / Mathf.Max(0.000001f, 1 - v));
+            float weightA = Mathf.Clamp01(2 * v / Mathf.Max(0.000001f, 1 - u));
+            float weightB = Mathf.Clamp01(2 * u / Mathf.Max(0.000001f, 1 - v));
             // Squaring makes the slope level out towards the centre instead of starting with a
             // crease.
-            float easedB = weightB * weightB;
             float easedA = weightA * weightA;
+            float easedB = weightB * weightB;
             return Mathf.Lerp(
-                Mathf.Lerp(centreHeight, heightA, easedB),
-                Mathf.Lerp(heightB, cornerHeight, easedB),
-                easedA
+                Mathf.Lerp(centreHeight, heightA, easedA),
+                Mathf.Lerp(heightB, cornerHeight, easedA),
+                easedB
             );
         }
     }

@@ -181,8 +181,8 @@ public class ParryFlourish : MonoBehaviour {
 		if(!sprung && u >= SPRING) {
 			sprung = true;
 			// One burst of sparks above the unit as it springs.
-			sparks.transform.position = transform.position + Vector3.up * LAND;
-			sparks.Emit(RING_SEGMENTS);
+			sparks.transform.position = transform.position + Vector3.up * 0.45f;
+			sparks.Emit(48);
 		}
 
 		Pose(u);
@@ -216,9 +216,9 @@ public class ParryFlourish : MonoBehaviour {
 			scaleX = 1f - 0.06f * Mathf.Sin(beat * Mathf.PI);
 			scaleZ = scaleX;
 			// At mid-air, Y is 1.18 × 1.3 ≈ 1.53 and X and Z are 0.94 × 1.3 ≈ 1.22.
-			scaleY *= 1f + RING_CLIMB * Mathf.Sin(beat * Mathf.PI);
-			scaleX *= 1f + RING_CLIMB * Mathf.Sin(beat * Mathf.PI);
-			scaleZ *= 1f + RING_CLIMB * Mathf.Sin(beat * Mathf.PI);
+			scaleY *= 1f + 0.3f * Mathf.Sin(beat * Mathf.PI);
+			scaleX *= 1f + 0.3f * Mathf.Sin(beat * Mathf.PI);
+			scaleZ *= 1f + 0.3f * Mathf.Sin(beat * Mathf.PI);
 		} else if(u < SETTLED) {
 			float beat = (u - LAND) / (SETTLED - LAND);
 			// k is zero at both ends, so the squash starts and finishes at the base scale.
@@ -264,7 +264,7 @@ public class ParryFlourish : MonoBehaviour {
 		// The first ring lasts 0.7 of the flourish, from u = 0.10 to 0.80.
 		Ring((u - SPRING) / 0.7f, RING_REACH, 1f);
 		// The second ring starts at landing and lasts 0.55, ending exactly at u = 1.
-		Ring((u - LAND) / HOP, 0.987269f, 0.7f);
+		Ring((u - LAND) / 0.55f, 0.987269f, 0.7f);
 		builder.ApplyTo(ringMesh);
 	}
 

@@ -287,7 +287,7 @@ public class ParryFlourish : MonoBehaviour {
 		float[] reaches = { Mathf.Max(0f, radius - width), radius, radius + width * 0.5f };
 		float[] alphas = { 0f, alpha, 0f };
 		// Indices are offset so the second ring appends after the first in the same mesh.
-		int origin0 = builder.VertexCount;
+		int firstVertex = builder.VertexCount;
 		for(int stop = 0; stop < reaches.Length; stop++) {
 			for(int segment = 0; segment < RING_SEGMENTS; segment++) {
 				float angle = segment * Mathf.PI * 2f / RING_SEGMENTS;
@@ -298,8 +298,8 @@ public class ParryFlourish : MonoBehaviour {
 			}
 		}
 		for(int stop = 0; stop < reaches.Length - 1; stop++) {
-			// For stop 0, inner starts at origin0 and outer starts at origin0 + 48.
-			int inner = origin0 + stop * RING_SEGMENTS;
+			// For stop 0, inner starts at firstVertex and outer starts at firstVertex + 48.
+			int inner = firstVertex + stop * RING_SEGMENTS;
 			int outer = inner + RING_SEGMENTS;
 			for(int segment = 0; segment < RING_SEGMENTS; segment++) {
 				// Wrapping joins the last segment to the first: 2 bands × 48 quads and 144

@@ -35,7 +35,7 @@ public class PathDots : MonoBehaviour {
     /// same vertex.
     /// </summary>
     readonly MeshBuilder builder = new MeshBuilder();
-    /// <summary>Per vertex: how strongly the pulse reaches it (0 to 1).</summary>
+    /// <summary>Per vertex: its own strength (0 to 1), which the pulse scales.</summary>
     readonly List<float> opacity = new List<float>();
     /// <summary>Per vertex: 0 at the unit's footing, 1 at the destination.</summary>
     readonly List<float> along = new List<float>();

@@ -236,7 +236,7 @@ public class TileHighlights : MonoBehaviour {
         return outlines;
     }
 
-    /// <summary>The region's outline: for each boundary location's directed edge, keyed by its start.</summary>
+    /// <summary>The region's outline as closed loops of directed boundary edges.</summary>
     static List<List<OutlineEdge>> OutlineLoops(HexTerrain terrain, ICollection<HexCoordinates> region) {
         var next = new Dictionary<Vector2Int, OutlineEdge>();
         foreach (HexCoordinates tile in region) {

@@ -117,7 +117,7 @@ public class MapEditor : MonoBehaviour, IPointerEnterHandler, IPointerExitHandle
 
         foreach(MapLibrary.Entry map in MapLibrary.All()) {
             if(map.Usable) {
-                GameObject newSavedGameEntry = GameObject.Instantiate(mapButtonPrefab, loadMapContainer.transform) as GameObject;
+                GameObject newSavedGameEntry = GameObject.Instantiate(mapButtonPrefab, loadMapContainer.transform);
                 newSavedGameEntry.GetComponentInChildren<Text>().text = map.Label;
                 Button theButton = newSavedGameEntry.GetComponent<Button>();
                 // Each listener captures its own local copy, so every button keeps its own map

@@ -233,7 +233,7 @@ public class PathArrow : MonoBehaviour {
                 Color tint = new Color(color.r, color.g, color.b, color.a * opacity(distance));
                 builder.AddVertex(
                     new Vector3(p.x, y * 0.5f + lift, p.y), tint,
-                    new Vector2(distance, (float) side), new Vector2(headFlag, 0)
+                    new Vector2(distance, side), new Vector2(headFlag, 0)
                 );
             }
         }

@@ -231,13 +231,13 @@ public abstract class TyrantServer<I, O> : MonoBehaviour
 
 		NetworkStream nStream = tsc.tcp.GetStream();
 		
-		byte[] endianBytes = new byte[4];
+		byte[] prefixBytes = new byte[4];
 		int prefixRead = 0;
 		
 		// string mode leaves its prefix in the stream, below
 		while (prefixRead < 4 && !serverSettings.stringMessages)
 		{
-			int got = nStream.Read(endianBytes, prefixRead, 4 - prefixRead);
+			int got = nStream.Read(prefixBytes, prefixRead, 4 - prefixRead);
 			
 			if (got <= 0)
 			{
@@ -247,13 +247,13 @@ public abstract class TyrantServer<I, O> : MonoBehaviour
 			prefixRead += got;
 		}
 		
-		int dataSize = BitConverter.ToInt32(endianBytes, 0);
+		int dataSize = BitConverter.ToInt32(prefixBytes, 0);
 		
 		if (serverSettings.stringMessages)
 		{
 			// BinaryWriter.Write(string)'s 7-bit length, peeked from the 4 bytes there: the whole
 			// frame, length too, is read as one message for ReadString (a length up to the cap takes 4 bytes at most)
-			MemoryStream head = new MemoryStream(endianBytes, 0, tsc.tcp.Client.Receive(endianBytes, SocketFlags.Peek));
+			MemoryStream head = new MemoryStream(prefixBytes, 0, tsc.tcp.Client.Receive(prefixBytes, SocketFlags.Peek));
 			dataSize = new BinaryReader(head).Read7BitEncodedInt() + (int) head.Position;
 		}
 		

@@ -193,7 +193,7 @@ public class TyrantMatchMakingServer : TyrantServer<LobbyMessage, LobbyMessage>
         lm.contents = lg.gs;
         lm.contents2 = lg.gridData;
         lm.name = lg.port + "";
-        lm.secret = lg.secret + "";
+        lm.secret = lg.secret;
 
         Broadcast(lm, c);
     }

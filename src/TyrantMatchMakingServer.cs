@@ -128,10 +128,10 @@ public class TyrantMatchMakingServer : TyrantServer<LobbyMessage, LobbyMessage>
     private List<int> MakeAvailablePortList()
     {
         List<int> list = new List<int>();
-        int serverCountLimit = serverSettings.matchMakingServer.gameLimit +
-                               port;
+        int lastPort = serverSettings.matchMakingServer.gameLimit +
+                       port;
 
-        for (int i = port + 1; i <= serverCountLimit; i++)
+        for (int i = port + 1; i <= lastPort; i++)
         {
             list.Add(i);
         }
@@ -218,12 +218,12 @@ public class TyrantMatchMakingServer : TyrantServer<LobbyMessage, LobbyMessage>
     }
 
 
-    private void SendLobbyToGameCreator(LobbyGame cgv)
+    private void SendLobbyToGameCreator(LobbyGame lobbyGame)
     {
-        TyrantServerClient c = cgv.gameCreator;
+        TyrantServerClient c = lobbyGame.gameCreator;
         LobbyMessage lm = new LobbyMessage();
         lm.networkingFunction = NetworkingConstants.NETWORK_FUNCTIONS.LOBBY_CREATED;
-        lm.name = cgv.port + "";
+        lm.name = lobbyGame.port + "";
         Broadcast(lm, c);
     }
 
@@ -306,13 +306,13 @@ public class TyrantMatchMakingServer : TyrantServer<LobbyMessage, LobbyMessage>
         int port = availablePortList[0];
         availablePortList.Remove(port);
 
-        LobbyGame cgv = new LobbyGame(port, gs, hcdl, c);
-        usedPorts.Add(port, cgv);
+        LobbyGame lobbyGame = new LobbyGame(port, gs, hcdl, c);
+        usedPorts.Add(port, lobbyGame);
 
         // disposing releases only this handle on the child: the lobby server runs on
         using Process runThis = new Process();
 
-        runThis.StartInfo.Arguments = "--port " + port + " --secret " + cgv.secret + " --hostId " + cgv.hostId;
+        runThis.StartInfo.Arguments = "--port " + port + " --secret " + lobbyGame.secret + " --hostId " + lobbyGame.hostId;
         runThis.StartInfo.Arguments +=
             " -settingsDir \"" + DirectoryConstants.PUBLIC_SETTINGS_FULL_PATH.TrimEnd('/', '\\') + "\"";
 
@@ -327,7 +327,7 @@ public class TyrantMatchMakingServer : TyrantServer<LobbyMessage, LobbyMessage>
 
         runThis.StartInfo.FileName = exec;
 
-        Debug.Log("trying to start app..." + runThis.StartInfo.FileName + " on port " + port + " and host id " + cgv.hostId);
+        Debug.Log("trying to start app..." + runThis.StartInfo.FileName + " on port " + port + " and host id " + lobbyGame.hostId);
         try
         {
             runThis.Start();

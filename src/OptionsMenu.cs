@@ -12,7 +12,7 @@ using UnityEngine.UI;
 public class OptionsMenu : MonoBehaviour
 {
     /// <summary>
-    /// Set only by Build; other classes read it through TakesEscape.
+    /// Set only by Build.
     /// </summary>
     private UserSettings userSettings;
     private MainLobbyManager lobby;

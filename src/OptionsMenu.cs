@@ -91,7 +91,7 @@ public class OptionsMenu : MonoBehaviour
         var header = createPanel.Find("SettingsHeader").GetComponent<Text>();
         var label = createPanel.Find("GameNameText").GetComponent<Text>();
         var toggle = createPanel.Find("FogOfWar").GetComponent<Toggle>();
-        var damageSlider = createPanel.Find("MapSize").gameObject;
+        var sliderRow = createPanel.Find("MapSize").gameObject;
         var nameInput = createPanel.Find("Changeable/GameNameInputField").GetComponent<InputField>();
 
         // Positions are from the popup's top-left corner, so y grows more negative going down.
@@ -132,7 +132,7 @@ public class OptionsMenu : MonoBehaviour
             on => userSettings.showPreviewGhost = on);
         y -= 30f;
         // The range 0 to 3 is the number of decimal places shown on damage numbers.
-        AddSliderRow(damageSlider, popup, "Damage Number Decimals", left, y, 0, 3,
+        AddSliderRow(sliderRow, popup, "Damage Number Decimals", left, y, 0, 3,
             userSettings.combatNumberRoundingPlace, v => userSettings.combatNumberRoundingPlace = v);
 
         // --- Battle Logs ---
@@ -157,7 +157,7 @@ public class OptionsMenu : MonoBehaviour
         y -= 36f;
         // Volume is stored as 0 to 1 and the slider runs in tenths. For example, 0.7 shows as 7,
         // and Percent turns that into "70%".
-        AddSliderRow(damageSlider, popup, "Sound Volume", left, y, 0, 10,
+        AddSliderRow(sliderRow, popup, "Sound Volume", left, y, 0, 10,
             Mathf.RoundToInt(userSettings.soundVolume * 10), v =>
             {
                 userSettings.soundVolume = v / 10f;
@@ -165,7 +165,7 @@ public class OptionsMenu : MonoBehaviour
                 SoundPlayer.Play("battle/hit", 1f, 1f);
             }, Percent);
         y -= 30f;
-        AddSliderRow(damageSlider, popup, "Menu Sounds", left, y, 0, 10,
+        AddSliderRow(sliderRow, popup, "Menu Sounds", left, y, 0, 10,
             Mathf.RoundToInt(userSettings.menuSoundVolume * 10), v =>
             {
                 userSettings.menuSoundVolume = v / 10f;

@@ -191,8 +191,7 @@ public class OptionsMenu : MonoBehaviour
             keyButton.name = row[0] + " key";
             Place((RectTransform)keyButton.transform, right + 210f, y, 150f, 24f);
             keyRow.keyText = keyButton.GetComponentInChildren<Text>();
-            var thisRow = keyRow;
-            SetButton(keyButton, "", () => StartCapture(thisRow));
+            SetButton(keyButton, "", () => StartCapture(keyRow));
             keyRows.Add(keyRow);
             y -= ROW;
         }

@@ -118,7 +118,7 @@ public class UserSettings : TyrantSerializable
     /// </summary>
     public void UpdateSoundDefaults()
     {
-        if (soundDefaultsVersion < 1)
+        if (soundDefaultsVersion < SOUND_DEFAULTS_VERSION)
         {
             if (Math.Abs(soundVolume - FIRST_DEFAULT_SOUND_VOLUME) < 0.001f)
                 soundVolume = UserSettings.DEFAULT_SOUND_VOLUME;

@@ -60,7 +60,7 @@ public class UserSettings : TyrantSerializable
     private const float FIRST_DEFAULT_SOUND_VOLUME = 0.8f;
     
     //sound settings
-    public float soundVolume = DEFAULT_SOUND_VOLUME; //0.0 > x > 1.0
+    public float soundVolume = DEFAULT_SOUND_VOLUME; //0.0 <= x <= 1.0
     public float menuSoundVolume = 0.7f;
     public bool onlyMyUnitsSounds = true;
     

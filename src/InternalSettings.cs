@@ -44,7 +44,6 @@ public class InternalSettings
 
     public static InternalSettings Load(string path)
     {
-        var serializer = new XmlSerializer(typeof(GameSettings));
         using (var stream = new FileStream(path, FileMode.Open, FileAccess.Read))
         {
             XmlDocument xml = new XmlDocument();

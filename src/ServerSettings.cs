@@ -30,7 +30,7 @@ public class ServerSettings
         public string windowsExec;
     }
 
-    //Conversion between string json encoding and proto byte encoding
+    //Conversion between string xml encoding and proto byte encoding
     //Replace with alternate send and recieve methods to change
     public bool stringMessages;
     public bool networkingLogEnabled;

@@ -35,7 +35,7 @@ public class MasterSettings : MonoBehaviour
         set => _instance = value;
     }
     
-    // Ensures that the current game settings automatically become the current game settings object.
+    // Ensures that game settings, once loaded, automatically become the current game settings object.
     [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.SubsystemRegistration)]
     private static void FollowLoadedGameSettings()
     {

@@ -91,12 +91,11 @@ public class CombatNumber : UIThing
 
     // How large the number is drawn, by how relevant it is to the player
     public float Size() {
-        // These sizes equal MINE_SIZE and OTHERS_SIZE.
         switch (relevance){
             case Relevance.MINE:
-                return 1.25f;
+                return MINE_SIZE;
             case Relevance.OTHERS:
-                return 0.75f;
+                return OTHERS_SIZE;
             default:
                 return 1f;
         }
@@ -128,8 +127,8 @@ public class CombatNumber : UIThing
         }
 
         // timer and delay count in milliseconds, so one frame at 60fps takes about 16.7 off each.
-        float delayTime = Time.deltaTime * 1000;
-        delay -= delayTime; // convert to milliseconds from (fractional) seconds
+        float elapsedMs = Time.deltaTime * 1000;
+        delay -= elapsedMs; // convert to milliseconds from (fractional) seconds
 
         Place();
         // Frame-rate independent ease-out, matching a fixed per-frame rate at 60fps
@@ -137,7 +136,7 @@ public class CombatNumber : UIThing
         height += speed * (1f - carry) / (1f - RISE_DECAY);
         speed *= carry;
 
-        timer -= delayTime;
+        timer -= elapsedMs;
         // Destroy the floater after time's up (this doesn't actually destroy the combat number itself, but the container holding it).
         if (timer <= 0){
             // Needs the number to sit under a container, or transform.parent is null here.

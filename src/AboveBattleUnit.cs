@@ -72,7 +72,7 @@ public class AboveBattleUnit : UIThing
         return t;
     }
 
-    // Shows and fades the unit's reveal text whenever it changes, popping it in as it appears.
+    // Shows the unit's reveal text whenever it changes, popping it in as it appears.
     // Reads the unit through the shown hidden ability state when a reveal sim is available, so a
     // concealed effect never announces itself, then falls back to the unit's own (truth) state.
     private void UpdateOverhead()
@@ -101,8 +101,8 @@ public class AboveBattleUnit : UIThing
         // For example, at 0.125s p is 0.5 and eased is 0.875, so the base scale is lerp(2, 1,
         // 0.875) = 1.125.
         float eased = 1f - (1f - p) * (1f - p) * (1f - p);
-        float overhang = Mathf.Lerp(OVERHEAD_POP, 1f, eased) * (1f + 0.06f * Mathf.Sin((Time.time - overheadSince) * 6f) * p);
-        overhead.transform.localScale = new Vector3(overhang, overhang, 1f);
+        float scale = Mathf.Lerp(OVERHEAD_POP, 1f, eased) * (1f + 0.06f * Mathf.Sin((Time.time - overheadSince) * 6f) * p);
+        overhead.transform.localScale = new Vector3(scale, scale, 1f);
     }
 
     public override void Hide()
@@ -141,7 +141,7 @@ public class AboveBattleUnit : UIThing
         // Done in LateUpdate so the tag follows where the unit and camera ended up this frame.
         ForceAboveBattleUnit();
         // For example, 30 of 120 health scales the bar to 0.25 of its width.
-        float healthPct = (float)bum.battleUnit.health / (float)bum.unitMeta.maxHealth;
+        float healthPct = bum.battleUnit.health / bum.unitMeta.maxHealth;
         healthJuice.transform.localScale = new Vector3(healthPct, healthJuice.transform.localScale.y, healthJuice.transform.localScale.z);
 
         // Index 0 is the unit acting now. This throws if unitTurnOrder is empty.

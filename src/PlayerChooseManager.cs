@@ -157,7 +157,7 @@ public class PlayerChooseManager : MonoBehaviour {
 	/// so UpdateCharacters must clear the old ones first.
 	/// </summary>
 	private void PopulateArchetypePanel(string panelName, JobUtility.ArchetypeEnum archetype) {
-		GameObject fighterPanel = GameObject.Find(panelName);
+		GameObject panel = GameObject.Find(panelName);
 
 		GameSettings currentGameSettings = TyrantGameAndLobbyClient.instance.gameSettings;
 		// Builds the settings' maps on first use.
@@ -165,15 +165,15 @@ public class PlayerChooseManager : MonoBehaviour {
 			currentGameSettings.Refreshmaps();
 		}
 
-		List<UnitMeta> fighterMetas;
-		if (fighterPanel == null ||
-			!JobsMeta.instance.archetypeMap.TryGetValue(archetype, out fighterMetas))
+		List<UnitMeta> metas;
+		if (panel == null ||
+			!JobsMeta.instance.archetypeMap.TryGetValue(archetype, out metas))
 		{
 			return;
 		}
 
 		// Give the grid layout a little extra space if it'll help.
-		GridLayoutGroup gridLayoutGroup = fighterPanel.GetComponent<GridLayoutGroup>();
+		GridLayoutGroup gridLayoutGroup = panel.GetComponent<GridLayoutGroup>();
 		if (gridLayoutGroup != null) {
 			// The count spans all archetypes, so every panel gets the same spacing.
 			if (MostJobsInAnArchetype() > 2) { // 2 currently fits without any visual adjustment
@@ -182,8 +182,8 @@ public class PlayerChooseManager : MonoBehaviour {
 		}
 		
 		// For each job button spawned in
-		foreach (var meta in fighterMetas) {
-			GameObject playerSelectMultiButton = UnityEngine.Object.Instantiate(playerSelectMultiButtonPrefab, fighterPanel.transform);
+		foreach (var meta in metas) {
+			GameObject playerSelectMultiButton = UnityEngine.Object.Instantiate(playerSelectMultiButtonPrefab, panel.transform);
 			// Tracked so that the next UpdateCharacters can destroy it.
 			playerSelectMultiButtons.Add(playerSelectMultiButton);
 

@@ -67,16 +67,16 @@ public class IndicatorManager : UIThing {
 		// Only the unit at the head of the turn order counts as acting. An ability object follows
 		// its parent unit's turn.
 		List<int> order = BattleManager._instance.battleData.unitTurnOrder;
-		BattleUnitSerializable turn = null;
+		BattleUnitSerializable unit = null;
 		if(bum != null) {
-			turn = bum.battleUnit;
+			unit = bum.battleUnit;
 		} else if(aom != null) {
-			turn = ((AbilityObjectSerializable)aom.battleEntity).parent;
+			unit = ((AbilityObjectSerializable)aom.battleEntity).parent;
 		}
 		// With no unit, or an empty turn order, the indicator settles back.
-		if(turn != null) {
+		if(unit != null) {
 			if(order.Count > 0) {
-				if(order.Count > 0 && turn.entityId == order[0]) {
+				if(unit.entityId == order[0]) {
 					isCurrentTurn = true;
 				}
 			}

@@ -27,8 +27,8 @@ public class TooltipPanelManager : MonoBehaviour {
 		genderPassive = transform.Find("genderPassive").GetComponent<Tooltip>();
 	}
 
-	public void RefreshTooltips(JobUtility.JobEnum jobParm, GenderUtility.GenderEnum gender) {
-		UnitMeta meta = JobsMeta.instance.jobMap[jobParm];
+	public void RefreshTooltips(JobUtility.JobEnum job, GenderUtility.GenderEnum gender) {
+		UnitMeta meta = JobsMeta.instance.jobMap[job];
 		abilityOne.abilityType = meta.abilityOneId;
 		abilityTwo.abilityType = meta.abilityTwoId;
 		abilityThree.abilityType = meta.abilityThreeId;
@@ -71,10 +71,10 @@ public class TooltipPanelManager : MonoBehaviour {
 			return t.GetComponent<Tooltip>();
 		} else {
 			Transform abilityFourT = transform.Find("abilityFour");
-			GameObject ufGO = UnityEngine.Object.Instantiate(abilityFourT.gameObject, transform);
-			ufGO.name = "ultimate";
-			ufGO.transform.SetSiblingIndex(abilityFourT.GetSiblingIndex() + 1);
-			return ufGO.GetComponent<Tooltip>();
+			GameObject ultimateGO = UnityEngine.Object.Instantiate(abilityFourT.gameObject, transform);
+			ultimateGO.name = "ultimate";
+			ultimateGO.transform.SetSiblingIndex(abilityFourT.GetSiblingIndex() + 1);
+			return ultimateGO.GetComponent<Tooltip>();
 		}
 	}
 }

@@ -28,9 +28,9 @@ public class LobbyGameDisplay : MonoBehaviour, IPointerEnterHandler, IPointerExi
 		Refresh();
 	}
 
-	public void SetSelected(bool setValue) {
+	public void SetSelected(bool selected) {
 		Image selectImage = GetComponent<Image>();
-		if (setValue) {
+		if (selected) {
 			selectImage.color = selectedColor;
 		} else {
 			selectImage.color = unselectedColor;
@@ -44,7 +44,7 @@ public class LobbyGameDisplay : MonoBehaviour, IPointerEnterHandler, IPointerExi
 		// Shows current over maximum players, for example "3 / 4".
 		numPlayersText.text = lobbyGame.numPlayers.ToString() + " / " + lobbyGame.gs.players;
 		// Shows "True" or "False" depending on whether a password is set.
-		passwordProtectedText.text = (!String.IsNullOrEmpty(lobbyGame.gs.gamePassword)).ToString() ?? "";
+		passwordProtectedText.text = (!String.IsNullOrEmpty(lobbyGame.gs.gamePassword)).ToString();
 	}
 
 	public void ClickMe() {

@@ -56,7 +56,7 @@ public class GhostManager : UnitAnimationManager
                 glideTilesPerSecond * HexCoordinates.INNERRADIUS * 2 * Time.deltaTime);
         } else {
             // Without glide it snaps to the tile center, ignoring hover and bob.
-            transform.position = new Vector3(loc.x, loc.y, loc.z);
+            transform.position = loc;
         }
         entityDisplay.hexDirection = hexDirection;
         entityDisplay.faceHexDirection();

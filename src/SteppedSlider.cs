@@ -36,7 +36,7 @@ public class SteppedSlider : MonoBehaviour
         return stepped;
     }
 
-    /// <summary>The value in step units.</summary>
+    /// <summary>The value: the track position times step.</summary>
     public float Value
     {
         get { return slider.value * step; }

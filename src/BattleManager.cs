@@ -106,7 +106,7 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
             if (this.turnList == null) this.turnList = this.turnListContainer.AddComponent<TurnListView>();
             this.turnList.Init(this);
             //the player's turn timer must track the held turn list - the
-            //CELLTEST-4 smallest-ring Display pick overlaps it otherwise (G2)
+            //smallest-ring Display pick overlaps it otherwise
             var passPanel = this.turnListContainer.transform.parent.gameObject;
             if (passPanel.GetComponent<TurnTimerView>() == null)
                 passPanel.AddComponent<TurnTimerView>().Init(this);
@@ -131,7 +131,7 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
         this.tooltipDisplay = tooltipPanel.GetComponent<Tooltip>();
         this.ms = MasterSettings.instance;
         MakeDebugFoldersAndFiles();
-        AbilityPresenter.ForgetAllPreviews(); //[PORT-11B] tooltip preview trackers reset with the view layer
+        AbilityPresenter.ForgetAllPreviews(); //tooltip preview trackers reset with the view layer
         this.PreloadArt();
         BattleSounds.Preload(ms.gameSettings); //decode the round's SFX up front so nothing hitches between turns
     }
@@ -162,7 +162,7 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
         }
     }
 
-    //CELLTEST-4: the round-start chime - the match audibly starts when the
+    //the round-start chime - the match audibly starts when the
     //player's first turn is theirs, not only on the first swing
     void ChimeIfWaitingOnPlayer() {
         // Chimes at most once per turn counter. It needs the first unit in the turn order to
@@ -187,7 +187,7 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
             ms.userSettings.debugLogEnabled,
             ms.userSettings.eventLogEnabled,
             ms.userSettings.networkingLogEnabled,
-            surviving: true); // the SS-1 in-game Diagnostic Log opens this IMMEDIATELY (not the two-tap-delayed Game Log)
+            surviving: true); // the in-game Diagnostic Log opens this IMMEDIATELY (not the two-tap-delayed Game Log)
         eventLog = logs.eventLog;
         debugLog = logs.debugLog;
         networkingLog = logs.networkingLog;
@@ -217,9 +217,9 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
         return sim;
     }
 
-    // Binds this view to an existing authority (DIV-09.2b). Keeps no
+    // Binds this view to an existing authority. Keeps no
     // battleSim reference: the PlayerController is the sole writer of the one
-    // static (ARCH-16)
+    // static
     public void Attach(BattleSimulation simulation) {
         // Each call subscribes the handlers again, so attaching the same simulation twice runs
         // every handler twice.
@@ -258,12 +258,12 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
         sim.Tick(UnityEngine.Time.deltaTime * 1000.0f);
     }
 
-    //queries the simulation for how the last turn played out (DIV-11a).
+    //queries the simulation for how the last turn played out.
     public List<MiniEvent> GetLastTurnMiniEvents() {
         return sim.GetLastTurnMiniEvents();
     }
 
-    // DIV-10b: the visuals only follow the clock. `previousMinimumMoveTimer`
+    // The visuals only follow the clock. `previousMinimumMoveTimer`
     // is an old notification detail - the step it announced no longer
     // crosses to anyone - so it is ignored.
     void OnClockAdvanced(float _previousMinimumMoveTimer) {
@@ -434,7 +434,7 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
         MTLEnd();
     }
 
-    // DIV-10b: two views of one clock - the replay's mid-battle bar descrubs
+    // Two views of one clock - the replay's mid-battle bar descrubs
     // the same OnStateLoaded a mid-run rollback announces
     void OnStateLoaded() {
         battleData = sim.battleData;
@@ -462,7 +462,7 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
         }
     }
 
-    //The round begins again on the same units (CellTester-2): drop the prior
+    //The round begins again on the same units: drop the prior
     //round's turn-scoped visuals - hidden flash-cast targets, other players'
     //ability previews, and their premove paths as the host's restore below
     //rebuilds only the bound player's - so the first turn starts clean.
@@ -472,7 +472,7 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
         stopAnimating = false;
     }
 
-    // GC-06b: score presentation reacts to the authority's own signal (which
+    // Score presentation reacts to the authority's own signal (which
     // the bots' hypothetical completions no longer raise), nothing polls
     void OnScoresChanged() {
         if (!sim.fastForwarding) scoreboardManager.RefreshScoreboard();
@@ -491,7 +491,7 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
         InstantiateCombatNumber(damage, defender, -1, timeDamageCombatNumberContainer, Color.red, sim.minimumMoveTimerMax * 0.5f, 20, visible, "leader");
     }
 
-    // DIV-10b: the authority installed the chosen action and reloaded - these
+    // The authority installed the chosen action and reloaded - these
     // are its two readers of that moment, unchanged in substance
     void OnActionExecuted(int unitId) {
         if (PlayerController._instance != null && !sim.fastForwarding) {
@@ -508,14 +508,14 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
         bool thisTurnLocked = false;
         if (PlayerController._instance != null) {
             PlayerController._instance.RefreshVisibleTiles(); //locked prediction: effects that expired with this turn drop, and new ones show from the next paint
-            thisTurnLocked = PlayerController._instance.divination.TurnEnded(unitId); //#183 b3: the plan's remainder is next
+            thisTurnLocked = PlayerController._instance.divination.TurnEnded(unitId); //the plan's remainder is next
         }
         // The next unit's premove is shown only to its own team. Otherwise a locked turn's
         // previews are wiped.
         if (this.ShowsNextTurn(newActive.battleUnit)) {
             newActive.ShowPremove(this.grid, this);
         } else if (thisTurnLocked) {
-            newActive.WipePremovePreviews(); //divination playbook 2: the next turn stays hidden during the prediction too
+            newActive.WipePremovePreviews(); //the next turn stays hidden during the prediction too
         }
         this.RefreshTurnListPanel(true); //re-rank after action points were applied
     }
@@ -524,7 +524,7 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
         stopAnimating = true;
     }
 
-    //DIV-11a: this battle ended. If it was the round's last, MTLEnd is the
+    //This battle ended. If it was the round's last, MTLEnd is the
     //round's strings being played out to their length (it returns before
     //doing anything when the round still holds a tick) - so however far the
     //animation had got, the REST of the round happened too, and going on to
@@ -543,7 +543,7 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
         // battle. With an empty list, lastMiniEventPos becomes -1 and MTLEnd skips its replay
         // part.
         if (lastRound != null) { lastMiniEventPos = lastRound.Count - 1; stopAnimating = false; MTLEnd(); stopAnimating = true; }
-        //CELLTEST-4: the round's counter - win = dawn refrain over the fight
+        //the round's counter - win = dawn refrain over the fight
         //fade, loss = the falling horn. Whether a round was won is derivable
         //(any player-team unit alive), not needed from the authority
         var won = PlayerWonRound();
@@ -565,7 +565,7 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
         return null;
     }
 
-    // DIV-10b: a unit enters the board - the authority installed it, the view
+    // A unit enters the board - the authority installed it, the view
     // obeys. CombatNumberRelevance resolves from the local player's own units.
     void OnUnitDeployed(int unitId, HexCoordinates gridPos, DirectionUtility.sideHexagonDirections hexDirection) {
         this.EnableUnit(unitId);
@@ -577,8 +577,8 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
 
     void OnGhostMoved(int unitId) {
         if (sim.fastForwarding) return; //a restart replays a turn or two of premoving - intermediate finals, not the intended plan
-        this.RefreshPremovePreview(unitId); //#183 b1: a move showed only the dash, because the loop ended on MovementComplete - which carries no instruction
-        if (PlayerController._instance != null) PlayerController._instance.RefreshVisibleTiles(); //#183 b2: premove showed dishonest vision because nothing refreshed once the plan reached its unit
+        this.RefreshPremovePreview(unitId); //a move showed only the dash, because the loop ended on MovementComplete - which carries no instruction
+        if (PlayerController._instance != null) PlayerController._instance.RefreshVisibleTiles(); //premove showed dishonest vision because nothing refreshed once the plan reached its unit
     }
 
     void OnRolledBack(bool fastForward) {
@@ -737,7 +737,7 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
             aboveUnitPanel.SetActive(true);
             teamIndicator.SetActive(true);
         }
-        bum.FreezeLastAnimation(); //restore-time footing: this happens every tick, so it must not ANNOUNCE (PORT-10B)
+        bum.FreezeLastAnimation(); //restore-time footing: this happens every tick, so it must not ANNOUNCE
     }
 
     public void DisableUnit(int unitId) {
@@ -765,7 +765,7 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
         if (battleObjects.TryGetValue(aos.entityId, out GameObject cached)) {
             // This compares references. The same serializable keeps its view, while a new instance
             // under the same id replaces it.
-            if (cached != null && cached.GetComponent<AbilityObjectManager>().battleObject == aos) return; //same live object: reloads repaint it, never rebuild it (DIV-09.3a)
+            if (cached != null && cached.GetComponent<AbilityObjectManager>().battleObject == aos) return; //same live object: reloads repaint it, never rebuild it
             if (cached != null) GameObject.DestroyImmediate(cached);
             battleObjects.Remove(aos.entityId);
         }
@@ -1160,7 +1160,7 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
                     }
                 case MoveType.DISPLACE_MOVE: {
                         HexCoordinates targetHex = toa.tileAdjustment.actualMovement.newHexCoordinates(position);
-                        em.translator.SetUpLinearMove(targetHex, 0, this.miniEventTiming, true); //displace 1b - a frog hop between tiles
+                        em.translator.SetUpLinearMove(targetHex, 0, this.miniEventTiming, true); //a frog hop between tiles
                         break;
                     }
 
@@ -1183,7 +1183,7 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
 
                     //a strike fires on the run's LAST clock step - physically so (short-ending run) or by a hold in
                     //PlanHits (a run that outlasts its clock): the lunge reaches its crest when the hit lands, not
-                    //speedFactor-early and not on some earlier step (CELLTEST-1 numbers 4/5).
+                    //speedFactor-early and not on some earlier step.
                     if (es is BattleUnitSerializable) {
                         BattleUnitSerializable bus = (BattleUnitSerializable)es;
                         BattleUnitManager bum = (BattleUnitManager)em;
@@ -1399,8 +1399,8 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
         cn.Land();
     }
 
-    //Rebuilds every view from the authority's battleData (DIV-09.3a /
-    //DIV-10b) once a rollback's replay has caught up. When the last turn
+    //Rebuilds every view from the authority's battleData
+    //once a rollback's replay has caught up. When the last turn
     //had mini events, the poses and objects come from the last acting
     //turn's state instead.
     void RebuildView() {
@@ -1458,7 +1458,7 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
 
         //re-display pending time damage from the solve; TimeDamageDealt never
         //fires during a replay, so the numbers vanished when the diff
-        //replaced the array (DIV-09.3a)
+        //replaced the array
         if (battleData.levelPhase == BattleSerializable.LevelPhaseType.WAITING_ON_PLAYER && sim.timeDamageTaken > 0) {
             BattleUnitSerializable td = this.getActiveBattleUnitManager().battleUnit;
             // Without a controller the number is visible.
@@ -1535,7 +1535,7 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
         effectsManager.SetActive(false);
         aboveBattleUnit.SetActive(false);
         battleUnit.GetComponent<BattleUnitManager>().currentAnimation = AnimationType.DEATH;
-        ghosts.DeathShown(unitId); //the client's own corpse points at this death (DIV-09.3g)
+        ghosts.DeathShown(unitId); //the client's own corpse points at this death
         // Each call records one death event in the simulation's past events.
         sim.AddToPastEvents(unitId, BattleConstants.BATTLE_EVENTS.DEATH, null);
     }
@@ -1546,7 +1546,7 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
     }
 
     //premove previews are drawn only for units on the team of the unit the
-    //player currently controls (DIV-17 b)
+    //player currently controls
     private bool ShowsNextTurn(BattleUnitSerializable unit) {
         // Without a controller, every unit's premove shows.
         if (PlayerController._instance == null) return true;

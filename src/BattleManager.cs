@@ -281,7 +281,7 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
             // moveTimer divided by that share, capped at the last event. With minimumMoveTimerMax
             // 1000 and 4 events the share is 250, so a moveTimer of 600 reaches event 2, and 1000
             // would give 4, which is capped to 3.
-            miniEventTiming = (float)sim.minimumMoveTimerMax / miniEvents.Count;
+            miniEventTiming = sim.minimumMoveTimerMax / miniEvents.Count;
             AnimateMiniEventsUpTo(Math.Min((int)(sim.moveTimer / miniEventTiming), miniEvents.Count - 1));
             // Progress is the clock fraction that hit times and the held swing are compared
             // against, so 600 of 1000 gives 0.6. The Max keeps a zero maximum from dividing by
@@ -1016,7 +1016,6 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
                 // Deaths play at the end of the turn. Under fog, the killer's relevance decides
                 // whether the death sound is heard.
                 if (ttadj is DeathAdjustment) {
-                    DeathAdjustment da = (DeathAdjustment)ttadj;
                     BattleUnitManager bum = battleUnits[entry.Key].GetComponent<BattleUnitManager>();
                     bum.battleUnit.lastAnimation = AnimationType.DEATH;
                     bum.currentAnimation = AnimationType.DEATH;
@@ -1131,9 +1130,7 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
                 //are written relative to the tile before this turn, and gridPosition
                 //must be the tile SetUpLinearMove animates from.
                 BattleUnitSerializable previous = miniEventStart.battleUnits[entry.Key];
-                HexCoordinates previousPosition;
-                previousPosition = new HexCoordinates(previous.gridX, previous.gridZ);
-                em.ForcePosition(previousPosition);
+                em.ForcePosition(new HexCoordinates(previous.gridX, previous.gridZ));
             }
 
             // The target tile is computed from the entity's current local position, so the
@@ -1177,7 +1174,6 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
                 EntitySerializable es = em.battleEntity;
                 
                 if (toa is AbilityAdjustment ) { //ability animations
-                    AbilityAdjustment aa = (AbilityAdjustment)toa;
                     em.currentAnimation = es.lastAnimation;
                     em.StartAnimation(es.lastAnimation.ToString(), 0, 1, speedFactor);
 
@@ -1229,9 +1225,8 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
                     AbilityObjectManager aom = battleObjects[entry.Key].GetComponent<AbilityObjectManager>();
                     GameObject go = battleObjects[entry.Key];
 
-                    AbilityObjectManager opo = (AbilityObjectManager)aom;
                     // Update particles play during their event and pause once it has passed.
-                    if (toa is ObjectUpdateAdjustment && opo.updateParticleSystem != null) opo.updateParticleSystem.Pause();
+                    if (toa is ObjectUpdateAdjustment && aom.updateParticleSystem != null) aom.updateParticleSystem.Pause();
 
 
                     if (toa is DissipateAdjustment) {

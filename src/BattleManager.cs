@@ -985,9 +985,9 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
         // Unlike the block above, this walks every mini-event of the turn.
         foreach (MiniEvent miniEvent in miniEvents) {
             foreach (KeyValuePair<int, List<TierTwoAdjustment>> entry in miniEvent.tierTwoAdjustments) {
-                List<TierTwoAdjustment> listt = entry.Value;
-                for (int i = 0; i < listt.Count; i++) {
-                    TierTwoAdjustment ttadj = listt[i];
+                List<TierTwoAdjustment> adjustments = entry.Value;
+                for (int i = 0; i < adjustments.Count; i++) {
+                    TierTwoAdjustment ttadj = adjustments[i];
                     // hit numbers animate per mini-event in AnimateMiniEvents now;
                     // this catch-up only paints hits that never got a mini-event
                     if (ttadj is DamageAdjustment && !shownHits.Contains((DamageAdjustment)ttadj)) ShowHit(entry.Key, (DamageAdjustment)ttadj);
@@ -1035,8 +1035,8 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
         int killer = -1;
         // Scans every mini-event in order, so the last non-healing hit with a known attacker names
         // the killer. Returns -1 when there is none.
-        foreach (MiniEvent me2 in miniEvents)
-            if (me2.tierTwoAdjustments.TryGetValue(unitId, out List<TierTwoAdjustment> adjs))
+        foreach (MiniEvent miniEvent in miniEvents)
+            if (miniEvent.tierTwoAdjustments.TryGetValue(unitId, out List<TierTwoAdjustment> adjs))
                 foreach (TierTwoAdjustment a in adjs)
                     if (a is DamageAdjustment da && !da.IsHealing() && da.attackerId != -1) killer = da.attackerId;
         return killer;
@@ -1047,11 +1047,11 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
 
         var main = ps.main;
         var velocity = main.startSpeed;
-        var emission = main.startDelay;
-        var shape = main.startLifetime;
+        var delay = main.startDelay;
+        var lifetime = main.startLifetime;
         velocity = velocity.constant * (this.ms.gameSettings.gameSpeed / 5f);
-        emission = emission.constant * (this.ms.gameSettings.gameSpeed / 5f);
-        shape = shape.constant / ((this.ms.gameSettings.gameSpeed + 0.01f) / 5f);
+        delay = delay.constant * (this.ms.gameSettings.gameSpeed / 5f);
+        lifetime = lifetime.constant / ((this.ms.gameSettings.gameSpeed + 0.01f) / 5f);
 
         // Looping is turned off, so each effect plays once.
         main.loop = false;
@@ -1342,19 +1342,19 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
         var defenderUnit = GameObject.Find("Units/" + defender.unitId);
         GameObject newObject = null;
         CombatNumber cn = null;
-        bool createInstance = false;
+        bool found = false;
         string valueString = "";
 
         foreach (Transform child in container.transform) {
             if (s.Equals(child.gameObject.name)) {
                 newObject = child.gameObject;
                 cn = newObject.GetComponentInChildren<CombatNumber>();
-                createInstance = true;
+                found = true;
                 break;
             }
         }
 
-        if (createInstance) {
+        if (found) {
             cn.damage += damage;
             // Inside a group, relevance only ever rises to MINE. A later OTHERS hit does not lower
             // it.

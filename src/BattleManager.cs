@@ -988,7 +988,7 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
                 List<TierTwoAdjustment> adjustments = entry.Value;
                 for (int i = 0; i < adjustments.Count; i++) {
                     TierTwoAdjustment ttadj = adjustments[i];
-                    // hit numbers animate per mini-event in AnimateMiniEvents now;
+                    // hit numbers are shown as they land, in ShowHitsLandedBy now;
                     // this catch-up only paints hits that never got a mini-event
                     if (ttadj is DamageAdjustment && !shownHits.Contains((DamageAdjustment)ttadj)) ShowHit(entry.Key, (DamageAdjustment)ttadj);
                     if (ttadj is EffectAdjustment) {
@@ -1599,7 +1599,7 @@ public class BattleManager : MonoBehaviour, IBattleComponent {
     //dates it from the solved kinematics against the durations the player watches.
     private struct PlannedHit {
         public float landsAt; //in moveTimer units, measured from this battle state's start
-        public int miniEvent; //the adjusted run's index, so its player can run in step (landingStep)
+        public int miniEvent; //the adjusted run's index, so its player can run in step (landingAt)
         public int defenderId;
         public DamageAdjustment adjustment;
     }
